@@ -1,0 +1,42 @@
+namespace De.Lantavo.Common {
+    using System.Threading.Tasks;
+
+    /// <summary>
+    /// Helpers for tasks.
+    /// </summary>
+    public static class LantavoTaskExtensions
+    {
+        #region Methods
+
+        /// <summary>
+        /// Creates a task that has already completed.
+        /// </summary>
+        /// <returns>The completed task.</returns>
+        public static Task CreateCompletedTask()
+        {
+            return CreateCompletedTask<object>(null);
+        }
+
+        /// <summary>
+        /// Creates a task that has already completed with the given result.
+        /// </summary>
+        /// <typeparam name="TResult">The result type.</typeparam>
+        /// <param name="result">The result.</param>
+        /// <returns>The completed task.</returns>
+        public static Task<TResult> CreateCompletedTask<TResult>(TResult result)
+        {
+            return Task.FromResult(result);
+        }
+
+        /// <summary>
+        /// Blocks until the task has completed and passes on its exception, not wrapped.
+        /// </summary>
+        /// <param name="task">The task.</param>
+        public static void WaitSync(this Task task)
+        {
+            task.GetAwaiter().GetResult();
+        }
+
+        #endregion // Methods
+    }
+}

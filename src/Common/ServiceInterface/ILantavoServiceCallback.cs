@@ -1,0 +1,12 @@
+namespace De.Lantavo.ServiceInterface {
+    using System.ServiceModel;
+
+    /// <summary>
+    /// The callback contract through which the server calls the client. Its operations are declared by
+    /// area in the partial files ILantavoServiceCallback.*.cs beside this one.
+    /// </summary>
+    [ServiceContract]
+    public partial interface ILantavoServiceCallback
+    {
+    }
+}
