@@ -1,0 +1,8 @@
+namespace De.Lantavo.Client.Common.Controllers {
+    /// <summary>
+    /// Manager for waking the server up over the network.
+    /// </summary>
+    public class LantavoWakeOnLanManager : ILantavoWakeOnLanManager
+    {
+    }
+}

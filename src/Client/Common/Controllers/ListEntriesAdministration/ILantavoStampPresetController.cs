@@ -1,0 +1,8 @@
+namespace De.Lantavo.Client.Common.Controllers.ListEntriesAdministration {
+    /// <summary>
+    /// Administers the stamp presets.
+    /// </summary>
+    public interface ILantavoStampPresetController
+    {
+    }
+}

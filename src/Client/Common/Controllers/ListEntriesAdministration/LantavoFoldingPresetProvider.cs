@@ -1,0 +1,8 @@
+namespace De.Lantavo.Client.Common.Controllers.ListEntriesAdministration {
+    /// <summary>
+    /// Provides the entries of the kind LantavoFoldingPreset.
+    /// </summary>
+    public class LantavoFoldingPresetProvider : ILantavoFoldingPresetProvider
+    {
+    }
+}

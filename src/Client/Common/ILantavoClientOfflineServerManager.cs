@@ -1,0 +1,8 @@
+namespace De.Lantavo.Client.Common {
+    /// <summary>
+    /// Manages the server used while working offline.
+    /// </summary>
+    public interface ILantavoClientOfflineServerManager
+    {
+    }
+}
