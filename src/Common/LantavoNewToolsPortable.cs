@@ -1,7 +1,9 @@
 namespace De.Lantavo.Common {
     using System;
+    using System.Collections.Generic;
     using System.ComponentModel;
     using System.Globalization;
+    using System.Linq;
     using System.Linq.Expressions;
 
     /// <summary>
@@ -80,6 +82,36 @@ namespace De.Lantavo.Common {
         public static void Raise(this PropertyChangedEventHandler handler, object sender, PropertyChangedEventArgs e)
         {
             handler?.Invoke(sender, e);
+        }
+
+        /// <summary>
+        /// Formats bytes as hexadecimal digits, two per byte, without a prefix.
+        /// </summary>
+        /// <param name="bytes">The bytes.</param>
+        /// <returns>The digits, e.g. "0AFF".</returns>
+        public static string ByteArrayToHexString(this byte[] bytes)
+        {
+            return BitConverter.ToString(bytes).Replace("-", string.Empty);
+        }
+
+        /// <summary>
+        /// Gets the single element that matches, or default when none does; with several matches
+        /// <paramref name="onMultiple"/> is called with the second one and the first is returned.
+        /// </summary>
+        /// <typeparam name="T">The element type.</typeparam>
+        /// <param name="source">The elements.</param>
+        /// <param name="predicate">The condition.</param>
+        /// <param name="onMultiple">Called when more than one element matches.</param>
+        /// <returns>The first match, or default.</returns>
+        public static T SingleOrFirstOrDefault<T>(this IEnumerable<T> source, Func<T, bool> predicate, Action<T> onMultiple)
+        {
+            var matches = source.Where(predicate).Take(2).ToList();
+            if (matches.Count > 1)
+            {
+                onMultiple(matches[1]);
+            }
+
+            return matches.Count > 0 ? matches[0] : default(T);
         }
 
         private static string GetMemberName(Expression body)

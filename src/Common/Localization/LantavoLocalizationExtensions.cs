@@ -1,5 +1,6 @@
 namespace De.Lantavo.Common.Localization {
     using System;
+    using System.Collections.Generic;
     using System.Globalization;
 
     /// <summary>
@@ -39,6 +40,31 @@ namespace De.Lantavo.Common.Localization {
             }
 
             return text ?? LantavoLocalization.Texts.GetString(key, culture) ?? value.ToString();
+        }
+
+        /// <summary>
+        /// Adds the localized message of an open api code, e.g. "Error E12"; nothing for code 0.
+        /// </summary>
+        /// <param name="culture">The culture.</param>
+        /// <param name="messages">The messages to add to.</param>
+        /// <param name="code">The open api code; 0 means none.</param>
+        /// <param name="codeType">The code letter: E error, U door open, J paper jam.</param>
+        /// <param name="isWarning">true when the code reports a warning rather than an error.</param>
+        /// <param name="statusKey">The key of a status text put in front of the message, or null.</param>
+        public static void AddLocalizedOpenApiCodeMessage(this CultureInfo culture, ICollection<string> messages, long code, char codeType, bool isWarning = false, string statusKey = null)
+        {
+            if (code == 0)
+            {
+                return;
+            }
+
+            var message = string.Format(culture, culture.GetLocalizedStringForKey(isWarning ? "_EditorString_OpenApiWarning" : "_EditorString_OpenApiError"), codeType, code);
+            if (statusKey != null)
+            {
+                message = string.Format(culture, "{0}: {1}", culture.GetLocalizedStringForKey(statusKey), message);
+            }
+
+            messages.Add(message);
         }
 
         #endregion // Methods
