@@ -37,6 +37,18 @@ namespace De.Lantavo.Common {
             task.GetAwaiter().GetResult();
         }
 
+        /// <summary>
+        /// Does not wait for the task: a fault it ends with is traced under the label.
+        /// </summary>
+        /// <param name="task">The task.</param>
+        /// <param name="label">The label of the trace, naming where the task was started.</param>
+        public static void WaitNot(this Task task, string label)
+        {
+            task.ContinueWith(
+                x => LantavoTracer.TraceException(x.Exception, "Task not waited for failed: {0}", label),
+                TaskContinuationOptions.OnlyOnFaulted);
+        }
+
         #endregion // Methods
     }
 }

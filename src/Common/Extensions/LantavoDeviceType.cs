@@ -1,6 +1,7 @@
-namespace De.Lantavo.Common.FileSystem {
+namespace De.Lantavo.Common.Extensions {
     /// <summary>
-    /// The kind of storage a mailbox module works on.
+    /// The kind of storage a mailbox module, which extends the mailboxes to a storage of this
+    /// machine, works on.
     /// </summary>
     public enum LantavoDeviceType
     {
