@@ -1,16 +1,17 @@
 namespace De.Lantavo.Common.Model {
+
     /// <summary>
-    /// An entry of a list that may belong to one user only.
+    /// A list entry that can be private to the user who owns it.
     /// </summary>
     public interface ILantavoListEntry
     {
         /// <summary>
-        /// Gets a value indicating whether only its owner may use the entry.
+        /// Gets a value indicating whether only the owner may see the entry.
         /// </summary>
         bool IsPrivate { get; }
 
         /// <summary>
-        /// Gets the id of the owner; 0 for none.
+        /// Gets the id of the owning user; 0 means no authenticated user.
         /// </summary>
         int UserId { get; }
     }

@@ -1,8 +1,9 @@
 namespace De.Lantavo.Common.Model {
+    using System;
     using System.Runtime.Serialization;
 
     /// <summary>
-    /// The authentication of the signed-in user.
+    /// The result of an authentication: the user and the token that proves it.
     /// </summary>
     [DataContract]
     public class LantavoAuthenticationContainer
@@ -10,10 +11,16 @@ namespace De.Lantavo.Common.Model {
         #region Properties
 
         /// <summary>
-        /// Gets or sets the signed-in user; null when nobody is signed in.
+        /// Gets or sets the authenticated user; null when nobody is authenticated.
         /// </summary>
         [DataMember]
         public LantavoUser User { get; set; }
+
+        /// <summary>
+        /// Gets or sets the authentication token.
+        /// </summary>
+        [DataMember]
+        public Guid AuthenticationToken { get; set; }
 
         #endregion // Properties
     }

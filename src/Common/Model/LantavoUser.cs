@@ -2,7 +2,7 @@ namespace De.Lantavo.Common.Model {
     using System.Runtime.Serialization;
 
     /// <summary>
-    /// A user of the server.
+    /// An authenticated user.
     /// </summary>
     [DataContract]
     public class LantavoUser
@@ -10,7 +10,19 @@ namespace De.Lantavo.Common.Model {
         #region Properties
 
         /// <summary>
-        /// Gets or sets the e-mail address of the user.
+        /// Gets or sets the user id; 0 stands for no authenticated user.
+        /// </summary>
+        [DataMember]
+        public int Id { get; set; }
+
+        /// <summary>
+        /// Gets or sets the name shown for the user.
+        /// </summary>
+        [DataMember]
+        public string DisplayName { get; set; }
+
+        /// <summary>
+        /// Gets or sets the user's e-mail address.
         /// </summary>
         [DataMember]
         public string Email { get; set; }
