@@ -5,7 +5,7 @@ namespace De.Lantavo.Common {
     using System.Linq;
 
     /// <summary>
-    /// Extensions for collections and dictionaries.
+    /// Extensions for the mailbox and other observable collections.
     /// </summary>
     public static class LantavoCollectionExtensions
     {
@@ -95,45 +95,6 @@ namespace De.Lantavo.Common {
             {
                 collection.Add(item);
             }
-        }
-
-        /// <summary>
-        /// Finds the key of the first value that matches a predicate.
-        /// </summary>
-        /// <typeparam name="TKey">The key type.</typeparam>
-        /// <typeparam name="TValue">The value type.</typeparam>
-        /// <param name="dictionary">The dictionary.</param>
-        /// <param name="valuePredicate">The predicate.</param>
-        /// <param name="key">The key found; default when none matches.</param>
-        /// <returns>True when a value matches.</returns>
-        public static bool TryGetKey<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, Func<TValue, bool> valuePredicate, out TKey key)
-        {
-            foreach (var pair in dictionary)
-            {
-                if (valuePredicate(pair.Value))
-                {
-                    key = pair.Key;
-                    return true;
-                }
-            }
-
-            key = default(TKey);
-            return false;
-        }
-
-        /// <summary>
-        /// Finds the key of the first entry holding a value.
-        /// </summary>
-        /// <typeparam name="TKey">The key type.</typeparam>
-        /// <typeparam name="TValue">The value type.</typeparam>
-        /// <param name="dictionary">The dictionary.</param>
-        /// <param name="value">The value.</param>
-        /// <param name="key">The key found; default when no entry holds the value.</param>
-        /// <returns>True when an entry holds the value.</returns>
-        public static bool TryGetKey<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TValue value, out TKey key)
-        {
-            var comparer = EqualityComparer<TValue>.Default;
-            return dictionary.TryGetKey(x => comparer.Equals(x, value), out key);
         }
 
         private static int FindSortedIndex(IList<LantavoMailboxInfo> sortedMailboxes, LantavoMailboxInfo mailboxInfo)
