@@ -25,5 +25,10 @@ namespace De.Lantavo.Common.FileSystem {
         /// Gets the time of the last change; null when unknown, for example for a folder.
         /// </summary>
         DateTime? TimeStamp { get; }
+
+        /// <summary>
+        /// Gets the fingerprint of the content, by which the server keeps a file.
+        /// </summary>
+        string Fingerprint { get; }
     }
 }

@@ -1,6 +1,7 @@
 namespace De.Lantavo.Common.FileSystem {
     using System;
     using System.IO;
+    using System.Security.Cryptography;
 
     /// <summary>
     /// A file on the local file system, over <see cref="FileInfo"/>; file-system errors come as the
@@ -71,6 +72,15 @@ namespace De.Lantavo.Common.FileSystem {
             get { return Exists ? _fileInfo.LastWriteTime : (DateTime?)null; }
         }
 
+        /// <summary>
+        /// Gets the fingerprint of the content, made by <see cref="CreateFingerprint"/>.
+        /// </summary>
+        /// <exception cref="De.Lantavo.Exceptions.LantavoIOException">If the file cannot be read.</exception>
+        public string Fingerprint
+        {
+            get { return LantavoFileSystemCall.Run(FullPath, () => CreateFingerprint(File.ReadAllBytes(FullPath))); }
+        }
+
         /// <inheritdoc />
         public string Name
         {
@@ -102,5 +112,22 @@ namespace De.Lantavo.Common.FileSystem {
         }
 
         #endregion // Properties
+
+        #region Methods
+
+        /// <summary>
+        /// Creates the fingerprint of a content: its SHA-256 hash in lower-case hex digits.
+        /// </summary>
+        /// <param name="content">The content.</param>
+        /// <returns>The fingerprint.</returns>
+        public static string CreateFingerprint(byte[] content)
+        {
+            using (var sha = SHA256.Create())
+            {
+                return BitConverter.ToString(sha.ComputeHash(content)).Replace("-", string.Empty).ToLowerInvariant();
+            }
+        }
+
+        #endregion // Methods
     }
 }

@@ -69,6 +69,10 @@ namespace De.Lantavo.Common.FileSystem {
         [DataMember]
         public DateTime? TimeStamp { get; private set; }
 
+        /// <inheritdoc />
+        [DataMember]
+        public string Fingerprint { get; protected set; }
+
         /// <summary>
         /// Gets the short name shown to the user.
         /// </summary>
