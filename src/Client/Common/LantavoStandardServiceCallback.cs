@@ -1,0 +1,73 @@
+namespace De.Lantavo.Client.Common {
+    using System.ServiceModel;
+    using De.Lantavo.Client.Common.Controllers;
+    using De.Lantavo.ServiceInterface;
+
+    /// <summary>
+    /// The callback instance the server calls. Each callback is forwarded to the handler given to
+    /// <see cref="InitializeServiceCallbackHandlers"/>; a callback whose handler is null (or not yet given) is skipped.
+    /// The forwarding methods of each area are in the partial files LantavoStandardServiceCallback.*.cs.
+    /// </summary>
+    [CallbackBehavior(ConcurrencyMode = ConcurrencyMode.Multiple, UseSynchronizationContext = false)]
+    public partial class LantavoStandardServiceCallback : ILantavoServiceCallback
+    {
+        #region Fields
+
+        private ILantavoJobItemsController _jobItemsController;
+
+        private ILantavoFileTransferController _fileTransferController;
+
+        private ILantavoPrintSetController _printSetController;
+
+        private ILantavoPrintServicePrinterController _printServicePrinterController;
+
+        private ILantavoChangesManager _changesManager;
+
+        private ILantavoConnectionController _connectionController;
+
+        private ILantavoJobItemsController _jobItemsPreparationHandler;
+
+        private ILantavoSettingController _settingController;
+
+        private ILantavoMailboxController _mailboxController;
+
+        private ILantavoSoftwareUpdateController _softwareUpdateController;
+
+        private ILantavoPowerManagementController _powerManagementController;
+
+        private ILantavoProviders _providers;
+
+        #endregion
+
+        /// <summary>
+        /// Sets the handlers that the callbacks are forwarded to. Any of them may be null.
+        /// </summary>
+        public void InitializeServiceCallbackHandlers(
+            ILantavoJobItemsController jobItemsController,
+            ILantavoFileTransferController fileTransferController,
+            ILantavoPrintSetController printSetController,
+            ILantavoPrintServicePrinterController printServicePrinterController,
+            ILantavoChangesManager changesManager,
+            ILantavoConnectionController connectionController,
+            ILantavoJobItemsController jobItemsPreparationHandler,
+            ILantavoSettingController settingController,
+            ILantavoMailboxController mailboxController,
+            ILantavoSoftwareUpdateController softwareUpdateController,
+            ILantavoPowerManagementController powerManagementController,
+            ILantavoProviders providers)
+        {
+            this._jobItemsController = jobItemsController;
+            this._fileTransferController = fileTransferController;
+            this._printSetController = printSetController;
+            this._printServicePrinterController = printServicePrinterController;
+            this._changesManager = changesManager;
+            this._connectionController = connectionController;
+            this._jobItemsPreparationHandler = jobItemsPreparationHandler;
+            this._settingController = settingController;
+            this._mailboxController = mailboxController;
+            this._softwareUpdateController = softwareUpdateController;
+            this._powerManagementController = powerManagementController;
+            this._providers = providers;
+        }
+    }
+}

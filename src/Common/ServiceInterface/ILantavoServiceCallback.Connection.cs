@@ -1,0 +1,14 @@
+namespace De.Lantavo.ServiceInterface {
+    using System.ServiceModel;
+    using De.Lantavo.Common;
+
+    public partial interface ILantavoServiceCallback
+    {
+        /// <summary>
+        /// Tells the client that data of the given kind changed at the server.
+        /// </summary>
+        /// <param name="changes">The kind of data that changed.</param>
+        [OperationContract]
+        void OnServiceChanges(LantavoChanges changes);
+    }
+}
