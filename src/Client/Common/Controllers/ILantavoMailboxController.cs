@@ -2,7 +2,6 @@ namespace De.Lantavo.Client.Common.Controllers {
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
-    using System.ComponentModel;
     using De.Lantavo.Common;
     using De.Lantavo.Common.FileSystem;
     using De.Lantavo.Common.LogicInterfaces;
@@ -11,7 +10,7 @@ namespace De.Lantavo.Client.Common.Controllers {
     /// <summary>
     /// Controller for the mailboxes.
     /// </summary>
-    public interface ILantavoMailboxController : INotifyPropertyChanged, ILantavoServiceCallbackMailbox
+    public interface ILantavoMailboxController : ILantavoController, ILantavoDownloadAcceptor, ILantavoServiceCallbackMailbox
     {
         /// <summary>Gets all mailboxes: the server's and the local ones, in sort order.</summary>
         ObservableCollection<LantavoMailboxInfo> AllMailboxes { get; }
