@@ -32,15 +32,22 @@ namespace De.Lantavo.ServiceInterface {
         IEnumerable<LantavoJobTemplateSubset> ServiceGetJobTemplateSubsets();
 
         /// <summary>
-        /// Hands a file of a job item to the server, which detects its pages and calls back
+        /// Appends a part of the content of a job file to what the server received of it.
+        /// </summary>
+        /// <param name="fileKey">The key of the job file.</param>
+        /// <param name="data">The part, at most 16000 bytes (the default array quota of the bindings).</param>
+        [OperationContract]
+        void ServiceUploadJobFileData(Guid fileKey, byte[] data);
+
+        /// <summary>
+        /// Ends the upload of a job file: the server detects its pages from the received content and calls back
         /// OnServiceJobFilePrepared with the detail.
         /// </summary>
         /// <param name="jobKey">The key of the job item.</param>
         /// <param name="fileKey">The key of the job file.</param>
         /// <param name="fileName">The path of the file on the client.</param>
-        /// <param name="content">The content of the file.</param>
         [OperationContract]
-        void ServicePrepareJobFile(Guid jobKey, Guid fileKey, string fileName, byte[] content);
+        void ServicePrepareJobFile(Guid jobKey, Guid fileKey, string fileName);
 
         /// <summary>
         /// Submits a job item whose files the server has prepared.
