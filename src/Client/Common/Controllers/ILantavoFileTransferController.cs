@@ -5,8 +5,8 @@ namespace De.Lantavo.Client.Common.Controllers {
     using De.Lantavo.Common.FileSystem;
 
     /// <summary>
-    /// Controller for the file transfers between server and client: the server sends a requested file
-    /// through callbacks, and the controller hands it to the download acceptor of its interaction category.
+    /// Controller for the file transfers between server and client: the server offers a requested file,
+    /// and the controller hands it to the download acceptor of its interaction category.
     /// </summary>
     public interface ILantavoFileTransferController
     {
@@ -18,8 +18,7 @@ namespace De.Lantavo.Client.Common.Controllers {
         /// <param name="fingerprints">The fingerprints of the files.</param>
         /// <param name="distinctOnly">true to ask for each fingerprint once.</param>
         /// <param name="reportMissingFiles">true to have a file the server does not keep reported to the acceptor as a canceled download.</param>
-        /// <returns>The number of files the server sends.</returns>
-        int RequestFileUpload(Guid? customId, LantavoInteractionCategory interactionCategory, IEnumerable<string> fingerprints, bool distinctOnly, bool reportMissingFiles);
+        void RequestFileUpload(Guid? customId, LantavoInteractionCategory interactionCategory, IEnumerable<string> fingerprints, bool distinctOnly, bool reportMissingFiles);
 
         /// <summary>
         /// Registers the acceptor of the downloads of a category, replacing an earlier one.
@@ -29,19 +28,9 @@ namespace De.Lantavo.Client.Common.Controllers {
         void RegisterDownloadAcceptor(LantavoInteractionCategory interactionCategory, ILantavoDownloadAcceptor downloadAcceptor);
 
         /// <summary>
-        /// Server callback: a file transfer starts; asks the acceptor for the download path.
+        /// Server callback: a requested file is offered. The controller asks the acceptor of the category for the
+        /// download path, fetches the content into it and informs the acceptor when the download is finished.
         /// </summary>
-        /// <returns>true if the file is taken.</returns>
-        bool OnServiceFileTransferStarted(Guid interactionId, Guid? customId, LantavoInteractionCategory interactionCategory, LantavoTransferFileInfo fileInfo);
-
-        /// <summary>
-        /// Server callback: the next part of a file's content.
-        /// </summary>
-        void OnServiceFileTransferData(Guid interactionId, byte[] data);
-
-        /// <summary>
-        /// Server callback: a file transfer ends; informs the acceptor.
-        /// </summary>
-        void OnServiceFileTransferFinished(Guid interactionId, bool canceled);
+        void OnServiceFileTransferOffered(Guid interactionId, Guid? customId, LantavoInteractionCategory interactionCategory, LantavoTransferFileInfo fileInfo, bool fileMissing);
     }
 }

@@ -159,8 +159,19 @@ namespace De.Lantavo.Client.Common.Controllers {
         }
 
         /// <inheritdoc />
-        [LantavoTraceEntryExit]
         public void OnServiceJobFilePrepared(Guid jobKey, Guid fileKey, LantavoFileDetail fileDetail)
+        {
+            // The handlers of the status changes call the server, which they cannot do on the thread of a callback
+            // (the channel would wait for this callback to end), so the callback returns at once.
+            Task.Run(() => HandlePreparedJobFile(jobKey, fileKey, fileDetail));
+        }
+
+        #endregion // ILantavoJobItemsController
+
+        #region Methods
+
+        [LantavoTraceEntryExit]
+        private void HandlePreparedJobFile(Guid jobKey, Guid fileKey, LantavoFileDetail fileDetail)
         {
             lock (_preparationLock)
             {
@@ -207,10 +218,6 @@ namespace De.Lantavo.Client.Common.Controllers {
                 }
             }
         }
-
-        #endregion // ILantavoJobItemsController
-
-        #region Methods
 
         private void AddFilesToJobItem(Guid jobKey, LantavoJobTypes jobType, List<ILantavoFileInfoBasic> files, int? insertIndex)
         {
