@@ -11,7 +11,7 @@ namespace De.Lantavo.Client.Common.Controllers {
     using De.Lantavo.Exceptions;
 
     /// <summary>
-    /// Requests files from the server and hands each file the server sends to the download acceptor of
+    /// Requests files from the server and hands each file the server offers to the download acceptor of
     /// its interaction category: print jobs to the print set controller, thumbnails to the mailbox
     /// controller, requested files and source downloads to the job transfer manager, previews to the
     /// acceptor the preview side registers.
