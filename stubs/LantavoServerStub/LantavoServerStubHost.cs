@@ -2,7 +2,6 @@ namespace De.Lantavo.ServerStub {
     using System;
     using System.IO;
     using System.ServiceModel;
-    using De.Lantavo.ServiceInterface;
 
     /// <summary>
     /// Hosts the stand-in service over net.tcp (security None) on localhost at the given port.
@@ -23,7 +22,7 @@ namespace De.Lantavo.ServerStub {
             this.Service = new LantavoServerStubService(dataFolder, output);
             this.Address = new Uri("net.tcp://localhost:" + port + "/");
             this._serviceHost = new ServiceHost(this.Service, this.Address);
-            this._serviceHost.AddServiceEndpoint(typeof(ILantavoService), new NetTcpBinding(SecurityMode.None), string.Empty);
+            this._serviceHost.AddServiceEndpoint(typeof(ILantavoServerStubContract), new NetTcpBinding(SecurityMode.None), string.Empty);
             this._serviceHost.Open();
         }
 

@@ -8,7 +8,7 @@ namespace De.Lantavo.ServerStub {
     {
         public void ServiceLogOn(Guid clientId, string programVersion)
         {
-            this.Clients[clientId] = OperationContext.Current.GetCallbackChannel<ILantavoServiceCallback>();
+            this.Clients[clientId] = LantavoServerStubCallbackProxy.Create(OperationContext.Current.GetCallbackChannel<ILantavoServerStubCallback>());
             this.Log("log on: client {0}, program version {1}", clientId, programVersion);
         }
 

@@ -7,14 +7,16 @@ namespace De.Lantavo.ServerStub {
     using System.Linq;
     using System.Reflection;
     using System.ServiceModel;
+    using System.ServiceModel.Channels;
     using De.Lantavo.ServiceInterface;
 
     /// <summary>
     /// The stand-in service. Each area adds its operations, state and commands in its own partial file
     /// LantavoServerStubService.*.cs; commands are the methods marked with <see cref="LantavoServerStubCommandAttribute"/>.
+    /// The clients in <see cref="Clients"/> are called back as usual (see <see cref="LantavoServerStubCallbackProxy"/>).
     /// </summary>
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple, IncludeExceptionDetailInFaults = true)]
-    public partial class LantavoServerStubService : ILantavoService
+    public partial class LantavoServerStubService : ILantavoServerStubContract
     {
         private readonly TextWriter _output;
 
@@ -29,6 +31,11 @@ namespace De.Lantavo.ServerStub {
 
         /// <summary>Gets the callback channels of the logged-on clients, by client id.</summary>
         public ConcurrentDictionary<Guid, ILantavoServiceCallback> Clients { get; } = new ConcurrentDictionary<Guid, ILantavoServiceCallback>();
+
+        public void ReceiveReply(Message reply)
+        {
+            LantavoServerStubCallbackProxy.CompleteReply(reply);
+        }
 
         /// <summary>
         /// Prints a line to the output.
