@@ -34,8 +34,11 @@ namespace De.Lantavo.ServerStub {
                 this.PrinterPowerState = printerPowerState;
             }
 
-            // The printer changed its state: the clients are told after this call has returned.
-            Task.Run(() => this.Log("power state changed to {0}: {1}", printerPowerState, this.CallClients(client => client.ServiceCallbackPrinterPowerStateChanged(printerPowerState))));
+            // The printer takes a moment to change its state; then the clients are told. Telling them before the reply of
+            // this call is sent would block a client that holds, while waiting for it, what its callback handler needs
+            // (Mono raises no OperationCompleted to wait for).
+            Task.Delay(200).ContinueWith(t =>
+                this.Log("power state changed to {0}: {1}", printerPowerState, this.CallClients(client => client.ServiceCallbackPrinterPowerStateChanged(printerPowerState))));
         }
 
         [LantavoServerStubCommand("power", "<None|PowerSave|Ready>: sets the printer power state and tells the clients")]

@@ -1,6 +1,10 @@
 namespace De.Lantavo.Client.Common.Tests {
+    using System;
     using System.Linq;
     using System.Threading;
+    using System.Threading.Tasks;
+    using De.Lantavo.Client.Common.Controllers;
+    using De.Lantavo.Common;
     using Xunit;
 
     /// <summary> Connecting to the stand-in server and logging on and off. </summary>
@@ -37,6 +41,37 @@ namespace De.Lantavo.Client.Common.Tests {
                 Assert.True(LantavoServerStubFixture.WaitUntil(() => client.ConnectionController.IsLoggedOn));
                 Assert.Single(server.Service.Clients);
             }
+        }
+    
+        [Fact]
+        public void ReportedChangesAndLogOns_TriggerTheMappedExecutor() {
+            using (var server = new LantavoServerStubFixture()) {
+                var client = server.CreateClient();
+                var controller = new ChangeCountingController(client);
+                client.SetHandlers();
+                client.LogOn();
+                Assert.True(LantavoServerStubFixture.WaitUntil(() => controller.Runs == 1));
+
+                Assert.EndsWith(": done", server.Service.ExecuteCommand("changes Mailboxes"));
+                Assert.True(LantavoServerStubFixture.WaitUntil(() => controller.Runs == 2));
+                client.ConnectionController.LogOff();
+                Assert.True(LantavoServerStubFixture.WaitUntil(() => controller.Runs == 3));
+            }
+        }
+
+        private sealed class ChangeCountingController : LantavoController {
+            private int _runs;
+
+            public ChangeCountingController(LantavoStubClient client)
+                : base(client.CommunicationContext, client.ChangesManager, client.ConnectionController) {
+                var executor = new LantavoTaskExecutionHelper("count").SetWorker(() => {
+                    Interlocked.Increment(ref this._runs);
+                    return Task.FromResult(0);
+                });
+                this.FinalizeConstructor(null, new ChangeDictionary { { LantavoChanges.Mailboxes, executor } });
+            }
+
+            public int Runs => this._runs;
         }
     }
 }

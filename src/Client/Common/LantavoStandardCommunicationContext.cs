@@ -1,6 +1,7 @@
 namespace De.Lantavo.Client.Common {
     using System;
     using System.Runtime.CompilerServices;
+    using System.ServiceModel;
     using System.Threading.Tasks;
     using De.Lantavo.Common;
     using De.Lantavo.ServiceInterface;
@@ -43,6 +44,13 @@ namespace De.Lantavo.Client.Common {
             catch (Exception ex)
             {
                 LantavoTracer.TraceException(ex, "{0}: {1} failed.", callerName, callText);
+                if (ex is CommunicationException || ex is TimeoutException)
+                {
+                    // The channel is of no more use. Aborting it closes it, which tells the connection controller
+                    // that the connection is lost (Mono does not fault the channel of a server that went away).
+                    ((ICommunicationObject)service).Abort();
+                }
+
                 throw;
             }
         }

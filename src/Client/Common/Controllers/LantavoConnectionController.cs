@@ -158,7 +158,16 @@ namespace De.Lantavo.Client.Common.Controllers
 
 			try
 			{
-				if (!this._isLoggedOn && this._reconnectTimer != null)
+				if (this._isLoggedOn)
+				{
+					// Mono neither faults the channel of a server that went away nor raises Closed when a failed call
+					// aborts it, so the state is looked at here.
+					if (((ICommunicationObject)this._channel).State != CommunicationState.Opened)
+					{
+						this.ConnectionLost();
+					}
+				}
+				else if (this._reconnectTimer != null)
 				{
 					this.LogOn();
 				}
@@ -230,17 +239,23 @@ namespace De.Lantavo.Client.Common.Controllers
 		{
 			lock (this._connectionLock)
 			{
-				if (!this._isLoggedOn || !ReferenceEquals(sender, this._channel))
+				if (this._isLoggedOn && ((ICommunicationObject)this._channel).State == CommunicationState.Faulted)
 				{
-					return;
+					this.ConnectionLost();
 				}
-
-				LantavoTracer.TraceWarning("The connection to the server was lost.");
-				var channelFactory = this._channelFactory;
-				this.Detach();
-				channelFactory.Abort();
-				this.Raise(this.LogOffFailed);
 			}
+		}
+
+		/// <summary>
+		/// Forgets the channel of a lost connection and raises <see cref="LogOffFailed"/>. Called under the connection lock.
+		/// </summary>
+		private void ConnectionLost()
+		{
+			LantavoTracer.TraceWarning("The connection to the server was lost.");
+			var channelFactory = this._channelFactory;
+			this.Detach();
+			channelFactory.Abort();
+			this.Raise(this.LogOffFailed);
 		}
 
 		private void Setting_ActiveConnectionSettingChanged(object sender, ActiveConnectionSettingChangedEventArgs e)
