@@ -7,6 +7,8 @@ namespace De.Lantavo.Client.Common {
     /// The callback instance the server calls. Each callback is forwarded to the handler given to
     /// <see cref="InitializeServiceCallbackHandlers"/>; a callback whose handler is null (or not yet given) is skipped.
     /// The forwarding methods of each area are in the partial files LantavoStandardServiceCallback.*.cs.
+    /// Under Mono a callback runs on the receive loop of the channel, so a handler must not wait for a reply on the same
+    /// channel (a call to the server, or a lock held by a thread that waits for one).
     /// </summary>
     [CallbackBehavior(ConcurrencyMode = ConcurrencyMode.Multiple, UseSynchronizationContext = false)]
     public partial class LantavoStandardServiceCallback : ILantavoServiceCallback
