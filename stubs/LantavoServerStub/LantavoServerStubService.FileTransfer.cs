@@ -3,49 +3,60 @@ namespace De.Lantavo.ServerStub {
     using System.Collections.Generic;
     using System.Linq;
     using System.ServiceModel;
+    using System.Threading.Tasks;
     using De.Lantavo.Common;
     using De.Lantavo.Common.FileSystem;
     using De.Lantavo.ServiceInterface;
 
     public partial class LantavoServerStubService
     {
-        /// <summary>The largest part of a file sent at once; below the default array quota (16384) of the bindings.</summary>
+        /// <summary>The size of the parts a file is sent in; below the default array quota (16384) of the bindings.</summary>
         private const int TransferChunkSize = 16000;
 
         public void ServiceRequestFileTransfer(Guid? customId, LantavoInteractionCategory interactionCategory, IEnumerable<string> fingerprints, bool reportMissingFiles)
         {
-            var callback = OperationContext.Current.GetCallbackChannel<ILantavoServiceCallback>();
-            foreach (var fingerprint in fingerprints.ToList())
+            var callback = LantavoServerStubCallbackProxy.Create(OperationContext.Current.GetCallbackChannel<ILantavoServerStubCallback>());
+            var requested = fingerprints.ToList();
+            Task.Run(() =>
             {
-                this.Files.TryGetValue(fingerprint, out var file);
-                if (file == null && !reportMissingFiles)
+                foreach (var fingerprint in requested)
                 {
-                    this.Log("no file {0} to offer", fingerprint);
-                    continue;
+                    this.SendFile(callback, customId, interactionCategory, fingerprint, reportMissingFiles);
                 }
-
-                try
-                {
-                    var fileInfo = new LantavoTransferFileInfo(file?.FileName, file?.Content.Length ?? 0, file?.Received, fingerprint);
-                    callback.OnServiceFileTransferOffered(Guid.NewGuid(), customId, interactionCategory, fileInfo, file == null);
-                    this.Log(file == null ? "offered the {0} file {1} as missing" : "offered the {0} file {1} ({2})", interactionCategory, fingerprint, file?.FileName);
-                }
-                catch (Exception ex)
-                {
-                    this.Log("offering the file {0} failed: {1}", fingerprint, ex.Message);
-                }
-            }
+            });
         }
 
-        public byte[] ServiceGetFileData(string fingerprint, long offset, int count)
+        private void SendFile(ILantavoServiceCallback callback, Guid? customId, LantavoInteractionCategory interactionCategory, string fingerprint, bool reportMissingFiles)
         {
-            if (!this.Files.TryGetValue(fingerprint, out var file))
+            this.Files.TryGetValue(fingerprint, out var file);
+            if (file == null && !reportMissingFiles)
             {
-                return null;
+                this.Log("no file {0} to send", fingerprint);
+                return;
             }
 
-            var length = (int)Math.Max(0, Math.Min(Math.Min(count, TransferChunkSize), file.Content.Length - offset));
-            return new ArraySegment<byte>(file.Content, (int)Math.Min(offset, file.Content.Length), length).ToArray();
+            var interactionId = Guid.NewGuid();
+            try
+            {
+                var fileInfo = new LantavoTransferFileInfo(file?.FileName, file?.Content.Length ?? 0, file?.Received, fingerprint);
+                if (!callback.OnServiceFileTransferStarted(interactionId, customId, interactionCategory, fileInfo))
+                {
+                    this.Log("the client declined the {0} file {1}", interactionCategory, fingerprint);
+                    return;
+                }
+
+                for (int offset = 0; file != null && offset < file.Content.Length; offset += TransferChunkSize)
+                {
+                    callback.OnServiceFileTransferData(interactionId, new ArraySegment<byte>(file.Content, offset, Math.Min(TransferChunkSize, file.Content.Length - offset)).ToArray());
+                }
+
+                callback.OnServiceFileTransferFinished(interactionId, file == null);
+                this.Log(file == null ? "no file {1} to send ({0}), reported as canceled" : "sent the {0} file {1} ({2})", interactionCategory, fingerprint, file?.FileName);
+            }
+            catch (Exception ex)
+            {
+                this.Log("sending the file {0} failed: {1}", fingerprint, ex.Message);
+            }
         }
     }
 }

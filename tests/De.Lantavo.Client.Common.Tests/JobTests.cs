@@ -165,7 +165,7 @@ namespace De.Lantavo.Client.Common.Tests {
 
                 transfer.AddJobForTransfer(key, jobItem);
 
-                Assert.True(LantavoServerStubFixture.WaitUntil(() => !transfer.DownloadPending && server.Output.ToString().Contains("as missing")));
+                Assert.True(LantavoServerStubFixture.WaitUntil(() => !transfer.DownloadPending && server.Output.ToString().Contains("reported as canceled")));
                 Assert.Equal(new[] { jobFile.OriginalFileName }, transfer.GetFilesForUpload(key));
                 transfer.ClearBackupStorage();
                 Assert.Empty(transfer.GetAllBackupJobs());

@@ -6,9 +6,21 @@ namespace De.Lantavo.Client.Common {
     public partial class LantavoStandardServiceCallback
     {
         /// <inheritdoc />
-        public void OnServiceFileTransferOffered(Guid interactionId, Guid? customId, LantavoInteractionCategory interactionCategory, LantavoTransferFileInfo fileInfo, bool fileMissing)
+        public bool OnServiceFileTransferStarted(Guid interactionId, Guid? customId, LantavoInteractionCategory interactionCategory, LantavoTransferFileInfo fileInfo)
         {
-            this._fileTransferController?.OnServiceFileTransferOffered(interactionId, customId, interactionCategory, fileInfo, fileMissing);
+            return this._fileTransferController?.OnServiceFileTransferStarted(interactionId, customId, interactionCategory, fileInfo) ?? false;
+        }
+
+        /// <inheritdoc />
+        public void OnServiceFileTransferData(Guid interactionId, byte[] data)
+        {
+            this._fileTransferController?.OnServiceFileTransferData(interactionId, data);
+        }
+
+        /// <inheritdoc />
+        public void OnServiceFileTransferFinished(Guid interactionId, bool canceled)
+        {
+            this._fileTransferController?.OnServiceFileTransferFinished(interactionId, canceled);
         }
     }
 }

@@ -10,24 +10,15 @@ namespace De.Lantavo.ServiceInterface {
     public partial interface ILantavoService
     {
         /// <summary>
-        /// Asks the server for the files it keeps under the given fingerprints; it offers each through
-        /// OnServiceFileTransferOffered.
+        /// Asks the server for the files it keeps under the given fingerprints; each comes back through
+        /// OnServiceFileTransferStarted, OnServiceFileTransferData and OnServiceFileTransferFinished. One-way, so the
+        /// callbacks never meet a client waiting for the answer of this call.
         /// </summary>
         /// <param name="customId">The id the callbacks carry back; may be null.</param>
         /// <param name="interactionCategory">The category the callbacks carry back.</param>
         /// <param name="fingerprints">The fingerprints of the files.</param>
-        /// <param name="reportMissingFiles">true to offer a file the server does not keep as missing; false to skip it.</param>
+        /// <param name="reportMissingFiles">true to report a file the server does not keep as a canceled transfer; false to skip it.</param>
         [OperationContract(IsOneWay = true)]
         void ServiceRequestFileTransfer(Guid? customId, LantavoInteractionCategory interactionCategory, IEnumerable<string> fingerprints, bool reportMissingFiles);
-
-        /// <summary>
-        /// Gets a part of the content of a file the server keeps.
-        /// </summary>
-        /// <param name="fingerprint">The fingerprint of the file.</param>
-        /// <param name="offset">The position of the part.</param>
-        /// <param name="count">The size of the part, at most 16000 bytes (the default array quota of the bindings).</param>
-        /// <returns>The part, shorter at the end of the file; null for a file the server does not keep.</returns>
-        [OperationContract]
-        byte[] ServiceGetFileData(string fingerprint, long offset, int count);
     }
 }

@@ -5,20 +5,35 @@ namespace De.Lantavo.ServiceInterface {
     using De.Lantavo.Common.FileSystem;
 
     /// <summary>
-    /// The callback through which the server offers a requested file to the client.
+    /// The callbacks through which the server sends a file to the client.
     /// </summary>
     public partial interface ILantavoServiceCallback
     {
         /// <summary>
-        /// Offers a file requested through ServiceRequestFileTransfer; the client fetches its content with
-        /// ServiceGetFileData. One-way: a callback with an answer would wait for ever under Mono.
+        /// Starts sending a file.
         /// </summary>
         /// <param name="interactionId">The id of this transfer.</param>
         /// <param name="customId">The custom id of the request.</param>
         /// <param name="interactionCategory">The category of the request.</param>
-        /// <param name="fileInfo">The file; its fingerprint is the requested one.</param>
-        /// <param name="fileMissing">true if the server does not keep the file, so the transfer ends canceled.</param>
-        [OperationContract(IsOneWay = true)]
-        void OnServiceFileTransferOffered(Guid interactionId, Guid? customId, LantavoInteractionCategory interactionCategory, LantavoTransferFileInfo fileInfo, bool fileMissing);
+        /// <param name="fileInfo">The file.</param>
+        /// <returns>true if the client takes the file; false ends the transfer.</returns>
+        [OperationContract]
+        bool OnServiceFileTransferStarted(Guid interactionId, Guid? customId, LantavoInteractionCategory interactionCategory, LantavoTransferFileInfo fileInfo);
+
+        /// <summary>
+        /// Sends the next part of the file's content.
+        /// </summary>
+        /// <param name="interactionId">The id of the transfer.</param>
+        /// <param name="data">The part, at most 16000 bytes.</param>
+        [OperationContract]
+        void OnServiceFileTransferData(Guid interactionId, byte[] data);
+
+        /// <summary>
+        /// Ends sending a file.
+        /// </summary>
+        /// <param name="interactionId">The id of the transfer.</param>
+        /// <param name="canceled">true if the file was not sent completely.</param>
+        [OperationContract]
+        void OnServiceFileTransferFinished(Guid interactionId, bool canceled);
     }
 }

@@ -5,8 +5,8 @@ namespace De.Lantavo.Client.Common.Controllers {
     using De.Lantavo.Common.FileSystem;
 
     /// <summary>
-    /// Controller for the file transfers between server and client: the server offers a requested file,
-    /// and the controller hands it to the download acceptor of its interaction category.
+    /// Controller for the file transfers between server and client: the server sends a requested file
+    /// through callbacks, and the controller hands it to the download acceptor of its interaction category.
     /// </summary>
     public interface ILantavoFileTransferController
     {
@@ -28,9 +28,19 @@ namespace De.Lantavo.Client.Common.Controllers {
         void RegisterDownloadAcceptor(LantavoInteractionCategory interactionCategory, ILantavoDownloadAcceptor downloadAcceptor);
 
         /// <summary>
-        /// Server callback: a requested file is offered. The controller asks the acceptor of the category for the
-        /// download path, fetches the content into it and informs the acceptor when the download is finished.
+        /// Server callback: a file transfer starts; asks the acceptor for the download path.
         /// </summary>
-        void OnServiceFileTransferOffered(Guid interactionId, Guid? customId, LantavoInteractionCategory interactionCategory, LantavoTransferFileInfo fileInfo, bool fileMissing);
+        /// <returns>true if the file is taken.</returns>
+        bool OnServiceFileTransferStarted(Guid interactionId, Guid? customId, LantavoInteractionCategory interactionCategory, LantavoTransferFileInfo fileInfo);
+
+        /// <summary>
+        /// Server callback: the next part of a file's content.
+        /// </summary>
+        void OnServiceFileTransferData(Guid interactionId, byte[] data);
+
+        /// <summary>
+        /// Server callback: a file transfer ends; informs the acceptor.
+        /// </summary>
+        void OnServiceFileTransferFinished(Guid interactionId, bool canceled);
     }
 }

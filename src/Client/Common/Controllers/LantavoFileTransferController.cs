@@ -4,14 +4,12 @@ namespace De.Lantavo.Client.Common.Controllers {
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
-    using System.ServiceModel;
-    using System.Threading.Tasks;
     using De.Lantavo.Common;
     using De.Lantavo.Common.FileSystem;
     using De.Lantavo.Exceptions;
 
     /// <summary>
-    /// Requests files from the server and hands each file the server offers to the download acceptor of
+    /// Requests files from the server and hands each file the server sends to the download acceptor of
     /// its interaction category: print jobs to the print set controller, thumbnails to the mailbox
     /// controller, requested files and source downloads to the job transfer manager, previews to the
     /// acceptor the preview side registers.
@@ -22,10 +20,7 @@ namespace De.Lantavo.Client.Common.Controllers {
 
         private readonly ConcurrentDictionary<LantavoInteractionCategory, ILantavoDownloadAcceptor> _downloadAcceptors = new ConcurrentDictionary<LantavoInteractionCategory, ILantavoDownloadAcceptor>();
 
-        /// <summary>
-        /// The size of the parts a file is fetched in; below the default array quota (16384) of the bindings.
-        /// </summary>
-        private const int DownloadChunkSize = 16000;
+        private readonly ConcurrentDictionary<Guid, LantavoFileTransfer> _transfers = new ConcurrentDictionary<Guid, LantavoFileTransfer>();
 
         #endregion // Fields
 
@@ -82,18 +77,8 @@ namespace De.Lantavo.Client.Common.Controllers {
         }
 
         /// <inheritdoc />
-        public void OnServiceFileTransferOffered(Guid interactionId, Guid? customId, LantavoInteractionCategory interactionCategory, LantavoTransferFileInfo fileInfo, bool fileMissing)
-        {
-            // The content is fetched from the server, which cannot be done on the thread of a callback.
-            Task.Run(() => Download(interactionId, customId, interactionCategory, fileInfo, fileMissing));
-        }
-
-        #endregion // ILantavoFileTransferController
-
-        #region Methods
-
         [LantavoTraceEntryExit]
-        private void Download(Guid interactionId, Guid? customId, LantavoInteractionCategory interactionCategory, LantavoTransferFileInfo fileInfo, bool fileMissing)
+        public bool OnServiceFileTransferStarted(Guid interactionId, Guid? customId, LantavoInteractionCategory interactionCategory, LantavoTransferFileInfo fileInfo)
         {
             // A category without acceptor goes to this controller's own unhandled answer.
             ILantavoDownloadAcceptor acceptor;
@@ -102,39 +87,80 @@ namespace De.Lantavo.Client.Common.Controllers {
                 acceptor = this;
             }
 
-            // Item2 of the answer belongs to the acceptor; only the path is used here. No path declines the file.
+            // Item2 of the answer belongs to the acceptor; only the path is used here.
             string path = acceptor.GetDownloadPath(interactionId, customId, interactionCategory, fileInfo)?.Item1;
             if (path == null)
+            {
+                return false;
+            }
+
+            var transfer = new LantavoFileTransfer(acceptor, customId, interactionCategory, path);
+            try
+            {
+                File.Create(path).Dispose();
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            {
+                LantavoTracer.TraceException(ex, "Cannot write the download {0}.", path);
+                Finish(interactionId, transfer, true);
+                return false;
+            }
+
+            _transfers[interactionId] = transfer;
+            return true;
+        }
+
+        /// <inheritdoc />
+        public void OnServiceFileTransferData(Guid interactionId, byte[] data)
+        {
+            LantavoFileTransfer transfer;
+            if (!_transfers.TryGetValue(interactionId, out transfer) || transfer.Failed)
             {
                 return;
             }
 
-            bool canceled = fileMissing;
             try
             {
-                using (var stream = new FileStream(path, FileMode.Create, FileAccess.Write))
+                using (var stream = new FileStream(transfer.Path, FileMode.Append, FileAccess.Write))
                 {
-                    for (long offset = 0; !canceled && offset < fileInfo.Size; offset = stream.Length)
-                    {
-                        var data = CommunicationContext.Execute(service => service.ServiceGetFileData(fileInfo.Fingerprint, offset, DownloadChunkSize),
-                            "service.ServiceGetFileData(fileInfo.Fingerprint, offset, DownloadChunkSize)");
-                        canceled = data == null || data.Length == 0;
-                        stream.Write(data ?? new byte[0], 0, data?.Length ?? 0);
-                    }
+                    stream.Write(data, 0, data.Length);
                 }
             }
-            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is InvalidOperationException || ex is CommunicationException || ex is TimeoutException)
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
             {
-                LantavoTracer.TraceException(ex, "The download of {0} to {1} failed.", fileInfo.Fingerprint, path);
-                canceled = true;
+                // The acceptor learns of it as a canceled download when the transfer ends.
+                LantavoTracer.TraceException(ex, "Cannot write the download {0}.", transfer.Path);
+                transfer.Failed = true;
             }
+        }
 
+        /// <inheritdoc />
+        [LantavoTraceEntryExit]
+        public void OnServiceFileTransferFinished(Guid interactionId, bool canceled)
+        {
+            LantavoFileTransfer transfer;
+            if (_transfers.TryRemove(interactionId, out transfer))
+            {
+                Finish(interactionId, transfer, canceled || transfer.Failed);
+            }
+            else
+            {
+                LantavoTracer.TraceWarning("No file transfer {0} is running.", interactionId);
+            }
+        }
+
+        #endregion // ILantavoFileTransferController
+
+        #region Methods
+
+        private static void Finish(Guid interactionId, LantavoFileTransfer transfer, bool canceled)
+        {
             if (canceled)
             {
                 // A canceled download leaves no partial file behind.
                 try
                 {
-                    LantavoNewTools.SecureOrNormalDeleteFile(path, false);
+                    LantavoNewTools.SecureOrNormalDeleteFile(transfer.Path, false);
                 }
                 catch (LantavoOperationFailedException ex)
                 {
@@ -142,9 +168,33 @@ namespace De.Lantavo.Client.Common.Controllers {
                 }
             }
 
-            acceptor.InformDownloadFinished(interactionId, customId, interactionCategory, canceled, canceled ? null : path);
+            transfer.Acceptor.InformDownloadFinished(interactionId, transfer.CustomId, transfer.InteractionCategory, canceled, canceled ? null : transfer.Path);
         }
 
         #endregion // Methods
+
+        /// <summary>
+        /// A running file transfer.
+        /// </summary>
+        private sealed class LantavoFileTransfer
+        {
+            public LantavoFileTransfer(ILantavoDownloadAcceptor acceptor, Guid? customId, LantavoInteractionCategory interactionCategory, string path)
+            {
+                Acceptor = acceptor;
+                CustomId = customId;
+                InteractionCategory = interactionCategory;
+                Path = path;
+            }
+
+            public ILantavoDownloadAcceptor Acceptor { get; }
+
+            public Guid? CustomId { get; }
+
+            public LantavoInteractionCategory InteractionCategory { get; }
+
+            public string Path { get; }
+
+            public bool Failed { get; set; }
+        }
     }
 }
