@@ -45,7 +45,8 @@ namespace De.Lantavo.Client.Common.Tests {
                 Assert.Equal(LantavoFileType.Png, file.FileDetail.FileType);
                 Assert.Equal(80 * 25.4 / 96, file.FileDetail.PageDetails.Single().Width, 3);
                 Assert.Empty(jobs.JobItems);
-                Assert.False(File.Exists(path));
+                // The file is deleted after the event.
+                Assert.True(LantavoServerStubFixture.WaitUntil(() => !File.Exists(path)));
             }
         }
 
@@ -66,7 +67,8 @@ namespace De.Lantavo.Client.Common.Tests {
 
                 Assert.Empty(server.Service.SubmittedJobs);
                 Assert.Empty(jobs.JobItems);
-                Assert.False(File.Exists(path));
+                // The file is deleted after the event.
+                Assert.True(LantavoServerStubFixture.WaitUntil(() => !File.Exists(path)));
                 Assert.Contains(pngSignature ? "Png, 0 page(s)" : "Unknown, 0 page(s)", server.Output.ToString());
             }
         }
@@ -129,7 +131,7 @@ namespace De.Lantavo.Client.Common.Tests {
 
                 transfer.AddJobForTransfer(key, jobItem);
 
-                Assert.True(LantavoServerStubFixture.WaitUntil(() => !transfer.DownloadPending));
+                Assert.True(LantavoServerStubFixture.WaitUntil(() => pending.Count == 2));
                 Assert.Equal(new[] { true, false }, pending);
                 var files = transfer.GetFilesForUpload(key).ToList();
                 Assert.Equal(Path.Combine(LantavoNewTools.GetTempPath(), jobItem.JobFiles[0].HashCode + ".png"), files[0]);
