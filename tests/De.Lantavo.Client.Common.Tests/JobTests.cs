@@ -123,7 +123,7 @@ namespace De.Lantavo.Client.Common.Tests {
                 var key = Guid.NewGuid();
                 var jobItem = jobs.ConstructNewJobItem(key, LantavoJobTypes.SendJob);
                 jobs.TriggerAddFilesToJobItemAsync(key, LantavoJobTypes.None, jobs.CreateFileInfosFromFilePaths(new[] { gone, kept }), null).WaitSync();
-                Assert.True(LantavoServerStubFixture.WaitUntil(() => jobItem.JobFiles.All(x => x.PreparationStatus == LantavoPreparationStatuses.Ready)));
+                Assert.True(LantavoServerStubFixture.WaitUntil(() => jobItem.JobFiles.All(x => x.PreparationStatus == LantavoPreparationStatuses.FinishedDetection)));
                 Assert.True(jobs.SubmitJobItem(key, LantavoSubmissionMode.Queued, Guid.Empty));
                 File.Delete(gone);
                 var pending = new List<bool>();

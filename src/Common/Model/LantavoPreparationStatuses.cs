@@ -10,14 +10,14 @@ namespace De.Lantavo.Common.Model {
         /// <summary>Sent to the server, which detects its pages.</summary>
         Uploading,
 
-        /// <summary>The server's file detail has arrived.</summary>
-        FinishedDetection,
-
-        /// <summary>The job pages are built from the file detail.</summary>
+        /// <summary>The job pages are built from the detected pages.</summary>
         Prepared,
 
         /// <summary>Ready for submission.</summary>
         Ready,
+
+        /// <summary>The detection has finished and the file changes no more.</summary>
+        FinishedDetection,
 
         /// <summary>Left out of the job: the file could not be read or is of an unknown type.</summary>
         Excluded

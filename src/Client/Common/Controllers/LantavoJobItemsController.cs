@@ -11,8 +11,8 @@ namespace De.Lantavo.Client.Common.Controllers {
 
     /// <summary>
     /// Builds the job items, has the server prepare their files and submits them. A job file passes
-    /// NotPrepared, Uploading, FinishedDetection, Prepared and Ready, so handlers waiting for Prepared
-    /// and handlers waiting for Ready both see their state; a file the client cannot read or the server
+    /// NotPrepared, Uploading, Prepared, Ready and FinishedDetection, so handlers waiting for Prepared, for
+    /// Ready and for the end of the detection each see their state; a file the client cannot read or the server
     /// cannot identify is Excluded instead and leaves the item.
     /// </summary>
     public class LantavoJobItemsController : LantavoController, ILantavoJobItemsController
@@ -191,31 +191,8 @@ namespace De.Lantavo.Client.Common.Controllers {
                 {
                     ExcludeJobFile(jobItem, jobFile);
                 }
-                else
-                {
-                    jobFile.PreparationStatus = LantavoPreparationStatuses.FinishedDetection;
-                }
 
-                if (_addPagesSuccessively || jobItem.JobFiles.All(x => x.PreparationStatus >= LantavoPreparationStatuses.FinishedDetection))
-                {
-                    var detected = jobItem.JobFiles.Where(x => x.PreparationStatus == LantavoPreparationStatuses.FinishedDetection).ToList();
-                    foreach (var detectedFile in detected)
-                    {
-                        // The pages replace the placeholder; a file without valid pages keeps none.
-                        detectedFile.JobPages.Clear();
-                        foreach (var pageDetail in detectedFile.FileDetail.PageDetails)
-                        {
-                            detectedFile.JobPages.Add(new LantavoJobPage(pageDetail.PageIndex, pageDetail));
-                        }
-
-                        detectedFile.PreparationStatus = LantavoPreparationStatuses.Prepared;
-                    }
-
-                    foreach (var detectedFile in detected)
-                    {
-                        detectedFile.PreparationStatus = LantavoPreparationStatuses.Ready;
-                    }
-                }
+                PrepareDetectedFiles(jobItem);
             }
         }
 
@@ -258,6 +235,7 @@ namespace De.Lantavo.Client.Common.Controllers {
                 lock (_preparationLock)
                 {
                     ExcludeJobFile(jobItem, jobFile);
+                    PrepareDetectedFiles(jobItem);
                 }
 
                 return;
@@ -273,6 +251,38 @@ namespace De.Lantavo.Client.Common.Controllers {
 
             CommunicationContext.Execute(service => service.ServicePrepareJobFile(jobItem.JobKey, jobFile.FileKey, jobFile.OriginalFileName),
                 "service.ServicePrepareJobFile(jobItem.JobKey, jobFile.FileKey, jobFile.OriginalFileName)");
+        }
+
+        /// <summary>
+        /// Gives the detected files their pages and moves them on to FinishedDetection: each at once when pages are
+        /// added successively, else all together once every file of the item is detected. Runs under the preparation lock.
+        /// </summary>
+        private void PrepareDetectedFiles(LantavoJobItem jobItem)
+        {
+            // A file whose detail has arrived has page details (maybe none).
+            if (_addPagesSuccessively || jobItem.JobFiles.All(x => x.FileDetail.PageDetails != null))
+            {
+                var detected = jobItem.JobFiles.Where(x => x.PreparationStatus == LantavoPreparationStatuses.Uploading && x.FileDetail.PageDetails != null).ToList();
+                foreach (var detectedFile in detected)
+                {
+                    // The pages replace the placeholder; a file without valid pages keeps none.
+                    detectedFile.JobPages.Clear();
+                    foreach (var pageDetail in detectedFile.FileDetail.PageDetails)
+                    {
+                        detectedFile.JobPages.Add(new LantavoJobPage(pageDetail.PageIndex, pageDetail));
+                    }
+
+                    detectedFile.PreparationStatus = LantavoPreparationStatuses.Prepared;
+                }
+
+                foreach (var status in new[] { LantavoPreparationStatuses.Ready, LantavoPreparationStatuses.FinishedDetection })
+                {
+                    foreach (var detectedFile in detected)
+                    {
+                        detectedFile.PreparationStatus = status;
+                    }
+                }
+            }
         }
 
         private static void ExcludeJobFile(LantavoJobItem jobItem, LantavoJobFile jobFile)
