@@ -1,4 +1,5 @@
 namespace De.Lantavo.Common {
+    using System;
     using System.Collections.Generic;
     using System.Linq;
 
@@ -38,6 +39,30 @@ namespace De.Lantavo.Common {
                 if (comparer.Equals(entry.Value, value))
                 {
                     key = entry.Key;
+                    return true;
+                }
+            }
+
+            key = default(TKey);
+            return false;
+        }
+
+        /// <summary>
+        /// Finds the key of the first value that matches a predicate.
+        /// </summary>
+        /// <typeparam name="TKey">The key type.</typeparam>
+        /// <typeparam name="TValue">The value type.</typeparam>
+        /// <param name="dictionary">The dictionary.</param>
+        /// <param name="valuePredicate">The predicate.</param>
+        /// <param name="key">The key found; default when none matches.</param>
+        /// <returns>True when a value matches.</returns>
+        public static bool TryGetKey<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, Func<TValue, bool> valuePredicate, out TKey key)
+        {
+            foreach (var pair in dictionary)
+            {
+                if (valuePredicate(pair.Value))
+                {
+                    key = pair.Key;
                     return true;
                 }
             }
