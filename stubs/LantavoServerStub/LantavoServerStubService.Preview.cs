@@ -28,7 +28,7 @@ namespace De.Lantavo.ServerStub {
         /// </summary>
         public bool ServiceRequestPreview(string fileHashCode, int pageIndex, LantavoStandardPreviewSize standardPreviewSize, LantavoPixelSize previewSize, Guid requestId)
         {
-            var callback = OperationContext.Current.GetCallbackChannel<ILantavoServiceCallback>();
+            var callback = LantavoServerStubCallbackProxy.Create(OperationContext.Current.GetCallbackChannel<ILantavoServerStubCallback>());
             var sizeName = standardPreviewSize != LantavoStandardPreviewSize.Undefined ? standardPreviewSize.ToString() : previewSize.Width + "x" + previewSize.Height;
             byte[] png;
             try
