@@ -181,6 +181,7 @@ namespace De.Lantavo.Client.Common.Tests {
                 Assert.True(LantavoServerStubFixture.WaitUntil(() => results.Count == 2 && manager.IsBusy(view) == false));
                 Thread.Sleep(300);
                 Assert.Equal(2, calls);
+                Assert.Equal(2, Directory.GetFiles(client.PreviewController.PreviewDirectoryPath).Count(x => !Path.GetFileName(x).StartsWith("DefaultPreview")));
                 Assert.Equal(new[] { false, true, false }, busy.ToArray());
                 Assert.Equal(0, client.Rendered);
                 foreach (var result in results) {
