@@ -29,11 +29,11 @@ namespace De.Lantavo.GraphicsEngine.Stub {
         #region Methods
 
         /// <summary>
-        /// Gets the longest edge in pixels of a preview of a standard size.
+        /// Gets the longest edge in pixels of a preview of a standard size (as the stand-in server makes it).
         /// </summary>
         /// <param name="standardPreviewSize">The size.</param>
         /// <returns>The edge length.</returns>
-        public static int GetLongestEdge(LantavoStandardPreviewSize standardPreviewSize)
+        private static int GetLongestEdge(LantavoStandardPreviewSize standardPreviewSize)
         {
             switch (standardPreviewSize)
             {
