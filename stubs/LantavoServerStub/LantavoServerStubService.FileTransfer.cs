@@ -13,9 +13,9 @@ namespace De.Lantavo.ServerStub {
         /// <summary>The size of the parts a file is sent in; below the default array quota (16384) of the bindings.</summary>
         private const int TransferChunkSize = 16000;
 
-        public int ServiceRequestFileTransfer(Guid? customId, LantavoInteractionCategory interactionCategory, IEnumerable<string> fingerprints, bool reportMissingFiles)
+        public void ServiceRequestFileTransfer(Guid? customId, LantavoInteractionCategory interactionCategory, IEnumerable<string> fingerprints, bool reportMissingFiles)
         {
-            var callback = OperationContext.Current.GetCallbackChannel<ILantavoServiceCallback>();
+            var callback = LantavoServerStubCallbackProxy.Create(OperationContext.Current.GetCallbackChannel<ILantavoServerStubCallback>());
             var requested = fingerprints.ToList();
             Task.Run(() =>
             {
@@ -24,7 +24,6 @@ namespace De.Lantavo.ServerStub {
                     this.SendFile(callback, customId, interactionCategory, fingerprint, reportMissingFiles);
                 }
             });
-            return requested.Count(this.Files.ContainsKey);
         }
 
         private void SendFile(ILantavoServiceCallback callback, Guid? customId, LantavoInteractionCategory interactionCategory, string fingerprint, bool reportMissingFiles)

@@ -10,15 +10,15 @@ namespace De.Lantavo.ServiceInterface {
     public partial interface ILantavoService
     {
         /// <summary>
-        /// Asks the server to send the files it keeps under the given fingerprints; each comes back through
-        /// OnServiceFileTransferStarted, OnServiceFileTransferData and OnServiceFileTransferFinished.
+        /// Asks the server for the files it keeps under the given fingerprints; each comes back through
+        /// OnServiceFileTransferStarted, OnServiceFileTransferData and OnServiceFileTransferFinished. One-way, so the
+        /// callbacks never meet a client waiting for the answer of this call.
         /// </summary>
         /// <param name="customId">The id the callbacks carry back; may be null.</param>
         /// <param name="interactionCategory">The category the callbacks carry back.</param>
         /// <param name="fingerprints">The fingerprints of the files.</param>
         /// <param name="reportMissingFiles">true to report a file the server does not keep as a canceled transfer; false to skip it.</param>
-        /// <returns>The number of files the server sends.</returns>
-        [OperationContract]
-        int ServiceRequestFileTransfer(Guid? customId, LantavoInteractionCategory interactionCategory, IEnumerable<string> fingerprints, bool reportMissingFiles);
+        [OperationContract(IsOneWay = true)]
+        void ServiceRequestFileTransfer(Guid? customId, LantavoInteractionCategory interactionCategory, IEnumerable<string> fingerprints, bool reportMissingFiles);
     }
 }

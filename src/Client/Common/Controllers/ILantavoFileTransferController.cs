@@ -18,8 +18,7 @@ namespace De.Lantavo.Client.Common.Controllers {
         /// <param name="fingerprints">The fingerprints of the files.</param>
         /// <param name="distinctOnly">true to ask for each fingerprint once.</param>
         /// <param name="reportMissingFiles">true to have a file the server does not keep reported to the acceptor as a canceled download.</param>
-        /// <returns>The number of files the server sends.</returns>
-        int RequestFileUpload(Guid? customId, LantavoInteractionCategory interactionCategory, IEnumerable<string> fingerprints, bool distinctOnly, bool reportMissingFiles);
+        void RequestFileUpload(Guid? customId, LantavoInteractionCategory interactionCategory, IEnumerable<string> fingerprints, bool distinctOnly, bool reportMissingFiles);
 
         /// <summary>
         /// Registers the acceptor of the downloads of a category, replacing an earlier one.

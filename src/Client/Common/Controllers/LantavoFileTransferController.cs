@@ -52,7 +52,7 @@ namespace De.Lantavo.Client.Common.Controllers {
 
         /// <inheritdoc />
         [LantavoTraceEntryExit]
-        public int RequestFileUpload(Guid? customId, LantavoInteractionCategory interactionCategory, IEnumerable<string> fingerprints, bool distinctOnly, bool reportMissingFiles)
+        public void RequestFileUpload(Guid? customId, LantavoInteractionCategory interactionCategory, IEnumerable<string> fingerprints, bool distinctOnly, bool reportMissingFiles)
         {
             if (fingerprints == null)
             {
@@ -60,13 +60,11 @@ namespace De.Lantavo.Client.Common.Controllers {
             }
 
             var requested = (distinctOnly ? fingerprints.Distinct() : fingerprints).ToList();
-            if (requested.Count == 0)
+            if (requested.Count > 0)
             {
-                return 0;
+                CommunicationContext.Execute(service => service.ServiceRequestFileTransfer(customId, interactionCategory, requested, reportMissingFiles),
+                    "service.ServiceRequestFileTransfer(customId, interactionCategory, requested, reportMissingFiles)");
             }
-
-            return CommunicationContext.Execute(service => service.ServiceRequestFileTransfer(customId, interactionCategory, requested, reportMissingFiles),
-                "service.ServiceRequestFileTransfer(customId, interactionCategory, requested, reportMissingFiles)");
         }
 
         /// <inheritdoc />
