@@ -157,9 +157,7 @@ namespace De.Lantavo.Client.Common.Tests {
         [Fact]
         public void RequestTilePreview_DownloadsTheSource_SendsTheQueuedTilesTogether_AndCallsEachBackOnce() {
             using (var client = new PreviewClient(true)) {
-                var localPath = Path.Combine(client.Server.DataFolder, "local.png");
-                File.WriteAllBytes(localPath, client.Content);
-                var jobFile = new LantavoJobFile(null, localPath) { PreparationStatus = LantavoPreparationStatuses.FinishedDetection };
+                var jobFile = new LantavoJobFile(null, client.RemoteFile.OriginalFileName) { PreparationStatus = LantavoPreparationStatuses.FinishedDetection };
                 jobFile.FileDetail.HashCode = client.RemoteFile.HashCode;
                 jobFile.FileDetail.FileType = LantavoFileType.Png;
                 var manager = new LantavoTilePreviewRequestManager(client.Providers);
@@ -182,6 +180,8 @@ namespace De.Lantavo.Client.Common.Tests {
                 Thread.Sleep(300);
                 Assert.Equal(2, calls);
                 Assert.Equal(2, Directory.GetFiles(client.PreviewController.PreviewDirectoryPath).Count(x => !Path.GetFileName(x).StartsWith("DefaultPreview")));
+                Assert.True(File.Exists(jobFile.FileDetail.DownloadFilePath));
+                File.Delete(jobFile.FileDetail.DownloadFilePath);
                 Assert.Equal(new[] { false, true, false }, busy.ToArray());
                 Assert.Equal(0, client.Rendered);
                 foreach (var result in results) {
