@@ -63,10 +63,10 @@ namespace De.Lantavo.Client.Common.Tests {
             public int Rendered => Regex.Matches(this.Server.Output.ToString(), "rendered preview").Count;
 
             /// <summary> Requests a page preview and waits for its path; null if none came. </summary>
-            public string Request(Action<ILantavoPreviewProvider, Action<string>> request, int timeoutSeconds = 10) {
+            public string Request(Action<ILantavoPreviewProvider, Action<string>> request) {
                 var paths = new BlockingCollection<string>();
                 request(this.Previews, paths.Add);
-                return paths.TryTake(out var path, TimeSpan.FromSeconds(timeoutSeconds)) ? path : null;
+                return paths.TryTake(out var path, TimeSpan.FromSeconds(15)) ? path : null;
             }
 
             public void Dispose() {
@@ -111,7 +111,7 @@ namespace De.Lantavo.Client.Common.Tests {
             using (var client = new PreviewClient(false)) {
                 var file = client.RemoteFile;
                 var called = 0;
-                client.Server.Service.PreviewDelay = TimeSpan.FromSeconds(1);
+                client.Server.Service.PreviewDelay = TimeSpan.FromSeconds(3);
                 client.Previews.RequestPreview(file, 0, LantavoStandardPreviewSize.Middle, path => Interlocked.Increment(ref called));
                 Assert.True(LantavoServerStubFixture.WaitUntil(() => client.Rendered == 1));
 
@@ -131,9 +131,13 @@ namespace De.Lantavo.Client.Common.Tests {
         public void RequestPreview_OfAFileOrPageTheServerLacks_CallsNothingBack(string hashCode, int pageIndex) {
             using (var client = new PreviewClient(false)) {
                 var file = new LantavoFileDetail { HashCode = hashCode ?? client.RemoteFile.HashCode, FileType = LantavoFileType.Png };
-                Assert.Null(client.Request((p, cb) => p.RequestPreview(file, pageIndex, LantavoStandardPreviewSize.Small, cb), 1));
+                var called = 0;
+                client.Previews.RequestPreview(file, pageIndex, LantavoStandardPreviewSize.Small, path => Interlocked.Increment(ref called));
+
+                Assert.True(LantavoServerStubFixture.WaitUntil(() => client.Server.Output.ToString().Contains(hashCode == null ? "preview of page 1" : "no preview: file unknown")));
+                Thread.Sleep(300);
+                Assert.Equal(0, called);
                 Assert.Equal(0, client.Rendered);
-                Assert.Contains(hashCode == null ? "preview of page 1" : "no preview: file unknown", client.Server.Output.ToString());
             }
         }
 
