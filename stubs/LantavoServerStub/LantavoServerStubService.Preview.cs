@@ -1,0 +1,133 @@
+namespace De.Lantavo.ServerStub {
+    using System;
+    using System.Collections.Concurrent;
+    using System.Collections.Generic;
+    using System.Drawing;
+    using System.Drawing.Imaging;
+    using System.IO;
+    using System.Linq;
+    using System.ServiceModel;
+    using System.Threading.Tasks;
+    using De.Lantavo.Common;
+    using De.Lantavo.Common.FileSystem;
+    using De.Lantavo.Common.Model;
+    using De.Lantavo.ServiceInterface;
+
+    public partial class LantavoServerStubService
+    {
+        /// <summary>The preview requests rendered but not yet sent; a cancel removes its id.</summary>
+        private readonly ConcurrentDictionary<Guid, bool> _previewRequests = new ConcurrentDictionary<Guid, bool>();
+
+        /// <summary>Gets or sets how long a rendered preview waits before it is sent (0 by default).</summary>
+        public TimeSpan PreviewDelay { get; set; }
+
+        /// <summary>
+        /// Renders the page of a file the stand-in holds, scaled so that its longest edge is 128, 256 or 512 pixels
+        /// (Small, Middle, Large) or so that it fits into the pixel size, and sends it as PNG through the file-transfer
+        /// callbacks as a Preview download with the request id.
+        /// </summary>
+        public bool ServiceRequestPreview(string fileHashCode, int pageIndex, LantavoStandardPreviewSize standardPreviewSize, LantavoPixelSize previewSize, Guid requestId)
+        {
+            var callback = LantavoServerStubCallbackProxy.Create(OperationContext.Current.GetCallbackChannel<ILantavoServerStubCallback>());
+            var sizeName = standardPreviewSize != LantavoStandardPreviewSize.Undefined ? standardPreviewSize.ToString() : previewSize.Width + "x" + previewSize.Height;
+            byte[] png;
+            try
+            {
+                png = this.Files.TryGetValue(fileHashCode ?? string.Empty, out var file) ? RenderPreview(file.Content, pageIndex, standardPreviewSize, previewSize) : null;
+            }
+            catch (Exception ex)
+            {
+                this.Log("preview of page {0} of {1} failed: {2}", pageIndex, fileHashCode, ex.Message);
+                return false;
+            }
+
+            if (png == null)
+            {
+                this.Log("no preview: file {0} unknown", fileHashCode);
+                return false;
+            }
+
+            this._previewRequests[requestId] = true;
+            this.Log("rendered preview {0} of page {1} of {2}", sizeName, pageIndex, fileHashCode);
+            Task.Delay(this.PreviewDelay).ContinueWith(task =>
+            {
+                if (!this._previewRequests.TryRemove(requestId, out _))
+                {
+                    this.Log("preview {0} canceled, not sent", requestId);
+                    return;
+                }
+
+                this.SendPreview(callback, requestId, string.Format("{0}_{1}_{2}.png", fileHashCode, pageIndex, sizeName), png);
+            });
+            return true;
+        }
+
+        public void ServiceCancelPreviewCreation(List<Guid> requestIds)
+        {
+            foreach (var requestId in requestIds)
+            {
+                if (this._previewRequests.TryRemove(requestId, out _))
+                {
+                    this.Log("canceled preview {0}", requestId);
+                }
+            }
+        }
+
+        private static byte[] RenderPreview(byte[] content, int pageIndex, LantavoStandardPreviewSize standardPreviewSize, LantavoPixelSize previewSize)
+        {
+            using (var stream = new MemoryStream(content))
+            using (var image = new Bitmap(stream))
+            {
+                if (image.GetFrameCount(FrameDimension.Page) > 1)
+                {
+                    image.SelectActiveFrame(FrameDimension.Page, pageIndex);
+                }
+                else if (pageIndex != 0)
+                {
+                    throw new ArgumentOutOfRangeException(nameof(pageIndex), "The file has one page.");
+                }
+
+                var edge = standardPreviewSize == LantavoStandardPreviewSize.Small ? 128 : standardPreviewSize == LantavoStandardPreviewSize.Middle ? 256 : 512;
+                var ratio = standardPreviewSize != LantavoStandardPreviewSize.Undefined ? Math.Max(image.Width, image.Height) / (double)edge
+                    : Math.Max(image.Width / (double)previewSize.Width, image.Height / (double)previewSize.Height);
+                using (var preview = new Bitmap(Math.Max(1, (int)Math.Round(image.Width / ratio)), Math.Max(1, (int)Math.Round(image.Height / ratio))))
+                using (var output = new MemoryStream())
+                {
+                    using (var graphics = Graphics.FromImage(preview))
+                    {
+                        graphics.DrawImage(image, 0, 0, preview.Width, preview.Height);
+                    }
+
+                    preview.Save(output, ImageFormat.Png);
+                    return output.ToArray();
+                }
+            }
+        }
+
+        private void SendPreview(ILantavoServiceCallback callback, Guid requestId, string fileName, byte[] png)
+        {
+            var interactionId = Guid.NewGuid();
+            try
+            {
+                if (!callback.OnServiceFileTransferStarted(interactionId, requestId, LantavoInteractionCategory.Preview,
+                    new LantavoTransferFileInfo(fileName, png.Length, DateTime.Now, LantavoFileInfo.CreateFingerprint(png))))
+                {
+                    this.Log("the client declined the preview {0}", fileName);
+                    return;
+                }
+
+                for (int offset = 0; offset < png.Length; offset += TransferChunkSize)
+                {
+                    callback.OnServiceFileTransferData(interactionId, new ArraySegment<byte>(png, offset, Math.Min(TransferChunkSize, png.Length - offset)).ToArray());
+                }
+
+                callback.OnServiceFileTransferFinished(interactionId, false);
+                this.Log("sent the preview {0}", fileName);
+            }
+            catch (Exception ex)
+            {
+                this.Log("sending the preview {0} failed: {1}", fileName, ex.Message);
+            }
+        }
+    }
+}
