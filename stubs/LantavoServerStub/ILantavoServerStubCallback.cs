@@ -1,6 +1,7 @@
 namespace De.Lantavo.ServerStub {
     using System.ServiceModel;
     using System.ServiceModel.Channels;
+    using De.Lantavo.Common;
     using De.Lantavo.ServiceInterface;
 
     /// <summary>

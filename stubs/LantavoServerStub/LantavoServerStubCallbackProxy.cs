@@ -10,6 +10,7 @@ namespace De.Lantavo.ServerStub {
     using System.ServiceModel.Channels;
     using System.Threading.Tasks;
     using System.Xml;
+    using De.Lantavo.Common;
     using De.Lantavo.ServiceInterface;
 
     /// <summary>

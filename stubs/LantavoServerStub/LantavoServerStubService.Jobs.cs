@@ -10,6 +10,7 @@ namespace De.Lantavo.ServerStub {
     using System.Threading.Tasks;
     using De.Lantavo.Common.FileSystem;
     using De.Lantavo.Common.Model;
+    using De.Lantavo.Common;
     using De.Lantavo.ServiceInterface;
 
     public partial class LantavoServerStubService

@@ -8,6 +8,7 @@ namespace De.Lantavo.ServerStub {
     using System.Reflection;
     using System.ServiceModel;
     using System.ServiceModel.Channels;
+    using De.Lantavo.Common;
     using De.Lantavo.ServiceInterface;
 
     /// <summary>

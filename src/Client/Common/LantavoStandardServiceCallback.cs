@@ -1,6 +1,7 @@
 namespace De.Lantavo.Client.Common {
     using System.ServiceModel;
     using De.Lantavo.Client.Common.Controllers;
+    using De.Lantavo.Common;
     using De.Lantavo.ServiceInterface;
 
     /// <summary>

@@ -1,5 +1,6 @@
 namespace De.Lantavo.ServiceInterface {
     using System.ServiceModel;
+    using De.Lantavo.Common;
 
     /// <summary>
     /// The service contract of the print-management server. Its operations are declared by area in the

@@ -1,4 +1,4 @@
-namespace De.Lantavo.ServiceInterface {
+namespace De.Lantavo.Common {
     using System;
     using System.ServiceModel;
 
