@@ -1,0 +1,221 @@
+namespace De.Lantavo.Client.Common.Tests {
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using De.Lantavo.Client.Common.Controllers;
+    using De.Lantavo.Common;
+    using De.Lantavo.Common.FileSystem;
+    using De.Lantavo.Common.Model;
+    using Xunit;
+
+    /// <summary>
+    /// Jobs 1 to 3 of the mailboxes: LantavoMailboxController against the stand-in server.
+    /// </summary>
+    public sealed class MailboxTests : IDisposable
+    {
+        private readonly LantavoServerStubFixture _server = new LantavoServerStubFixture();
+        private readonly LantavoMailboxController _controller;
+
+        public MailboxTests()
+        {
+            var client = _server.CreateClient();
+            _controller = CreateController(client);
+            client.SetHandlers(mailboxController: _controller);
+            client.LogOn();
+            Assert.True(LantavoServerStubFixture.WaitUntil(() => _controller.AvailableMailboxModules.Count == 2));
+        }
+
+        public void Dispose()
+        {
+            File.WriteAllText("/tmp/stubout.txt", _server.Output.ToString());
+            _server.Dispose();
+        }
+
+        private static bool WaitUntil(Func<bool> condition)
+        {
+            return LantavoServerStubFixture.WaitUntil(condition);
+        }
+
+        /// <summary>Creates a mailbox through the controller, stored on the server with a name.</summary>
+        private LantavoMailboxInfo CreateMailbox(string name, params string[] entries)
+        {
+            var mailbox = _controller.CreateNewMailbox(_controller.AvailableMailboxModules.First());
+            mailbox.DisplayName = name;
+            _controller.AddOrUpdateListEntry(mailbox);
+            var folder = _server.Service.GetMailboxFolder(mailbox.Id);
+            foreach (var entry in entries)
+            {
+                var path = Path.Combine(folder, entry);
+                if (entry.EndsWith("/", StringComparison.Ordinal))
+                {
+                    Directory.CreateDirectory(path);
+                }
+                else
+                {
+                    File.WriteAllText(path, entry);
+                }
+            }
+
+            return mailbox;
+        }
+
+        private LantavoMailboxController CreateController(LantavoStubClient client)
+        {
+            return new SignInMailboxController(client, new LantavoUserAccountingController());
+        }
+
+        [Fact]
+        public void MailboxListsFollowTheServer()
+        {
+            Assert.Equal(new[] { "Folder", "Archive" }, _controller.AvailableMailboxModules.Select(x => x.Name));
+
+            var mailbox = _controller.CreateNewMailbox(_controller.AvailableMailboxModules[0]);
+            Assert.Equal("New mailbox", mailbox.DisplayName);
+            Assert.Equal("scan###", mailbox.NamingSchema);
+            Assert.Same(mailbox, _controller.AvailableMailboxes.Single());
+
+            var hidden = _controller.CreateNewMailbox(_controller.AvailableMailboxModules[1]);
+            Assert.Null(hidden.NamingSchema);
+            hidden.IsVisible = false;
+            mailbox.DisplayName = "Scans";
+            _controller.AddOrUpdateListEntry(hidden);
+            _controller.AddOrUpdateListEntry(mailbox);
+            Assert.Equal(new[] { "Scans", "New mailbox" }, _server.Service.ServiceGetMailboxes().Select(x => x.DisplayName));
+
+            // A mailbox added and one renamed on the server reach the lists, in order and as the same instances.
+            var server = _server.Service.ServiceGetMailboxes().ToList();
+            server[1].DisplayName = "Archive";
+            var added = new LantavoMailboxInfo(1, "Letters", false, LantavoMailboxGroup.DeviceAccount, "letter###") { IsActive = true };
+            _server.Service.ServiceAddUpdateMailboxes(new[] { server[1], added });
+            Assert.True(WaitUntil(() => _controller.AllMailboxes.Count == 3 && mailbox.DisplayName == "Archive"));
+            Assert.Equal(new[] { "Archive", "Letters", "New mailbox" }, _controller.AllMailboxes.Select(x => x.DisplayName));
+            Assert.Equal(new[] { "Archive", "Letters" }, _controller.AvailableMailboxes.Select(x => x.DisplayName));
+            Assert.Contains(mailbox, _controller.AvailableMailboxes);
+
+            var folder = _server.Service.GetMailboxFolder(mailbox.Id);
+            File.WriteAllText(Path.Combine(folder, "old.pdf"), "old");
+            _controller.EmptyMailbox(mailbox.Id);
+            Assert.Empty(Directory.GetFileSystemEntries(folder));
+
+            var upload = Path.Combine(_server.DataFolder, "upload.pdf");
+            File.WriteAllText(upload, "upload");
+            var finished = new List<LantavoServerFileUploadFinishedEventArgs>();
+            _controller.ServerFileUploadFinished += (sender, e) => finished.Add(e);
+            var requestId = Guid.NewGuid();
+            _controller.CustomFilesToMailbox(requestId, LantavoCustomUploadCategory.Document, mailbox.Id, upload);
+            Assert.True(WaitUntil(() => finished.Count == 1));
+            Assert.Equal(requestId, finished[0].RequestId);
+            Assert.True(finished[0].Success);
+            Assert.True(File.Exists(Path.Combine(folder, "upload.pdf")));
+        }
+
+        [Fact]
+        public void ServerMailboxIsBrowsed()
+        {
+            var mailbox = CreateMailbox("Scans", "sub10/", "sub2/", "b.pdf", "a10.pdf", "a2.pdf", "sub2/inner.pdf");
+            var key = Guid.NewGuid();
+            var helper = _controller.GetMailboxHelper(key);
+
+            _controller.SetCurrentDirectoryToRoot(key, mailbox);
+            var expected = new[] { "sub2", "sub10", "a2.pdf", "a10.pdf", "b.pdf" };
+            Assert.True(WaitUntil(() => helper.Children.Select(x => x.DisplayName).SequenceEqual(expected)));
+            Assert.True(helper.CurrentDirectory.IsRoot);
+
+            var sub2 = helper.Children[0];
+            _controller.SetCurrentDirectory(key, sub2);
+            Assert.True(WaitUntil(() => helper.Children.Count == 1 && helper.Children[0].DisplayName == "inner.pdf"));
+            Assert.Same(sub2, helper.CurrentDirectory);
+            Assert.True(WaitUntil(() => mailbox.LastValidState == LantavoMailboxConnectionStatus.Connected));
+
+            _controller.SetCurrentDirectoryToParent(key, sub2);
+            Assert.True(WaitUntil(() => helper.Children.Count == 5 && helper.CurrentDirectory.IsRoot));
+
+            IEnumerable<LantavoMailboxObject> root = null;
+            IEnumerable<LantavoMailboxObject> children = null;
+            _controller.GetRootObjectForMailboxRoot(mailbox.Id, (objects, error) => root = objects);
+            Assert.True(WaitUntil(() => root != null));
+            _controller.GetChildrenForMailboxObject(root.Single(), (objects, error) => children = objects);
+            Assert.True(WaitUntil(() => children != null));
+            Assert.Equal(expected.OrderBy(x => x), children.Select(x => x.DisplayName).OrderBy(x => x));
+
+            // A folder the server can't find marks the mailbox as not connected, and the file picker gets the error.
+            var gone = new LantavoMailboxObject(mailbox.Id, Path.Combine(_server.Service.GetMailboxFolder(mailbox.Id), "gone"), 0, "gone", false, false, null, "gone");
+            _controller.SetCurrentDirectory(key, gone);
+            Assert.True(WaitUntil(() => mailbox.LastValidState == LantavoMailboxConnectionStatus.NotConnected));
+            LantavoMailboxException failure = null;
+            _controller.GetChildrenForMailboxObject(gone, (objects, error) => failure = error);
+            Assert.True(WaitUntil(() => failure != null));
+            Assert.Equal(LantavoMailboxExceptionType.FolderNotFound, failure.ExceptionType);
+            Assert.Equal(mailbox.Id, failure.MailboxId);
+        }
+
+        [Fact]
+        public void SignInOfAMailboxReachesTheServer()
+        {
+            var mailbox = CreateMailbox("Cloud", "file.pdf");
+            var controller = (SignInMailboxController)_controller;
+            var key = Guid.NewGuid();
+            var helper = _controller.GetMailboxHelper(key);
+            _server.Service.ExecuteCommand("mailbox-signin " + mailbox.Id + " http://localhost/signin");
+
+            // Canceled: the request fails and the helper's wait for the sign-in ends.
+            _controller.SetCurrentDirectoryToRoot(key, mailbox);
+            Assert.True(WaitUntil(() => controller.SignIns.Count == 1));
+            Assert.Equal(new Uri("http://localhost/signin"), controller.SignIns[0].Item2);
+            _controller.FinishMailboxAuthenticationNeeded(controller.SignIns[0].Item1.RequestId, true);
+            Assert.True(WaitUntil(() => helper.AuthenticationCanceled && mailbox.LastValidState == LantavoMailboxConnectionStatus.NotConnected));
+
+            // Completed: the code reaches the server, and the waiting request is answered.
+            _controller.SetCurrentDirectoryToRoot(key, mailbox);
+            Assert.True(WaitUntil(() => controller.SignIns.Count == 2));
+            var requestId = controller.SignIns[1].Item1.RequestId;
+            _controller.DispatchAuthorizationCode(requestId, "code-42");
+            Assert.Equal("code-42", _server.Service.AuthorizationCodes[requestId]);
+            _controller.DispatchAuthorizationCompleted(requestId);
+            Assert.True(WaitUntil(() => helper.Children.Count == 1 && helper.Children[0].DisplayName == "file.pdf"));
+        }
+
+        [Theory]
+        [InlineData("scan", true, "scan002.pdf", "scan###", 2)]
+        [InlineData("free", false, null, null, 1)]
+        [InlineData("scan", true, "doc1.pdf", "doc#", 1)]
+        public void ScanDestinationIsTested(string fileName, bool exists, string suggested, string schema, int counter)
+        {
+            var mailbox = CreateMailbox("Scans", "scan.pdf", "scan001.pdf");
+            var key = Guid.NewGuid();
+            var helper = _controller.GetMailboxHelper(key);
+            var results = 0;
+            helper.PropertyChanged += (sender, e) => results += e.PropertyName == nameof(helper.NewNamingSchemaCounter) ? 1 : 0;
+            var setting = new LantavoScanSetting { FileMailboxId = mailbox.Id, FileDestinationFolder = string.Empty, FileName = fileName, DoIncrementFileName = true, FileFormatOutputSetting = new LantavoFileFormatOutputSetting { DefaultExtension = "pdf" } };
+
+            _controller.TestScanToFileDestinationPath(key, setting, schema == "doc#" ? "doc.#" : "scan###", 1);
+
+            Assert.True(WaitUntil(() => results == 1));
+            Assert.Equal(exists, helper.PathExists);
+            Assert.Equal(suggested == null ? null : "Scans" + LantavoFileInfoBasic.DisplayPathSeparator + suggested, helper.SuggestedUniqueName);
+            Assert.Equal(schema, helper.NewNamingSchema);
+            Assert.Equal(counter, helper.NewNamingSchemaCounter);
+            Assert.True(WaitUntil(() => mailbox.LastValidState == LantavoMailboxConnectionStatus.Connected));
+        }
+
+        /// <summary>
+        /// The mailbox controller as a sign-in view derives it: it keeps each sign-in request instead of
+        /// canceling it at once.
+        /// </summary>
+        private sealed class SignInMailboxController : LantavoMailboxController
+        {
+            public SignInMailboxController(LantavoStubClient client, ILantavoAuthenticationProvider authenticationProvider)
+                : base(client.CommunicationContext, client.ChangesManager, client.ConnectionController, authenticationProvider)
+            {
+            }
+
+            public List<Tuple<LantavoMailboxRequest, Uri>> SignIns { get; } = new List<Tuple<LantavoMailboxRequest, Uri>>();
+
+            protected override void HandleMailboxAuthenticationNeeded(LantavoMailboxRequest request, Uri url)
+            {
+                SignIns.Add(Tuple.Create(request, url));
+            }
+        }
+    }
+}
