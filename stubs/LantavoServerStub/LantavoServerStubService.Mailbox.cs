@@ -131,7 +131,7 @@ namespace De.Lantavo.ServerStub {
 
         public void ServiceCustomFilesToMailbox(Guid requestId, LantavoCustomUploadCategory requestedFileType, int mailboxId, string path)
         {
-            var callback = OperationContext.Current.GetCallbackChannel<ILantavoServiceCallback>();
+            var callback = GetCallingClient();
             var successful = false;
             try
             {
@@ -162,7 +162,7 @@ namespace De.Lantavo.ServerStub {
 
         public void ServiceMailboxRequest(LantavoMailboxRequest request)
         {
-            var callback = OperationContext.Current.GetCallbackChannel<ILantavoServiceCallback>();
+            var callback = GetCallingClient();
             var mailboxId = request.SourceMailboxObject?.MailboxId ?? request.TestPathObject.MailboxId;
             this.Log("mailbox request {0} {1} for mailbox {2}", request.RequestType, request.RequestId, mailboxId);
             if (this._mailboxSignIns.TryGetValue(mailboxId, out var signInUrl))
@@ -213,6 +213,12 @@ namespace De.Lantavo.ServerStub {
         public string ListMailboxes(string[] args)
         {
             return string.Join(Environment.NewLine, this.ServiceGetMailboxes().Select(x => x.Id + " " + x.DisplayName + " " + this.GetMailboxFolder(x.Id)));
+        }
+
+        /// <summary>Gets the callback of the client whose call is running.</summary>
+        private static ILantavoServiceCallback GetCallingClient()
+        {
+            return LantavoServerStubCallbackProxy.Create(OperationContext.Current.GetCallbackChannel<ILantavoServerStubCallback>());
         }
 
         private LantavoMailboxInfo GetMailbox(int mailboxId)

@@ -28,7 +28,6 @@ namespace De.Lantavo.Client.Common.Tests {
 
         public void Dispose()
         {
-            File.WriteAllText("/tmp/stubout.txt", _server.Output.ToString());
             _server.Dispose();
         }
 
@@ -85,9 +84,9 @@ namespace De.Lantavo.Client.Common.Tests {
 
             // A mailbox added and one renamed on the server reach the lists, in order and as the same instances.
             var server = _server.Service.ServiceGetMailboxes().ToList();
-            server[1].DisplayName = "Archive";
+            server[0].DisplayName = "Archive";
             var added = new LantavoMailboxInfo(1, "Letters", false, LantavoMailboxGroup.DeviceAccount, "letter###") { IsActive = true };
-            _server.Service.ServiceAddUpdateMailboxes(new[] { server[1], added });
+            _server.Service.ServiceAddUpdateMailboxes(new[] { server[0], added });
             Assert.True(WaitUntil(() => _controller.AllMailboxes.Count == 3 && mailbox.DisplayName == "Archive"));
             Assert.Equal(new[] { "Archive", "Letters", "New mailbox" }, _controller.AllMailboxes.Select(x => x.DisplayName));
             Assert.Equal(new[] { "Archive", "Letters" }, _controller.AvailableMailboxes.Select(x => x.DisplayName));
