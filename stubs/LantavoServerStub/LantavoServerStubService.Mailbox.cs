@@ -123,10 +123,21 @@ namespace De.Lantavo.ServerStub {
 
         public void ServiceTransferMailbox(int mailboxId, Guid transferId)
         {
+            var callback = GetCallingClient();
             var zipFile = Path.Combine(this.DataFolder, "Transfers", transferId.ToString("N") + ".zip");
             Directory.CreateDirectory(Path.GetDirectoryName(zipFile));
             ZipFile.CreateFromDirectory(this.GetMailboxFolder(mailboxId), zipFile);
-            this.Log("mailbox {0} packed for transfer {1}: {2}", mailboxId, transferId, zipFile);
+            var key = "mailbox-transfer-" + transferId.ToString("N");
+            this.Files[key] = new LantavoServerStubFile(zipFile, File.ReadAllBytes(zipFile));
+            File.Delete(zipFile);
+            this.Log("mailbox {0} packed for transfer {1}", mailboxId, transferId);
+
+            // The zip file goes out through the file transfer after this call has returned.
+            Task.Run(() =>
+            {
+                this.SendFile(callback, transferId, LantavoInteractionCategory.Thumbnail, key, false);
+                this.Files.TryRemove(key, out _);
+            });
         }
 
         public void ServiceCustomFilesToMailbox(Guid requestId, LantavoCustomUploadCategory requestedFileType, int mailboxId, string path)

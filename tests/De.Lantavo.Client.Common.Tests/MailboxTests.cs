@@ -2,6 +2,7 @@ namespace De.Lantavo.Client.Common.Tests {
     using System;
     using System.Collections.Generic;
     using System.IO;
+    using System.IO.Compression;
     using System.Linq;
     using De.Lantavo.Client.Common.Controllers;
     using De.Lantavo.Common;
@@ -21,7 +22,7 @@ namespace De.Lantavo.Client.Common.Tests {
         {
             var client = _server.CreateClient();
             _controller = CreateController(client);
-            client.SetHandlers(mailboxController: _controller);
+            client.SetHandlers(fileTransferController: new LantavoFileTransferController(client.CommunicationContext, null, _controller, null), mailboxController: _controller);
             client.LogOn();
             Assert.True(LantavoServerStubFixture.WaitUntil(() => _controller.AvailableMailboxModules.Count == 2));
         }
@@ -107,6 +108,18 @@ namespace De.Lantavo.Client.Common.Tests {
             Assert.Equal(requestId, finished[0].RequestId);
             Assert.True(finished[0].Success);
             Assert.True(File.Exists(Path.Combine(folder, "upload.pdf")));
+
+            // The transfer replaces a file at the target with the mailbox as one zip file.
+            Directory.CreateDirectory(Path.Combine(folder, "sub"));
+            File.WriteAllText(Path.Combine(folder, "sub", "b.pdf"), "b");
+            var target = Path.Combine(_server.DataFolder, "scans.zip");
+            File.WriteAllText(target, "old");
+            _controller.TransferMailbox(mailbox.Id, new LantavoFileInfo(target));
+            Assert.True(WaitUntil(() => !File.Exists(target + ".partial") && File.ReadAllText(target) != "old"));
+            using (var zip = ZipFile.OpenRead(target))
+            {
+                Assert.Equal(new[] { "sub/b.pdf", "upload.pdf" }, zip.Entries.Select(x => x.FullName.Replace('\\', '/')).OrderBy(x => x));
+            }
         }
 
         [Fact]
