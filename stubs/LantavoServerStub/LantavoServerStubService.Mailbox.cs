@@ -175,7 +175,7 @@ namespace De.Lantavo.ServerStub {
         {
             var callback = GetCallingClient();
             var mailboxId = request.SourceMailboxObject?.MailboxId ?? request.TestPathObject.MailboxId;
-            this.Log("mailbox request {0} {1} for mailbox {2}", request.RequestType, request.RequestId, mailboxId);
+            this.Log("mailbox request {0} {1} for mailbox {2} by {3}", request.RequestType, request.RequestId, mailboxId, request.UserEmailAddress ?? "nobody");
             if (this._mailboxSignIns.TryGetValue(mailboxId, out var signInUrl))
             {
                 this._requestsWaitingForSignIn[request.RequestId] = Tuple.Create(request, callback);

@@ -17,6 +17,7 @@ namespace De.Lantavo.Client.Common.Tests {
     {
         private readonly LantavoServerStubFixture _server = new LantavoServerStubFixture();
         private readonly LantavoMailboxController _controller;
+        private readonly LantavoUserAccountingController _userAccounting = new LantavoUserAccountingController();
 
         public MailboxTests()
         {
@@ -62,7 +63,7 @@ namespace De.Lantavo.Client.Common.Tests {
 
         private LantavoMailboxController CreateController(LantavoStubClient client)
         {
-            return new SignInMailboxController(client, new LantavoUserAccountingController());
+            return new SignInMailboxController(client, _userAccounting);
         }
 
         [Fact]
@@ -186,6 +187,32 @@ namespace De.Lantavo.Client.Common.Tests {
             Assert.Equal("code-42", _server.Service.AuthorizationCodes[requestId]);
             _controller.DispatchAuthorizationCompleted(requestId);
             Assert.True(WaitUntil(() => helper.Children.Count == 1 && helper.Children[0].DisplayName == "file.pdf"));
+        }
+
+        [Fact]
+        public void SignedInUserReachesWebsiteMailboxesAndRequests()
+        {
+            var website = new LantavoMailboxInfo(2, "Mail", false, LantavoMailboxGroup.Website, null) { IsActive = true, UseUserEmailAsRecipient = true };
+            var folder = new LantavoMailboxInfo(1, "Folder", false, LantavoMailboxGroup.DeviceAccount, null) { IsActive = true, UseUserEmailAsRecipient = true };
+            _server.Service.ServiceAddUpdateMailboxes(new[] { website, folder });
+            Assert.True(WaitUntil(() => _controller.AvailableMailboxes.Count == 2));
+            foreach (var mailbox in _controller.AllMailboxes)
+            {
+                mailbox.LastValidState = LantavoMailboxConnectionStatus.Connected;
+            }
+
+            // A new sign-in makes the website mailbox that sends to the user's e-mail be checked again.
+            _userAccounting.Authentication = new LantavoAuthenticationContainer { User = new LantavoUser { Id = 7, Email = "user@example.org" } };
+            Assert.Equal("Connected NotChecked", string.Join(" ", _controller.AllMailboxes.Select(x => x.LastValidState)));
+
+            var key = Guid.NewGuid();
+            _controller.TestMailboxConnection(key, website.Id);
+            Assert.True(WaitUntil(() => _controller.AllMailboxes[1].LastValidState == LantavoMailboxConnectionStatus.Connected));
+            _userAccounting.Reset();
+            _controller.TestMailboxConnection(key, website.Id);
+            Assert.True(WaitUntil(() => _server.Output.ToString().Contains("for mailbox " + website.Id + " by nobody")));
+            Assert.Contains("TestMailboxConnection", _server.Output.ToString());
+            Assert.Contains("for mailbox " + website.Id + " by user@example.org", _server.Output.ToString());
         }
 
         [Theory]
