@@ -123,15 +123,26 @@ namespace De.Lantavo.ServerStub {
 
         public void ServiceTransferMailbox(int mailboxId, Guid transferId)
         {
+            var callback = GetCallingClient();
             var zipFile = Path.Combine(this.DataFolder, "Transfers", transferId.ToString("N") + ".zip");
             Directory.CreateDirectory(Path.GetDirectoryName(zipFile));
             ZipFile.CreateFromDirectory(this.GetMailboxFolder(mailboxId), zipFile);
-            this.Log("mailbox {0} packed for transfer {1}: {2}", mailboxId, transferId, zipFile);
+            var key = "mailbox-transfer-" + transferId.ToString("N");
+            this.Files[key] = new LantavoServerStubFile(zipFile, File.ReadAllBytes(zipFile));
+            File.Delete(zipFile);
+            this.Log("mailbox {0} packed for transfer {1}", mailboxId, transferId);
+
+            // The zip file goes out through the file transfer after this call has returned.
+            Task.Run(() =>
+            {
+                this.SendFile(callback, transferId, LantavoInteractionCategory.Thumbnail, key, false);
+                this.Files.TryRemove(key, out _);
+            });
         }
 
         public void ServiceCustomFilesToMailbox(Guid requestId, LantavoCustomUploadCategory requestedFileType, int mailboxId, string path)
         {
-            var callback = OperationContext.Current.GetCallbackChannel<ILantavoServiceCallback>();
+            var callback = GetCallingClient();
             var successful = false;
             try
             {
@@ -162,9 +173,9 @@ namespace De.Lantavo.ServerStub {
 
         public void ServiceMailboxRequest(LantavoMailboxRequest request)
         {
-            var callback = OperationContext.Current.GetCallbackChannel<ILantavoServiceCallback>();
+            var callback = GetCallingClient();
             var mailboxId = request.SourceMailboxObject?.MailboxId ?? request.TestPathObject.MailboxId;
-            this.Log("mailbox request {0} {1} for mailbox {2}", request.RequestType, request.RequestId, mailboxId);
+            this.Log("mailbox request {0} {1} for mailbox {2} by {3}", request.RequestType, request.RequestId, mailboxId, request.UserEmailAddress ?? "nobody");
             if (this._mailboxSignIns.TryGetValue(mailboxId, out var signInUrl))
             {
                 this._requestsWaitingForSignIn[request.RequestId] = Tuple.Create(request, callback);
@@ -213,6 +224,12 @@ namespace De.Lantavo.ServerStub {
         public string ListMailboxes(string[] args)
         {
             return string.Join(Environment.NewLine, this.ServiceGetMailboxes().Select(x => x.Id + " " + x.DisplayName + " " + this.GetMailboxFolder(x.Id)));
+        }
+
+        /// <summary>Gets the callback of the client whose call is running.</summary>
+        private static ILantavoServiceCallback GetCallingClient()
+        {
+            return LantavoServerStubCallbackProxy.Create(OperationContext.Current.GetCallbackChannel<ILantavoServerStubCallback>());
         }
 
         private LantavoMailboxInfo GetMailbox(int mailboxId)
