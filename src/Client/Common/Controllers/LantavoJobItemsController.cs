@@ -15,7 +15,7 @@ namespace De.Lantavo.Client.Common.Controllers {
     /// Ready and for the end of the detection each see their state; a file the client cannot read or the server
     /// cannot identify is Excluded instead and leaves the item.
     /// </summary>
-    public class LantavoJobItemsController : LantavoController, ILantavoJobItemsController
+    public class LantavoJobItemsController : LantavoController, ILantavoJobItemsController, ILantavoJobTemplateSubsetProvider
     {
         #region Fields
 
