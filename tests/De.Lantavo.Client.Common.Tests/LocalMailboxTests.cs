@@ -66,13 +66,10 @@ namespace De.Lantavo.Client.Common.Tests {
             // scan.pdf and scan001.pdf are taken, so the counter moves on to 2.
             var result = module.TestPath(new LantavoMailboxTestPathObject(5, _root, "scan", "pdf", true, "scan###", 1));
             Assert.Equal(Tuple.Create(true, Path.Combine("USB", "scan002.pdf"), Path.Combine("USB", "scan.pdf"), "scan###", 2), result);
-        }
 
-        [Fact]
-        public void MailboxThatIsNotLocalIsRefused()
-        {
-            var mailbox = new LantavoMailboxInfo(3, _root, false, LantavoMailboxGroup.DeviceAccount, "scan###");
-            Assert.Throws<ArgumentException>(() => new LantavoFileSystemManager().CreateMailboxModule(mailbox));
+            // A mailbox that is not local gets no module.
+            var remote = new LantavoMailboxInfo(3, _root, false, LantavoMailboxGroup.DeviceAccount, "scan###");
+            Assert.Throws<ArgumentException>(() => new LantavoFileSystemManager().CreateMailboxModule(remote));
         }
 
         [Theory]

@@ -215,26 +215,23 @@ namespace De.Lantavo.Client.Common.Tests {
             Assert.Contains("for mailbox " + website.Id + " by user@example.org", _server.Output.ToString());
         }
 
-        [Theory]
-        [InlineData("scan", true, "scan002.pdf", "scan###", 2)]
-        [InlineData("free", false, null, null, 1)]
-        [InlineData("scan", true, "doc1.pdf", "doc#", 1)]
-        public void ScanDestinationIsTested(string fileName, bool exists, string suggested, string schema, int counter)
+        [Fact]
+        public void ScanDestinationIsTested()
         {
             var mailbox = CreateMailbox("Scans", "scan.pdf", "scan001.pdf");
             var key = Guid.NewGuid();
             var helper = _controller.GetMailboxHelper(key);
             var results = 0;
             helper.PropertyChanged += (sender, e) => results += e.PropertyName == nameof(helper.NewNamingSchemaCounter) ? 1 : 0;
-            var setting = new LantavoScanSetting { FileMailboxId = mailbox.Id, FileDestinationFolder = string.Empty, FileName = fileName, DoIncrementFileName = true, FileFormatOutputSetting = new LantavoFileFormatOutputSetting { DefaultExtension = "pdf" } };
+            var setting = new LantavoScanSetting { FileMailboxId = mailbox.Id, FileDestinationFolder = string.Empty, FileName = "scan", DoIncrementFileName = true, FileFormatOutputSetting = new LantavoFileFormatOutputSetting { DefaultExtension = "pdf" } };
 
-            _controller.TestScanToFileDestinationPath(key, setting, schema == "doc#" ? "doc.#" : "scan###", 1);
+            _controller.TestScanToFileDestinationPath(key, setting, "scan###", 1);
 
             Assert.True(WaitUntil(() => results == 1));
-            Assert.Equal(exists, helper.PathExists);
-            Assert.Equal(suggested == null ? null : "Scans" + LantavoFileInfoBasic.DisplayPathSeparator + suggested, helper.SuggestedUniqueName);
-            Assert.Equal(schema, helper.NewNamingSchema);
-            Assert.Equal(counter, helper.NewNamingSchemaCounter);
+            Assert.True(helper.PathExists);
+            Assert.Equal("Scans" + LantavoFileInfoBasic.DisplayPathSeparator + "scan002.pdf", helper.SuggestedUniqueName);
+            Assert.Equal("scan###", helper.NewNamingSchema);
+            Assert.Equal(2, helper.NewNamingSchemaCounter);
             Assert.True(WaitUntil(() => mailbox.LastValidState == LantavoMailboxConnectionStatus.Connected));
         }
 

@@ -16,7 +16,6 @@ namespace De.Lantavo.Client.Common.Controllers {
 
         private readonly ILantavoMailboxController _controller;
         private LantavoMailboxObject _currentDirectory;
-        private bool _isAuthenticationNeeded;
         private bool _authenticationCanceled;
         private Uri _authenticationUrl;
         private Guid _authenticationRequestId;
@@ -71,13 +70,6 @@ namespace De.Lantavo.Client.Common.Controllers {
 
         /// <summary>Gets the counter of the suggestion.</summary>
         public int NewNamingSchemaCounter { get; private set; }
-
-        /// <summary>Gets a value indicating whether the mailbox waits for a sign-in.</summary>
-        public bool IsAuthenticationNeeded
-        {
-            get { return _isAuthenticationNeeded; }
-            private set { Set(ref _isAuthenticationNeeded, value, nameof(IsAuthenticationNeeded)); }
-        }
 
         /// <summary>Gets a value indicating whether the last sign-in ended without success.</summary>
         public bool AuthenticationCanceled
@@ -173,7 +165,6 @@ namespace De.Lantavo.Client.Common.Controllers {
             AuthenticationUrl = url;
             AuthenticationRequestId = requestId;
             AuthenticationCanceled = false;
-            IsAuthenticationNeeded = true;
         }
 
         /// <summary>
@@ -184,7 +175,6 @@ namespace De.Lantavo.Client.Common.Controllers {
         {
             AuthenticationCanceled = canceled;
             AuthenticationUrl = null;
-            IsAuthenticationNeeded = false;
         }
 
         private void Set<T>(ref T field, T value, string propertyName)
