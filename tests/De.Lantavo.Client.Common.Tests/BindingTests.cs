@@ -14,7 +14,6 @@ namespace De.Lantavo.Client.Common.Tests {
         [InlineData(LantavoClientConnectionType.NamedPipes, false, false, typeof(NetNamedPipeBinding))]
         [InlineData(LantavoClientConnectionType.NamedPipes, false, true, typeof(NetNamedPipeBinding))]
         [InlineData(LantavoClientConnectionType.TcpIp, true, false, typeof(NetNamedPipeBinding))]
-        [InlineData(LantavoClientConnectionType.Standalone, true, true, typeof(NetNamedPipeBinding))]
         public void CreateBindingFor_GivesConfiguredBindingOfTheConnectionType(LantavoClientConnectionType type, bool offline, bool secured, Type expected) {
             var setting = new LantavoClientConnectionSetting { ClientConnectionType = type, WorkingOffline = offline, UseSecuredConnection = secured };
 

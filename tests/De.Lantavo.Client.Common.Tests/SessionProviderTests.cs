@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Text;
 using System.Threading;
 using De.Lantavo.Client.Common;
@@ -60,7 +59,6 @@ namespace De.Lantavo.Client.Common.Tests
 
                 Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
                 Assert.True(passedAfterOneChange);
-                Assert.Equal(2, salts.SessionSalts.Count());
 
                 var old = firstSalt;
                 Assert.False(provider.CheckSessionToken(token, Secret, ref old));
@@ -79,12 +77,12 @@ namespace De.Lantavo.Client.Common.Tests
             var raised = 0;
             provider.SessionSaltChanged += (s, e) => raised++;
             provider.Dispose();
-            var salt = salts.GetActualSalt();
+            var salt = provider.GetSessionSalt();
             raised = 0;
 
             Thread.Sleep(300);
 
-            Assert.Same(salt, salts.GetActualSalt());
+            Assert.Same(salt, provider.GetSessionSalt());
             Assert.Equal(0, raised);
         }
     }

@@ -13,19 +13,14 @@ namespace De.Lantavo.Client.Common.Tests
                 .Select(x => new LantavoTextWithLanguage { LanguageId = x[0] == "" ? null : x[0], Body = x[1] }).ToArray();
         }
 
-        [Fact]
-        public void LanguagePrefixFirst()
-        {
-            Assert.Equal("Hallo", LantavoTextWithLanguage.GetLocalizedText(Texts("en-US=Hello;=Neutral;de-DE=Hallo"), "de"));
-        }
-
         [Theory]
-        [InlineData("en-US=Hello;=Neutral;de-DE=Hallo", "Neutral")]
-        [InlineData("de-DE=Hallo;en-US=Hello", "Hello")]
-        [InlineData("de-DE=Hallo;it-IT=Ciao", "Hallo")]
-        public void FallsBackToNeutralThenEnglishThenFirst(string texts, string expected)
+        [InlineData("en-US=Hello;=Neutral;de-DE=Hallo", "de", "Hallo")]
+        [InlineData("en-US=Hello;=Neutral;de-DE=Hallo", "fr", "Neutral")]
+        [InlineData("de-DE=Hallo;en-US=Hello", "fr", "Hello")]
+        [InlineData("de-DE=Hallo;it-IT=Ciao", "fr", "Hallo")]
+        public void LanguagePrefixThenNeutralThenEnglishThenFirst(string texts, string language, string expected)
         {
-            Assert.Equal(expected, LantavoTextWithLanguage.GetLocalizedText(Texts(texts), "fr"));
+            Assert.Equal(expected, LantavoTextWithLanguage.GetLocalizedText(Texts(texts), language));
         }
 
         [Fact]

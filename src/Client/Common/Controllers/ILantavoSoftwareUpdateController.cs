@@ -7,21 +7,6 @@ namespace De.Lantavo.Client.Common.Controllers {
     public interface ILantavoSoftwareUpdateController
     {
         /// <summary>
-        /// Indicates if a system restart is required to complete some actions.
-        /// </summary>
-        bool RestartRequired { get; set; }
-
-        /// <summary>
-        /// The local directory that is searched for a file listing folders to delete during an update.
-        /// </summary>
-        string LocalFileStorageDirectory { get; set; }
-
-        /// <summary>
-        /// Stop this controller.
-        /// </summary>
-        void Stop();
-
-        /// <summary>
         /// Request that the installation package will be checked for validity, extracted and prepared for update.
         /// </summary>
         /// <param name="updateId">The id of the update.</param>

@@ -6,12 +6,6 @@ namespace De.Lantavo.Service.Interface.Model {
     public enum LantavoClientTypes
     {
         /// <summary>The client type is not known.</summary>
-        Unknown,
-
-        /// <summary>A desktop client.</summary>
-        Desktop,
-
-        /// <summary>A touch panel client.</summary>
-        Touch
+        Unknown
     }
 }
