@@ -28,7 +28,7 @@ namespace De.Lantavo.Client.Common.Tests {
 
         private static LantavoClientSettingStaticData StaticData(bool overrideHost = false) {
             var defaultSetting = new LantavoClientConnectionSetting {
-                DisplayName = "Default", ClientConnectionType = LantavoClientConnectionType.NamedPipes,
+                DisplayName = "Default", ClientType = LantavoClientTypes.Desktop, ClientConnectionType = LantavoClientConnectionType.NamedPipes,
                 ServerHost = "static-host", ServerPort = 1, UseSecuredConnection = true, LocalFileTransmissionMode = LantavoLocalFileTransmissionMode.Copy
             };
             return new LantavoClientSettingStaticData(Environment.SpecialFolder.LocalApplicationData, "unused", "unused.xml", overrideHost, defaultSetting, null);
@@ -94,9 +94,10 @@ namespace De.Lantavo.Client.Common.Tests {
 
             var active = Assert.IsType<LantavoClientConnectionSetting>(Assert.Single(setting.ConnectionSettings));
             Assert.Same(active, setting.ActiveConnectionSetting);
-            Assert.Equal(("Server", ConfigClientId, LantavoClientConnectionType.TcpIp), (active.DisplayName, active.ClientId, active.ClientConnectionType));
+            Assert.Equal(("Server", ConfigClientId, LantavoClientTypes.Touch, LantavoClientConnectionType.TcpIp), (active.DisplayName, active.ClientId, active.ClientType, active.ClientConnectionType));
             Assert.Equal(("localhost", 9889, "00-11-22-33-44-55"), (active.ServerHost, active.ServerPort, active.ServerMacAddress));
-            Assert.Equal((false, LantavoLocalFileTransmissionMode.Copy), (active.UseSecuredConnection, active.LocalFileTransmissionMode));
+            Assert.False(active.UseSecuredConnection);
+            Assert.Equal(LantavoLocalFileTransmissionMode.Transfer, active.LocalFileTransmissionMode);
 
             setting.UpdateConnectionSetting(new LantavoClientConnectionSetting(active) { DisplayName = "Other", ServerPort = 7000, LocalFileTransmissionMode = LantavoLocalFileTransmissionMode.None });
             setting.SetActiveConnectionSetting("Other");
@@ -110,7 +111,7 @@ namespace De.Lantavo.Client.Common.Tests {
             Assert.Equal(7000, loaded.ActiveConnectionSetting.ServerPort);
             // A mode left at None takes the static default's mode after the load.
             Assert.Equal(LantavoLocalFileTransmissionMode.Copy, loaded.ActiveConnectionSetting.LocalFileTransmissionMode);
-            Assert.Equal((true, 3), (LantavoPsSetting.SuppressDelayBind, LantavoPsSetting.MinimumLineWidthMode));
+            Assert.Equal((true, 3, LantavoPsAlphaBits.Four, LantavoPsAlphaBits.Two), (LantavoPsSetting.SuppressDelayBind, LantavoPsSetting.MinimumLineWidthMode, LantavoPsSetting.GraphicsAlphaBits, LantavoPsSetting.TextAlphaBits));
         }
 
         [Fact]
@@ -172,6 +173,7 @@ namespace De.Lantavo.Client.Common.Tests {
         }
 
         [Theory]
+        [InlineData("", false)]
         [InlineData("  ", false)]
         [InlineData("Other", true)]
         public void RenameAndUpdate_RefuseBlankOrExistingName(string newName, bool duplicate) {

@@ -6,6 +6,12 @@ namespace De.Lantavo.Common.Model {
     public enum LantavoPsAlphaBits
     {
         /// <summary>No anti-aliasing.</summary>
-        One = 1
+        One = 1,
+
+        /// <summary>Two bits of anti-aliasing.</summary>
+        Two = 2,
+
+        /// <summary>Four bits of anti-aliasing.</summary>
+        Four = 4
     }
 }

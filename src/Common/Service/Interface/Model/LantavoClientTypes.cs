@@ -6,6 +6,12 @@ namespace De.Lantavo.Service.Interface.Model {
     public enum LantavoClientTypes
     {
         /// <summary>The client type is not known.</summary>
-        Unknown
+        Unknown,
+
+        /// <summary>A desktop client.</summary>
+        Desktop,
+
+        /// <summary>A touch panel client.</summary>
+        Touch
     }
 }

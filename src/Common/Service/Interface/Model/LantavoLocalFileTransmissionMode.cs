@@ -9,6 +9,9 @@ namespace De.Lantavo.Service.Interface.Model {
         None,
 
         /// <summary>The file is copied to a place the server reads.</summary>
-        Copy
+        Copy,
+
+        /// <summary>The file is transferred through the service.</summary>
+        Transfer
     }
 }
