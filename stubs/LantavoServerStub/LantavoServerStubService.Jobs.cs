@@ -148,8 +148,8 @@ namespace De.Lantavo.ServerStub {
         }
 
         /// <summary>
-        /// Detects the type from the first bytes, then the pages of a PNG or JPEG with size, colour mode and colour
-        /// space; a file it cannot decode has no pages.
+        /// Detects the type from the first bytes, then the pages of a PNG or JPEG with colour mode and colour space;
+        /// a file it cannot decode has no pages.
         /// </summary>
         private LantavoFileDetail AnalyseFile(string fileName, byte[] content)
         {
@@ -157,7 +157,6 @@ namespace De.Lantavo.ServerStub {
             {
                 HashCode = LantavoFileInfo.CreateFingerprint(content),
                 OriginalFileName = fileName,
-                FileSize = content.Length,
                 FileType = content.Take(8).SequenceEqual(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }) ? LantavoFileType.Png
                     : content.Take(3).SequenceEqual(new byte[] { 0xFF, 0xD8, 0xFF }) ? LantavoFileType.Jpeg : LantavoFileType.Unknown,
                 PageDetails = new List<LantavoPageDetail>()
@@ -177,7 +176,7 @@ namespace De.Lantavo.ServerStub {
                     for (int i = 0; i < pageCount; i++)
                     {
                         image.SelectActiveFrame(FrameDimension.Page, i);
-                        detail.PageDetails.Add(AnalysePage(i, image));
+                        detail.PageDetails.Add(AnalysePage(image));
                     }
                 }
             }
@@ -190,7 +189,7 @@ namespace De.Lantavo.ServerStub {
             return detail;
         }
 
-        private static LantavoPageDetail AnalysePage(int pageIndex, Bitmap image)
+        private static LantavoPageDetail AnalysePage(Bitmap image)
         {
             var flags = (ImageFlags)image.Flags;
             var grey = flags.HasFlag(ImageFlags.ColorSpaceGray) || IsGrey(image);
@@ -198,12 +197,8 @@ namespace De.Lantavo.ServerStub {
                 : grey ? LantavoColorSpace.Monochrome2
                 : (image.PixelFormat & PixelFormat.Indexed) != 0 ? LantavoColorSpace.RgbPrimaryIndexedColour : LantavoColorSpace.RGB;
 
-            // A resolution of 0 (as JPEGs without one report) counts as 96 dpi.
             return new LantavoPageDetail
             {
-                PageIndex = pageIndex,
-                Width = image.Width * 25.4 / (image.HorizontalResolution > 0 ? image.HorizontalResolution : 96),
-                Height = image.Height * 25.4 / (image.VerticalResolution > 0 ? image.VerticalResolution : 96),
                 ColorMode = grey ? LantavoColorMode.Monochrome : LantavoColorMode.Color,
                 ColorSpaceInfos = new List<LantavoColorSpaceInfo> { new LantavoColorSpaceInfo { ColorSpace = colorSpace } }
             };

@@ -43,7 +43,6 @@ namespace De.Lantavo.Client.Common.Tests {
                     (file.UnitaryPrintQualitySetting.ColorMode, file.UnitaryPrintQualitySetting.ColorManagementColorSpace));
                 Assert.Equal(0.5, file.UnitaryScalingSetting.Factor);
                 Assert.Equal(LantavoFileType.Png, file.FileDetail.FileType);
-                Assert.Equal(80 * 25.4 / 96, file.FileDetail.PageDetails.Single().Width, 3);
                 Assert.Empty(jobs.JobItems);
                 // The file is deleted after the event.
                 Assert.True(LantavoServerStubFixture.WaitUntil(() => !File.Exists(path)));

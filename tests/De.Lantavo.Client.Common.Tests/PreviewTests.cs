@@ -26,7 +26,7 @@ namespace De.Lantavo.Client.Common.Tests {
                 var jobTransferManager = new LantavoJobTransferManager(new LantavoFileSystemFactory(), this.Providers);
                 var fileTransferController = new LantavoFileTransferController(client.CommunicationContext, null, null, jobTransferManager);
                 var graphicsEngineController = withGraphicsEngine ? new LantavoGraphicsEngineControllerStub() : null;
-                this.PreviewController = new LantavoPreviewController(client.CommunicationContext, this.Providers, fileTransferController, graphicsEngineController,
+                new LantavoPreviewController(client.CommunicationContext, this.Providers, fileTransferController, graphicsEngineController,
                     Path.Combine(this.Server.DataFolder, "client"));
                 graphicsEngineController?.StartGraphicsEngineProvider();
                 client.SetHandlers(fileTransferController: fileTransferController, providers: this.Providers);
@@ -52,7 +52,8 @@ namespace De.Lantavo.Client.Common.Tests {
 
             public LantavoProviders Providers { get; }
 
-            public LantavoPreviewController PreviewController { get; }
+            /// <summary> The preview folder the preview controller makes below the application data folder. </summary>
+            public string PreviewFolder => Path.Combine(this.Server.DataFolder, "client", "Previews");
 
             public byte[] Content { get; }
 
@@ -87,9 +88,9 @@ namespace De.Lantavo.Client.Common.Tests {
                 var small = client.Request((p, cb) => p.RequestPreview(file, 0, LantavoStandardPreviewSize.Small, cb));
                 var pixel = client.Request((p, cb) => p.RequestPreview(file, 0, new LantavoPixelSize(100, 100), cb));
 
-                Assert.Equal(Path.Combine(client.PreviewController.PreviewDirectoryPath, file.HashCode + "_0_Small.png"), small);
+                Assert.Equal(Path.Combine(client.PreviewFolder, file.HashCode + "_0_Small.png"), small);
                 Assert.Equal(new Size(128, 64), SizeOf(small));
-                Assert.Equal(Path.Combine(client.PreviewController.PreviewDirectoryPath, file.HashCode + "_0_100x100.png"), pixel);
+                Assert.Equal(Path.Combine(client.PreviewFolder, file.HashCode + "_0_100x100.png"), pixel);
                 Assert.Equal(new Size(100, 50), SizeOf(pixel));
                 Assert.Equal(2, client.Rendered);
 
@@ -98,9 +99,9 @@ namespace De.Lantavo.Client.Common.Tests {
 
                 var placeholder = client.Previews.GetDefaultPreviewPath(LantavoStandardPreviewSize.Middle);
                 var error = client.Previews.GetErrorPreviewPath(LantavoStandardPreviewSize.Large);
-                Assert.Equal(Path.Combine(client.PreviewController.PreviewDirectoryPath, "DefaultPreview_Middle.png"), placeholder);
+                Assert.Equal(Path.Combine(client.PreviewFolder, "DefaultPreview_Middle.png"), placeholder);
                 Assert.Equal(new Size(150, 212), SizeOf(placeholder));
-                Assert.Equal(Path.Combine(client.PreviewController.PreviewDirectoryPath, "ErrorPreview_Large.png"), error);
+                Assert.Equal(Path.Combine(client.PreviewFolder, "ErrorPreview_Large.png"), error);
                 Assert.True(File.Exists(error));
                 Assert.Null(client.Previews.GetDefaultPreviewPath(LantavoStandardPreviewSize.Undefined));
             }
@@ -125,16 +126,14 @@ namespace De.Lantavo.Client.Common.Tests {
             }
         }
 
-        [Theory]
-        [InlineData("unknown", 0)]
-        [InlineData(null, 1)]
-        public void RequestPreview_OfAFileOrPageTheServerLacks_CallsNothingBack(string hashCode, int pageIndex) {
+        [Fact]
+        public void RequestPreview_OfAFileTheServerLacks_CallsNothingBack() {
             using (var client = new PreviewClient(false)) {
-                var file = new LantavoFileDetail { HashCode = hashCode ?? client.RemoteFile.HashCode, FileType = LantavoFileType.Png };
+                var file = new LantavoFileDetail { HashCode = "unknown", FileType = LantavoFileType.Png };
                 var called = 0;
-                client.Previews.RequestPreview(file, pageIndex, LantavoStandardPreviewSize.Small, path => Interlocked.Increment(ref called));
+                client.Previews.RequestPreview(file, 0, LantavoStandardPreviewSize.Small, path => Interlocked.Increment(ref called));
 
-                Assert.True(LantavoServerStubFixture.WaitUntil(() => client.Server.Output.ToString().Contains(hashCode == null ? "preview of page 1" : "no preview: file unknown")));
+                Assert.True(LantavoServerStubFixture.WaitUntil(() => client.Server.Output.ToString().Contains("no preview: file unknown")));
                 Thread.Sleep(300);
                 Assert.Equal(0, called);
                 Assert.Equal(0, client.Rendered);
@@ -183,13 +182,13 @@ namespace De.Lantavo.Client.Common.Tests {
                 Assert.True(LantavoServerStubFixture.WaitUntil(() => results.Count == 2 && manager.IsBusy(view) == false));
                 Thread.Sleep(300);
                 Assert.Equal(2, calls);
-                Assert.Equal(2, Directory.GetFiles(client.PreviewController.PreviewDirectoryPath).Count(x => !Path.GetFileName(x).StartsWith("DefaultPreview")));
+                Assert.Equal(2, Directory.GetFiles(client.PreviewFolder).Count(x => !Path.GetFileName(x).StartsWith("DefaultPreview")));
                 Assert.True(File.Exists(jobFile.FileDetail.DownloadFilePath));
                 File.Delete(jobFile.FileDetail.DownloadFilePath);
                 Assert.Equal(new[] { false, true, false }, busy.ToArray());
                 Assert.Equal(0, client.Rendered);
                 foreach (var result in results) {
-                    Assert.Equal(client.PreviewController.PreviewDirectoryPath, Path.GetDirectoryName(result.Value));
+                    Assert.Equal(client.PreviewFolder, Path.GetDirectoryName(result.Value));
                     using (var image = new Bitmap(result.Value)) {
                         Assert.Equal(new Size(100, 100), image.Size);
                         Assert.Equal(result.Key == "left.png" ? Color.Red.ToArgb() : Color.Blue.ToArgb(), image.GetPixel(50, 50).ToArgb());

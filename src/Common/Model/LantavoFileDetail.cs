@@ -38,12 +38,6 @@ namespace De.Lantavo.Common.Model {
         public string OriginalFileName { get; set; }
 
         /// <summary>
-        /// Gets or sets the size of the file in bytes.
-        /// </summary>
-        [DataMember]
-        public long FileSize { get; set; }
-
-        /// <summary>
         /// Gets or sets the detected pages; empty when the server found no valid page.
         /// </summary>
         [DataMember]

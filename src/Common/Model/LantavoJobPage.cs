@@ -9,22 +9,15 @@ namespace De.Lantavo.Common.Model {
         /// <summary>
         /// Initializes a new instance of the LantavoJobPage class.
         /// </summary>
-        /// <param name="pageIndex">The zero-based index of the page in its file.</param>
         /// <param name="pageDetail">The detected page, or null for a placeholder.</param>
-        public LantavoJobPage(int pageIndex, LantavoPageDetail pageDetail)
+        public LantavoJobPage(LantavoPageDetail pageDetail)
         {
-            PageIndex = pageIndex;
             PageDetail = pageDetail;
         }
 
         #endregion // Constructor
 
         #region Properties
-
-        /// <summary>
-        /// Gets the zero-based index of the page in its file.
-        /// </summary>
-        public int PageIndex { get; private set; }
 
         /// <summary>
         /// Gets the detected page; null for a placeholder.

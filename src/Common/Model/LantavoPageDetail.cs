@@ -11,24 +11,6 @@ namespace De.Lantavo.Common.Model {
         #region Properties
 
         /// <summary>
-        /// Gets or sets the zero-based index of the page.
-        /// </summary>
-        [DataMember]
-        public int PageIndex { get; set; }
-
-        /// <summary>
-        /// Gets or sets the width of the page in millimetres.
-        /// </summary>
-        [DataMember]
-        public double Width { get; set; }
-
-        /// <summary>
-        /// Gets or sets the height of the page in millimetres.
-        /// </summary>
-        [DataMember]
-        public double Height { get; set; }
-
-        /// <summary>
         /// Gets or sets the colour mode of the page.
         /// </summary>
         [DataMember]

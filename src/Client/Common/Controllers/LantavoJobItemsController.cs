@@ -185,7 +185,6 @@ namespace De.Lantavo.Client.Common.Controllers {
 
                 jobFile.FileDetail.HashCode = fileDetail.HashCode;
                 jobFile.FileDetail.FileType = fileDetail.FileType;
-                jobFile.FileDetail.FileSize = fileDetail.FileSize;
                 jobFile.FileDetail.PageDetails = fileDetail.PageDetails ?? new List<LantavoPageDetail>();
                 if (fileDetail.FileType == LantavoFileType.Unknown)
                 {
@@ -211,7 +210,7 @@ namespace De.Lantavo.Client.Common.Controllers {
             int index = insertIndex ?? jobItem.JobFiles.Count;
             foreach (var jobFile in jobFiles)
             {
-                jobFile.JobPages.Add(new LantavoJobPage(0, null));
+                jobFile.JobPages.Add(new LantavoJobPage(null));
                 jobItem.JobFiles.Insert(index++, jobFile);
             }
 
@@ -269,7 +268,7 @@ namespace De.Lantavo.Client.Common.Controllers {
                     detectedFile.JobPages.Clear();
                     foreach (var pageDetail in detectedFile.FileDetail.PageDetails)
                     {
-                        detectedFile.JobPages.Add(new LantavoJobPage(pageDetail.PageIndex, pageDetail));
+                        detectedFile.JobPages.Add(new LantavoJobPage(pageDetail));
                     }
 
                     detectedFile.PreparationStatus = LantavoPreparationStatuses.Prepared;

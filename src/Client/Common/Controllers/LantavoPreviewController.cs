@@ -20,7 +20,7 @@ namespace De.Lantavo.Client.Common.Controllers {
         /// The name of the preview folder below the application data folder. The preview manager deletes
         /// the PNG files in it on start, so it holds nothing else.
         /// </summary>
-        public const string PreviewFolderName = "Previews";
+        private const string PreviewFolderName = "Previews";
 
         #endregion // Fields
 
@@ -53,24 +53,15 @@ namespace De.Lantavo.Client.Common.Controllers {
                 throw new ArgumentNullException(LantavoNewToolsPortable.GetMemberName(() => applicationDataPath));
             }
 
-            PreviewDirectoryPath = Path.Combine(applicationDataPath, PreviewFolderName);
-            Directory.CreateDirectory(PreviewDirectoryPath);
-            var previewManager = new LantavoClientPreviewManager(this, PreviewDirectoryPath, graphicsEngineController);
+            var previewDirectoryPath = Path.Combine(applicationDataPath, PreviewFolderName);
+            Directory.CreateDirectory(previewDirectoryPath);
+            var previewManager = new LantavoClientPreviewManager(this, previewDirectoryPath, graphicsEngineController);
             fileTransferController.RegisterDownloadAcceptor(LantavoInteractionCategory.Preview, previewManager);
             providers.PreviewProvider = previewManager;
             FinalizeConstructor(null);
         }
 
         #endregion // Constructor
-
-        #region Properties
-
-        /// <summary>
-        /// Gets the folder the previews are kept in.
-        /// </summary>
-        public string PreviewDirectoryPath { get; }
-
-        #endregion // Properties
 
         #region ILantavoPreviewProxy
 
