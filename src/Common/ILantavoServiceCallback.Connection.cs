@@ -1,6 +1,5 @@
 namespace De.Lantavo.Common {
     using System.ServiceModel;
-    using De.Lantavo.Common;
 
     public partial interface ILantavoServiceCallback
     {

@@ -33,8 +33,8 @@ namespace De.Lantavo.ServerStub {
             this._channel = channel;
         }
 
-        /// <summary>Gets or sets how long a callback waits for its reply.</summary>
-        public static TimeSpan ReplyTimeout { get; set; } = TimeSpan.FromSeconds(30);
+        /// <summary>How long a callback waits for its reply.</summary>
+        private static readonly TimeSpan ReplyTimeout = TimeSpan.FromSeconds(30);
 
         /// <summary>
         /// Creates the callback of a client from its callback channel.

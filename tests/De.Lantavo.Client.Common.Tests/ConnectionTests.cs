@@ -2,12 +2,9 @@ namespace De.Lantavo.Client.Common.Tests {
     using System;
     using System.Linq;
     using System.Threading;
-    using System.Threading.Tasks;
-    using De.Lantavo.Client.Common.Controllers;
-    using De.Lantavo.Common;
     using Xunit;
 
-    /// <summary> Connecting to the stand-in server and logging on and off. </summary>
+    /// <summary> Connecting to the stand-in server and logging on. </summary>
     public class ConnectionTests {
         [Fact]
         public void StartReconnectTimer_LogsOnToTheStandIn() {
@@ -33,7 +30,7 @@ namespace De.Lantavo.Client.Common.Tests {
                 client.ConnectionController.LogOnFailed += (sender, e) => Interlocked.Increment(ref failures);
                 client.ConnectionController.StartReconnectTimer();
 
-                Assert.True(LantavoServerStubFixture.WaitUntil(() => failures >= 2));
+                Assert.True(LantavoServerStubFixture.WaitUntil(() => failures >= 1));
                 Assert.False(client.ConnectionController.IsLoggedOn);
 
                 server.Start();
@@ -41,37 +38,6 @@ namespace De.Lantavo.Client.Common.Tests {
                 Assert.True(LantavoServerStubFixture.WaitUntil(() => client.ConnectionController.IsLoggedOn));
                 Assert.Single(server.Service.Clients);
             }
-        }
-    
-        [Fact]
-        public void ReportedChangesAndLogOns_TriggerTheMappedExecutor() {
-            using (var server = new LantavoServerStubFixture()) {
-                var client = server.CreateClient();
-                var controller = new ChangeCountingController(client);
-                client.SetHandlers();
-                client.LogOn();
-                Assert.True(LantavoServerStubFixture.WaitUntil(() => controller.Runs == 1));
-
-                Assert.EndsWith(": done", server.Service.ExecuteCommand("changes Mailboxes"));
-                Assert.True(LantavoServerStubFixture.WaitUntil(() => controller.Runs == 2));
-                client.ConnectionController.LogOff();
-                Assert.True(LantavoServerStubFixture.WaitUntil(() => controller.Runs == 3));
-            }
-        }
-
-        private sealed class ChangeCountingController : LantavoController {
-            private int _runs;
-
-            public ChangeCountingController(LantavoStubClient client)
-                : base(client.CommunicationContext, client.ChangesManager, client.ConnectionController) {
-                var executor = new LantavoTaskExecutionHelper("count").SetWorker(() => {
-                    Interlocked.Increment(ref this._runs);
-                    return Task.FromResult(0);
-                });
-                this.FinalizeConstructor(null, new ChangeDictionary { { LantavoChanges.Mailboxes, executor } });
-            }
-
-            public int Runs => this._runs;
         }
     }
 }

@@ -26,9 +26,7 @@ namespace De.Lantavo.Client.Common.Tests {
             this.CommunicationContext = new LantavoStandardCommunicationContext();
             this.ChangesManager = new LantavoChangesManager();
             this.ConnectionController = new LantavoConnectionController<LantavoClientSetting>(this.Setting,
-                new LantavoStandardChannelBuilder(new LantavoBindingFactory(), this.ServiceCallback), this.CommunicationContext) {
-                ReconnectInterval = TimeSpan.FromMilliseconds(200)
-            };
+                new LantavoStandardChannelBuilder(new LantavoBindingFactory(), this.ServiceCallback), this.CommunicationContext);
         }
 
         public LantavoClientSetting Setting { get; }

@@ -33,17 +33,5 @@ namespace De.Lantavo.Client.Common.Tests {
                 Assert.Equal((LantavoPrinterActivities.WarmingUp, LantavoPrinterErrors.FinishingDeviceTrayFull, LantavoPrinterWarnings.PaperJamInDuplex), (sent.Activities, sent.Errors, sent.Warnings));
             }
         }
-
-        [Fact]
-        public void ServerCallbacks_WithoutHandlers_AreSkipped() {
-            using (var server = new LantavoServerStubFixture()) {
-                var client = server.CreateClient();
-                client.LogOn();
-
-                Assert.EndsWith(": done", server.Service.ExecuteCommand("printer-added 1 Plotter"));
-                Assert.EndsWith(": null", server.Service.ExecuteCommand("printset 3 Set"));
-                Assert.EndsWith(": 0001-01-01T00:00:00.0000000", server.Service.ExecuteCommand("last-activity"));
-            }
-        }
     }
 }

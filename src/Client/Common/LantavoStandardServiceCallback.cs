@@ -16,8 +16,6 @@ namespace De.Lantavo.Client.Common {
     {
         #region Fields
 
-        private ILantavoJobItemsController _jobItemsController;
-
         private ILantavoFileTransferController _fileTransferController;
 
         private ILantavoPrintSetController _printSetController;
@@ -26,11 +24,7 @@ namespace De.Lantavo.Client.Common {
 
         private ILantavoChangesManager _changesManager;
 
-        private ILantavoConnectionController _connectionController;
-
         private ILantavoJobItemsController _jobItemsPreparationHandler;
-
-        private ILantavoSettingController _settingController;
 
         private ILantavoMailboxController _mailboxController;
 
@@ -38,12 +32,11 @@ namespace De.Lantavo.Client.Common {
 
         private ILantavoPowerManagementController _powerManagementController;
 
-        private ILantavoProviders _providers;
-
         #endregion
 
         /// <summary>
-        /// Sets the handlers that the callbacks are forwarded to. Any of them may be null.
+        /// Sets the handlers that the callbacks are forwarded to. Any of them may be null. The job items controller,
+        /// connection controller, setting controller and providers get no callback.
         /// </summary>
         public void InitializeServiceCallbackHandlers(
             ILantavoJobItemsController jobItemsController,
@@ -59,18 +52,14 @@ namespace De.Lantavo.Client.Common {
             ILantavoPowerManagementController powerManagementController,
             ILantavoProviders providers)
         {
-            this._jobItemsController = jobItemsController;
             this._fileTransferController = fileTransferController;
             this._printSetController = printSetController;
             this._printServicePrinterController = printServicePrinterController;
             this._changesManager = changesManager;
-            this._connectionController = connectionController;
             this._jobItemsPreparationHandler = jobItemsPreparationHandler;
-            this._settingController = settingController;
             this._mailboxController = mailboxController;
             this._softwareUpdateController = softwareUpdateController;
             this._powerManagementController = powerManagementController;
-            this._providers = providers;
         }
     }
 }

@@ -45,19 +45,17 @@ namespace De.Lantavo.Client.Common {
         /// <summary>
         /// Runs the worker, or, while it runs, once more after the current run.
         /// </summary>
-        /// <returns>A task that completes when the runs caused so far are done.</returns>
-        public Task Trigger()
+        public void Trigger()
         {
             lock (this._lock)
             {
                 if (this._running != null)
                 {
                     this._pending = true;
-                    return this._running;
+                    return;
                 }
 
                 this._running = Task.Run(this.RunAsync);
-                return this._running;
             }
         }
 

@@ -19,6 +19,11 @@ namespace De.Lantavo.Client.Common.Controllers
 	{
 		#region member
 
+		/// <summary>
+		/// The time between two connection attempts.
+		/// </summary>
+		private static readonly TimeSpan ReconnectInterval = TimeSpan.FromSeconds(5);
+
 		private readonly object _connectionLock = new object();
 
 		private readonly TSetting _setting;
@@ -53,7 +58,6 @@ namespace De.Lantavo.Client.Common.Controllers
 			this._channelBuilder = channelBuilder ?? throw new ArgumentNullException(LantavoNewToolsPortable.GetMemberName(() => channelBuilder));
 			this._communicationContext = communicationContext ?? throw new ArgumentNullException(LantavoNewToolsPortable.GetMemberName(() => communicationContext));
 			this.ProgramVersion = new LantavoProgramVersion();
-			this.ReconnectInterval = TimeSpan.FromSeconds(5);
 		}
 
 		#endregion constructor
@@ -72,11 +76,6 @@ namespace De.Lantavo.Client.Common.Controllers
 
 		public LantavoProgramVersion ProgramVersion { get; }
 
-		/// <summary>
-		/// Gets or sets the time between two connection attempts; set it before <see cref="StartReconnectTimer"/>.
-		/// </summary>
-		public TimeSpan ReconnectInterval { get; set; }
-
 		[LantavoTraceEntryExit]
 		public void StartReconnectTimer()
 		{
@@ -88,7 +87,7 @@ namespace De.Lantavo.Client.Common.Controllers
 				}
 
 				this._setting.ActiveConnectionSettingChanged += this.Setting_ActiveConnectionSettingChanged;
-				this._reconnectTimer = new Timer(this.ReconnectTimer_Tick, null, TimeSpan.Zero, this.ReconnectInterval);
+				this._reconnectTimer = new Timer(this.ReconnectTimer_Tick, null, TimeSpan.Zero, ReconnectInterval);
 			}
 		}
 

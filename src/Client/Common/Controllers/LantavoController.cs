@@ -60,6 +60,7 @@ namespace De.Lantavo.Client.Common.Controllers
 
 		#endregion properties
 
+		/// <inheritdoc />
 		public event PropertyChangedEventHandler PropertyChanged;
 
 		#region protected methods
