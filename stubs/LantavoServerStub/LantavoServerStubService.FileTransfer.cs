@@ -2,7 +2,6 @@ namespace De.Lantavo.ServerStub {
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using System.ServiceModel;
     using System.Threading.Tasks;
     using De.Lantavo.Common;
     using De.Lantavo.Common.FileSystem;
@@ -15,7 +14,7 @@ namespace De.Lantavo.ServerStub {
 
         public void ServiceRequestFileTransfer(Guid? customId, LantavoInteractionCategory interactionCategory, IEnumerable<string> fingerprints, bool reportMissingFiles)
         {
-            var callback = LantavoServerStubCallbackProxy.Create(OperationContext.Current.GetCallbackChannel<ILantavoServerStubCallback>());
+            var callback = GetCallingClient();
             var requested = fingerprints.ToList();
             Task.Run(() =>
             {
@@ -35,27 +34,35 @@ namespace De.Lantavo.ServerStub {
                 return;
             }
 
+            this.SendContent(callback, customId, interactionCategory, new LantavoTransferFileInfo(file?.FileName, file?.Content.Length ?? 0, file?.Received, fingerprint),
+                file?.Content, fingerprint);
+        }
+
+        /// <summary>
+        /// Sends the content in parts through the file-transfer callbacks; without content the transfer is reported as canceled.
+        /// </summary>
+        private void SendContent(ILantavoServiceCallback callback, Guid? customId, LantavoInteractionCategory interactionCategory, LantavoTransferFileInfo fileInfo, byte[] content, string name)
+        {
             var interactionId = Guid.NewGuid();
             try
             {
-                var fileInfo = new LantavoTransferFileInfo(file?.FileName, file?.Content.Length ?? 0, file?.Received, fingerprint);
                 if (!callback.OnServiceFileTransferStarted(interactionId, customId, interactionCategory, fileInfo))
                 {
-                    this.Log("the client declined the {0} file {1}", interactionCategory, fingerprint);
+                    this.Log("the client declined the {0} file {1}", interactionCategory, name);
                     return;
                 }
 
-                for (int offset = 0; file != null && offset < file.Content.Length; offset += TransferChunkSize)
+                for (int offset = 0; content != null && offset < content.Length; offset += TransferChunkSize)
                 {
-                    callback.OnServiceFileTransferData(interactionId, new ArraySegment<byte>(file.Content, offset, Math.Min(TransferChunkSize, file.Content.Length - offset)).ToArray());
+                    callback.OnServiceFileTransferData(interactionId, new ArraySegment<byte>(content, offset, Math.Min(TransferChunkSize, content.Length - offset)).ToArray());
                 }
 
-                callback.OnServiceFileTransferFinished(interactionId, file == null);
-                this.Log(file == null ? "no file {1} to send ({0}), reported as canceled" : "sent the {0} file {1} ({2})", interactionCategory, fingerprint, file?.FileName);
+                callback.OnServiceFileTransferFinished(interactionId, content == null);
+                this.Log(content == null ? "no file {1} to send ({0}), reported as canceled" : "sent the {0} file {1}", interactionCategory, name);
             }
             catch (Exception ex)
             {
-                this.Log("sending the file {0} failed: {1}", fingerprint, ex.Message);
+                this.Log("sending the file {0} failed: {1}", name, ex.Message);
             }
         }
     }

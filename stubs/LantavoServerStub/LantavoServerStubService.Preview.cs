@@ -5,13 +5,10 @@ namespace De.Lantavo.ServerStub {
     using System.Drawing;
     using System.Drawing.Imaging;
     using System.IO;
-    using System.Linq;
-    using System.ServiceModel;
     using System.Threading.Tasks;
     using De.Lantavo.Common;
     using De.Lantavo.Common.FileSystem;
     using De.Lantavo.Common.Model;
-    using De.Lantavo.ServiceInterface;
 
     public partial class LantavoServerStubService
     {
@@ -28,7 +25,7 @@ namespace De.Lantavo.ServerStub {
         /// </summary>
         public bool ServiceRequestPreview(string fileHashCode, int pageIndex, LantavoStandardPreviewSize standardPreviewSize, LantavoPixelSize previewSize, Guid requestId)
         {
-            var callback = LantavoServerStubCallbackProxy.Create(OperationContext.Current.GetCallbackChannel<ILantavoServerStubCallback>());
+            var callback = GetCallingClient();
             var sizeName = standardPreviewSize != LantavoStandardPreviewSize.Undefined ? standardPreviewSize.ToString() : previewSize.Width + "x" + previewSize.Height;
             byte[] png;
             try
@@ -57,7 +54,9 @@ namespace De.Lantavo.ServerStub {
                     return;
                 }
 
-                this.SendPreview(callback, requestId, string.Format("{0}_{1}_{2}.png", fileHashCode, pageIndex, sizeName), png);
+                var fileName = string.Format("{0}_{1}_{2}.png", fileHashCode, pageIndex, sizeName);
+                this.SendContent(callback, requestId, LantavoInteractionCategory.Preview,
+                    new LantavoTransferFileInfo(fileName, png.Length, DateTime.Now, LantavoFileInfo.CreateFingerprint(png)), png, fileName);
             });
             return true;
         }
@@ -101,32 +100,6 @@ namespace De.Lantavo.ServerStub {
                     preview.Save(output, ImageFormat.Png);
                     return output.ToArray();
                 }
-            }
-        }
-
-        private void SendPreview(ILantavoServiceCallback callback, Guid requestId, string fileName, byte[] png)
-        {
-            var interactionId = Guid.NewGuid();
-            try
-            {
-                if (!callback.OnServiceFileTransferStarted(interactionId, requestId, LantavoInteractionCategory.Preview,
-                    new LantavoTransferFileInfo(fileName, png.Length, DateTime.Now, LantavoFileInfo.CreateFingerprint(png))))
-                {
-                    this.Log("the client declined the preview {0}", fileName);
-                    return;
-                }
-
-                for (int offset = 0; offset < png.Length; offset += TransferChunkSize)
-                {
-                    callback.OnServiceFileTransferData(interactionId, new ArraySegment<byte>(png, offset, Math.Min(TransferChunkSize, png.Length - offset)).ToArray());
-                }
-
-                callback.OnServiceFileTransferFinished(interactionId, false);
-                this.Log("sent the preview {0}", fileName);
-            }
-            catch (Exception ex)
-            {
-                this.Log("sending the preview {0} failed: {1}", fileName, ex.Message);
             }
         }
     }
