@@ -61,10 +61,9 @@ namespace De.Lantavo.GraphicsEngine.Stub {
             {
                 using (Bitmap page = LoadPage(fileDetail, pageIndex))
                 {
-                    int edge = GetLongestEdge(standardPreviewSize);
-                    double ratio = Math.Max(page.Width, page.Height) / (double)edge;
-                    Size size = new Size(Math.Max(1, (int)Math.Round(page.Width / ratio)), Math.Max(1, (int)Math.Round(page.Height / ratio)));
-                    return new[] { Tuple.Create(Draw(page, new Rectangle(Point.Empty, page.Size), size), previewPath) };
+                    LantavoPixelSize size = new LantavoPixelSizeWithScaling(new LantavoPixelSize(page.Width, page.Height),
+                        Math.Max(page.Width, page.Height) / (double)GetLongestEdge(standardPreviewSize)).TargetSize;
+                    return new[] { Tuple.Create(Draw(page, new Rectangle(Point.Empty, page.Size), new Size(size.Width, size.Height)), previewPath) };
                 }
             });
         }

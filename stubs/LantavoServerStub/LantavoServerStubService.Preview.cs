@@ -9,6 +9,7 @@ namespace De.Lantavo.ServerStub {
     using De.Lantavo.Common;
     using De.Lantavo.Common.FileSystem;
     using De.Lantavo.Common.Model;
+    using De.Lantavo.GraphicsEngine;
 
     public partial class LantavoServerStubService
     {
@@ -89,7 +90,8 @@ namespace De.Lantavo.ServerStub {
                 var edge = standardPreviewSize == LantavoStandardPreviewSize.Small ? 128 : standardPreviewSize == LantavoStandardPreviewSize.Middle ? 256 : 512;
                 var ratio = standardPreviewSize != LantavoStandardPreviewSize.Undefined ? Math.Max(image.Width, image.Height) / (double)edge
                     : Math.Max(image.Width / (double)previewSize.Width, image.Height / (double)previewSize.Height);
-                using (var preview = new Bitmap(Math.Max(1, (int)Math.Round(image.Width / ratio)), Math.Max(1, (int)Math.Round(image.Height / ratio))))
+                var size = new LantavoPixelSizeWithScaling(new LantavoPixelSize(image.Width, image.Height), ratio).TargetSize;
+                using (var preview = new Bitmap(size.Width, size.Height))
                 using (var output = new MemoryStream())
                 {
                     using (var graphics = Graphics.FromImage(preview))
