@@ -1,7 +1,6 @@
 namespace De.Lantavo.Common {
     using System;
     using System.ServiceModel;
-    using De.Lantavo.Common;
 
     /// <summary>
     /// The mailbox callbacks of the server.

@@ -19,7 +19,7 @@ namespace De.Lantavo.Common {
         /// <param name="mailboxInfo">The mailbox.</param>
         public static void InsertMailboxInfo(this ObservableCollection<LantavoMailboxInfo> collection, LantavoMailboxInfo mailboxInfo)
         {
-            collection.Insert(FindSortedIndex(collection.ToList(), mailboxInfo), mailboxInfo);
+            collection.Insert(FindSortedIndex(collection, mailboxInfo), mailboxInfo);
         }
 
         /// <summary>

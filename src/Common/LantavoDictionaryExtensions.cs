@@ -34,17 +34,7 @@ namespace De.Lantavo.Common {
         public static bool TryGetKey<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TValue value, out TKey key)
         {
             EqualityComparer<TValue> comparer = EqualityComparer<TValue>.Default;
-            foreach (KeyValuePair<TKey, TValue> entry in dictionary)
-            {
-                if (comparer.Equals(entry.Value, value))
-                {
-                    key = entry.Key;
-                    return true;
-                }
-            }
-
-            key = default(TKey);
-            return false;
+            return dictionary.TryGetKey(x => comparer.Equals(x, value), out key);
         }
 
         /// <summary>

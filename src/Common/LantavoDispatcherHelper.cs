@@ -39,9 +39,7 @@ namespace De.Lantavo.Common {
             }
             catch (Exception ex)
             {
-                var source = new TaskCompletionSource<object>();
-                source.SetException(ex);
-                return source.Task;
+                return Task.FromException(ex);
             }
         }
 

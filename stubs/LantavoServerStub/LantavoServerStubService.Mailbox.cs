@@ -343,7 +343,7 @@ namespace De.Lantavo.ServerStub {
         /// <summary>Gets the path shown to the user: the mailbox name, then the path inside the mailbox.</summary>
         private static string GetDisplayPath(LantavoMailboxInfo mailbox, string root, string path)
         {
-            return mailbox.DisplayName + path.Substring(root.Length).Replace(Path.DirectorySeparatorChar.ToString(), LantavoFileInfoBasic.DisplayPathSeparator);
+            return mailbox.DisplayName + path.Substring(root.Length);
         }
     }
 }

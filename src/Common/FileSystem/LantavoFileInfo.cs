@@ -124,7 +124,7 @@ namespace De.Lantavo.Common.FileSystem {
         {
             using (var sha = SHA256.Create())
             {
-                return BitConverter.ToString(sha.ComputeHash(content)).Replace("-", string.Empty).ToLowerInvariant();
+                return sha.ComputeHash(content).ByteArrayToHexString().ToLowerInvariant();
             }
         }
 

@@ -30,11 +30,7 @@ namespace De.Lantavo.Common.FileSystem {
             {
                 throw;
             }
-            catch (UnauthorizedAccessException ex)
-            {
-                throw new LantavoAccessException(LantavoNewToolsPortable.ExceptionFormat("Access to '{0}' denied.", path), ex);
-            }
-            catch (SecurityException ex)
+            catch (Exception ex) when (ex is UnauthorizedAccessException || ex is SecurityException)
             {
                 throw new LantavoAccessException(LantavoNewToolsPortable.ExceptionFormat("Access to '{0}' denied.", path), ex);
             }
