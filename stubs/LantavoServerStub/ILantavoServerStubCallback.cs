@@ -2,7 +2,6 @@ namespace De.Lantavo.ServerStub {
     using System.ServiceModel;
     using System.ServiceModel.Channels;
     using De.Lantavo.Common;
-    using De.Lantavo.ServiceInterface;
 
     /// <summary>
     /// The callback channel of a client, with a raw one-way send for the callbacks.

@@ -1,7 +1,6 @@
 namespace De.Lantavo.ServerStub {
     using System;
     using System.Collections.Concurrent;
-    using System.Linq;
     using System.Reflection;
     using System.Runtime.Remoting.Messaging;
     using System.Runtime.Remoting.Proxies;
@@ -11,7 +10,6 @@ namespace De.Lantavo.ServerStub {
     using System.Threading.Tasks;
     using System.Xml;
     using De.Lantavo.Common;
-    using De.Lantavo.ServiceInterface;
 
     /// <summary>
     /// A client's <see cref="ILantavoServiceCallback"/> for the stand-in. Under Mono the server loses the reply of a
@@ -23,6 +21,9 @@ namespace De.Lantavo.ServerStub {
     {
         private const string ContractNamespace = "http://tempuri.org/";
 
+        /// <summary>How long a callback waits for its reply.</summary>
+        private static readonly TimeSpan ReplyTimeout = TimeSpan.FromSeconds(30);
+
         private static readonly ConcurrentDictionary<UniqueId, TaskCompletionSource<MessageBuffer>> PendingReplies = new ConcurrentDictionary<UniqueId, TaskCompletionSource<MessageBuffer>>();
 
         private readonly ILantavoServerStubCallback _channel;
@@ -32,9 +33,6 @@ namespace De.Lantavo.ServerStub {
         {
             this._channel = channel;
         }
-
-        /// <summary>How long a callback waits for its reply.</summary>
-        private static readonly TimeSpan ReplyTimeout = TimeSpan.FromSeconds(30);
 
         /// <summary>
         /// Creates the callback of a client from its callback channel.
@@ -129,9 +127,9 @@ namespace De.Lantavo.ServerStub {
             protected override void OnWriteBodyContents(XmlDictionaryWriter writer)
             {
                 writer.WriteStartElement(this._name, ContractNamespace);
-                foreach (var (parameter, index) in this._parameters.Select((p, i) => (p, i)))
+                for (var index = 0; index < this._parameters.Length; index++)
                 {
-                    new DataContractSerializer(parameter.ParameterType, parameter.Name, ContractNamespace).WriteObject(writer, this._args[index]);
+                    new DataContractSerializer(this._parameters[index].ParameterType, this._parameters[index].Name, ContractNamespace).WriteObject(writer, this._args[index]);
                 }
 
                 writer.WriteEndElement();

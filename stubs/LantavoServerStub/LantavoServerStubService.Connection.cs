@@ -2,7 +2,6 @@ namespace De.Lantavo.ServerStub {
     using System;
     using System.ServiceModel;
     using De.Lantavo.Common;
-    using De.Lantavo.ServiceInterface;
 
     public partial class LantavoServerStubService
     {

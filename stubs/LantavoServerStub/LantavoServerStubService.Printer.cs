@@ -2,6 +2,7 @@ namespace De.Lantavo.ServerStub {
     using System;
     using System.Collections.Concurrent;
     using System.Globalization;
+    using System.Linq;
     using De.Lantavo.Common.Model;
 
     public partial class LantavoServerStubService
@@ -53,7 +54,7 @@ namespace De.Lantavo.ServerStub {
         [LantavoServerStubCommand("printer-states", "prints the printer states the clients sent")]
         public string ListPrinterStates(string[] args)
         {
-            return this.PrinterStates.Count + " printer state(s)" + string.Concat(System.Linq.Enumerable.Select(this.PrinterStates,
+            return this.PrinterStates.Count + " printer state(s)" + string.Concat(this.PrinterStates.Select(
                 x => string.Format(CultureInfo.InvariantCulture, "{0}printer {1}: activities {2}, errors {3}, warnings {4}", Environment.NewLine, x.Key, x.Value?.Activities, x.Value?.Errors, x.Value?.Warnings)));
         }
 

@@ -9,7 +9,6 @@ namespace De.Lantavo.ServerStub {
     using System.ServiceModel;
     using System.ServiceModel.Channels;
     using De.Lantavo.Common;
-    using De.Lantavo.ServiceInterface;
 
     /// <summary>
     /// The stand-in service. Each area adds its operations, state and commands in its own partial file

@@ -2,7 +2,6 @@ namespace De.Lantavo.Client.Common {
     using System.ServiceModel;
     using De.Lantavo.Client.Common.Controllers;
     using De.Lantavo.Common;
-    using De.Lantavo.ServiceInterface;
 
     /// <summary>
     /// The callback instance the server calls. Each callback is forwarded to the handler given to

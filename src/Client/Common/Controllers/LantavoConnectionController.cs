@@ -111,22 +111,21 @@ namespace De.Lantavo.Client.Common.Controllers
 				var channel = this._channel;
 				var channelFactory = this._channelFactory;
 				this.Detach();
+				var loggedOff = false;
 				try
 				{
 					channel.ServiceLogOff(this._clientId);
-					// The session ends with the log off. Mono's Close waits for the whole close timeout here, so the
-					// channel is aborted.
-					channelFactory.Abort();
+					loggedOff = true;
 				}
 				catch (Exception ex)
 				{
 					LantavoTracer.TraceException(ex);
-					channelFactory.Abort();
-					this.Raise(this.LogOffFailed);
-					return;
 				}
 
-				this.Raise(this.LogOffSuccessful);
+				// The session ends with the log off. Mono's Close waits for the whole close timeout here, so the channel
+				// is aborted.
+				channelFactory.Abort();
+				this.Raise(loggedOff ? this.LogOffSuccessful : this.LogOffFailed);
 			}
 		}
 

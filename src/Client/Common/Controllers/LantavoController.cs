@@ -84,7 +84,7 @@ namespace De.Lantavo.Client.Common.Controllers
 			}
 
 			this._executors = (changeExecutors?.Values ?? Enumerable.Empty<LantavoTaskExecutionHelper>())
-				.Concat(executors ?? new LantavoTaskExecutionHelper[0]).Distinct().ToArray();
+				.Concat(executors).Distinct().ToArray();
 			if (this._executors.Length > 0 && this.ConnectionController != null)
 			{
 				this.ConnectionController.LogOnSuccessful += (sender, e) => this.TriggerExecutors();
