@@ -7,9 +7,11 @@ namespace De.Lantavo.ClientExample {
     using System.Collections.Generic;
     using System.Configuration;
     using System.Globalization;
+    using System.IO;
     using System.Threading;
     using De.Lantavo.Client.Common;
     using De.Lantavo.Client.Common.Controllers;
+    using De.Lantavo.Common.FileSystem;
     using De.Lantavo.Common.Localization;
     using De.Lantavo.Common.Model;
 
@@ -41,7 +43,7 @@ namespace De.Lantavo.ClientExample {
             var printerController = new LantavoPrintServicePrinterController(communicationContext);
             var providers = new LantavoProviders();
             var fileTransferController = new LantavoFileTransferController(communicationContext, printSetController, null,
-                new LantavoJobTransferManager(new De.Lantavo.Common.FileSystem.LantavoFileSystemFactory(), providers));
+                new LantavoJobTransferManager(new LantavoFileSystemFactory(), providers));
             serviceCallback.InitializeServiceCallbackHandlers(jobItemsController, fileTransferController, printSetController, printerController,
                 new LantavoChangesManager(), connectionController, jobItemsController, new LantavoSettingController(), null, null, null, providers);
 
@@ -63,7 +65,7 @@ namespace De.Lantavo.ClientExample {
                 new LantavoUserAccountingController(), new LantavoMediaInfoController(communicationContext))
             {
                 FileName = args[0],
-                JobName = System.IO.Path.GetFileName(args[0]),
+                JobName = Path.GetFileName(args[0]),
                 MediaId = args.Length > 1 ? long.Parse(args[1], CultureInfo.InvariantCulture) : 10,
                 PrintModeTags = new List<int> { args.Length > 2 ? int.Parse(args[2], CultureInfo.InvariantCulture) : 1 }
             };

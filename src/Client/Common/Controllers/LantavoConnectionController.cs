@@ -137,6 +137,8 @@ namespace De.Lantavo.Client.Common.Controllers
 			lock (this._connectionLock)
 			{
 				this._reconnectTimer?.Dispose();
+				// A tick that runs after this logs on no more.
+				this._reconnectTimer = null;
 				this._setting.ActiveConnectionSettingChanged -= this.Setting_ActiveConnectionSettingChanged;
 				this.LogOff();
 			}
