@@ -114,15 +114,7 @@ namespace De.Lantavo.Common {
             }
 
             LantavoTracer.TraceInfo("Session salt changed.");
-            try
-            {
-                LantavoNewToolsPortable.Raise(SessionSaltChanged, this, EventArgs.Empty);
-            }
-            catch (Exception ex)
-            {
-                // The timer thread would end the process on an unhandled exception.
-                LantavoTracer.TraceException(ex);
-            }
+            LantavoNewToolsPortable.Raise(SessionSaltChanged, this, EventArgs.Empty);
         }
 
         private static byte[] CreateSalt()

@@ -13,8 +13,6 @@ namespace De.Lantavo.Client.Common {
         #region Members
 
         private T _imageSource;
-        private double _documentWidth;
-        private double _documentHeight;
 
         #endregion // Members
 
@@ -34,18 +32,12 @@ namespace De.Lantavo.Client.Common {
         /// <summary>
         /// Gets the width of the scanned document in device-independent units (1/96 inch).
         /// </summary>
-        public double DocumentWidth
-        {
-            get { return _documentWidth; }
-        }
+        public double DocumentWidth { get; }
 
         /// <summary>
         /// Gets the height of the scanned document in device-independent units (1/96 inch).
         /// </summary>
-        public double DocumentHeight
-        {
-            get { return _documentHeight; }
-        }
+        public double DocumentHeight { get; }
 
         #endregion // Properties
 

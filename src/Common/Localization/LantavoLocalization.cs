@@ -7,13 +7,6 @@ namespace De.Lantavo.Common.Localization {
     /// </summary>
     public static class LantavoLocalization
     {
-        #region Members
-
-        private static readonly ResourceManager _texts =
-            new ResourceManager("De.Lantavo.Common.Localization.LantavoTexts", typeof(LantavoLocalization).Assembly);
-
-        #endregion // Members
-
         #region Properties
 
         /// <summary>
@@ -27,10 +20,8 @@ namespace De.Lantavo.Common.Localization {
         /// <summary>
         /// Gets the library's texts.
         /// </summary>
-        internal static ResourceManager Texts
-        {
-            get { return _texts; }
-        }
+        internal static ResourceManager Texts { get; } =
+            new ResourceManager("De.Lantavo.Common.Localization.LantavoTexts", typeof(LantavoLocalization).Assembly);
 
         #endregion // Properties
 
