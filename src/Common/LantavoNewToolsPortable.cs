@@ -46,8 +46,7 @@ namespace De.Lantavo.Common {
         /// <returns>The member name and its value.</returns>
         public static string GetMemberNameAndValue<TObj, TProp>(TObj obj, Expression<Func<TObj, TProp>> member)
         {
-            var value = obj == null ? default(TProp) : member.Compile()(obj);
-            return string.Format(CultureInfo.InvariantCulture, "{0}={1}", GetMemberName(member), value);
+            return string.Format(CultureInfo.InvariantCulture, "{0}={1}", GetMemberName(member), member.Compile()(obj));
         }
 
         /// <summary>
@@ -116,19 +115,9 @@ namespace De.Lantavo.Common {
 
         private static string GetMemberName(Expression body)
         {
-            if (body is UnaryExpression unary)
-            {
-                body = unary.Operand;
-            }
-
             if (body is MemberExpression memberExpression)
             {
                 return memberExpression.Member.Name;
-            }
-
-            if (body is MethodCallExpression methodCall)
-            {
-                return methodCall.Method.Name;
             }
 
             throw new ArgumentException(ExceptionFormat("The expression '{0}' names no member.", body));
