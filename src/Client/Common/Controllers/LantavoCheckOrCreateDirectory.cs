@@ -11,14 +11,7 @@ namespace De.Lantavo.Client.Common.Controllers {
         /// <inheritdoc />
         public DirectoryInfo CheckOrCreateDirectory(string path)
         {
-            var directory = new DirectoryInfo(path);
-            if (!directory.Exists)
-            {
-                directory.Create();
-                directory.Refresh();
-            }
-
-            return directory;
+            return Directory.CreateDirectory(path);
         }
 
         #endregion // ILantavoCheckOrCreateDirectory Members
