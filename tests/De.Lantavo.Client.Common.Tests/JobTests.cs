@@ -19,7 +19,7 @@ namespace De.Lantavo.Client.Common.Tests {
         [Fact]
         public void SingleFileHandler_SubmitsThePreparedFileWithTemplateTargetColourMediaAndPrintMode() {
             using (var server = new LantavoServerStubFixture()) {
-                var (client, jobs) = LogOn(server, true);
+                var (client, jobs) = LogOn(server);
                 var path = CreateImage(server, "poster.png", ImageFormat.Png, Color.Red);
                 var handler = new LantavoSingleFileJobHandlerForHostPrinter(new LantavoTargetController(client.CommunicationContext), jobs,
                     new LantavoUserAccountingController(), new LantavoMediaInfoController(client.CommunicationContext)) {
@@ -54,7 +54,7 @@ namespace De.Lantavo.Client.Common.Tests {
         [InlineData("notes.txt", false)]
         public void SingleFileHandler_FileWithoutValidPagesOrExcluded_CancelsAndDeletesTheFile(string name, bool pngSignature) {
             using (var server = new LantavoServerStubFixture()) {
-                var (client, jobs) = LogOn(server, true);
+                var (client, jobs) = LogOn(server);
                 var path = Path.Combine(server.DataFolder, name);
                 File.WriteAllBytes(path, (pngSignature ? new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A } : new byte[0]).Concat(new byte[] { 1, 2, 3 }).ToArray());
                 var handler = new LantavoSingleFileJobHandlerForHostPrinter(new LantavoTargetController(client.CommunicationContext), jobs,
@@ -87,7 +87,7 @@ namespace De.Lantavo.Client.Common.Tests {
         [InlineData(LantavoJobTypes.FastCopyJob, true)]
         public void MultiFileHandler_SubmitsAllFilesImmediatelyAndResetsAuthenticationUnlessFastCopy(LantavoJobTypes jobType, bool authenticationKept) {
             using (var server = new LantavoServerStubFixture()) {
-                var (client, jobs) = LogOn(server, false);
+                var (client, jobs) = LogOn(server);
                 var token = Guid.NewGuid();
                 var accounting = new LantavoUserAccountingController { Authentication = new LantavoAuthenticationContainer { AuthenticationToken = token } };
                 var handler = new LantavoMultiFileJobHandlerForHostPrinter(new LantavoTargetController(client.CommunicationContext), jobs, accounting,
@@ -173,9 +173,9 @@ namespace De.Lantavo.Client.Common.Tests {
             }
         }
 
-        private static (LantavoStubClient Client, LantavoJobItemsController Jobs) LogOn(LantavoServerStubFixture server, bool addPagesSuccessively) {
+        private static (LantavoStubClient Client, LantavoJobItemsController Jobs) LogOn(LantavoServerStubFixture server) {
             var client = server.CreateClient();
-            var jobs = new LantavoJobItemsController(client.CommunicationContext, addPagesSuccessively);
+            var jobs = new LantavoJobItemsController(client.CommunicationContext, true);
             client.SetHandlers(jobItemsController: jobs);
             client.LogOn();
             return (client, jobs);

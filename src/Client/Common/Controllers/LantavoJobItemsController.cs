@@ -253,8 +253,9 @@ namespace De.Lantavo.Client.Common.Controllers {
         }
 
         /// <summary>
-        /// Gives the detected files their pages and moves them on to FinishedDetection: each at once when pages are
-        /// added successively, else all together once every file of the item is detected. Runs under the preparation lock.
+        /// Gives the detected files their pages and makes them Prepared and Ready: each at once when pages are added
+        /// successively, else all together once every file of the item is detected. The files of the item move on to
+        /// FinishedDetection once all of them are Ready. Runs under the preparation lock.
         /// </summary>
         private void PrepareDetectedFiles(LantavoJobItem jobItem)
         {
@@ -274,12 +275,18 @@ namespace De.Lantavo.Client.Common.Controllers {
                     detectedFile.PreparationStatus = LantavoPreparationStatuses.Prepared;
                 }
 
-                foreach (var status in new[] { LantavoPreparationStatuses.Ready, LantavoPreparationStatuses.FinishedDetection })
+                foreach (var detectedFile in detected)
                 {
-                    foreach (var detectedFile in detected)
-                    {
-                        detectedFile.PreparationStatus = status;
-                    }
+                    detectedFile.PreparationStatus = LantavoPreparationStatuses.Ready;
+                }
+            }
+
+            // Only when every file is Ready does the detection of the item end, so the multi-file handlers see all files Ready.
+            if (jobItem.JobFiles.All(x => x.PreparationStatus >= LantavoPreparationStatuses.Ready))
+            {
+                foreach (var readyFile in jobItem.JobFiles.Where(x => x.PreparationStatus == LantavoPreparationStatuses.Ready).ToList())
+                {
+                    readyFile.PreparationStatus = LantavoPreparationStatuses.FinishedDetection;
                 }
             }
         }
