@@ -4,8 +4,8 @@ namespace De.Lantavo.Client.Common {
     using De.Lantavo.Common;
 
     /// <summary>
-    /// The scan preview: turns the image data of a preview into an image of type
-    /// <typeparamref name="T"/>, made by the derived class.
+    /// The scan preview: <see cref="UpdatePreview"/> turns the image data of a preview into an image of type
+    /// <typeparamref name="T"/>, made by the derived class, and sets the size of the scanned document from it.
     /// </summary>
     /// <typeparam name="T">The image type.</typeparam>
     public abstract class LantavoScanManager<T> : ILantavoScanPreviewManager<T>, ILantavoScanPreviewUpdateManager
@@ -32,12 +32,12 @@ namespace De.Lantavo.Client.Common {
         /// <summary>
         /// Gets the width of the scanned document in device-independent units (1/96 inch).
         /// </summary>
-        public double DocumentWidth { get; }
+        public double DocumentWidth { get; private set; }
 
         /// <summary>
         /// Gets the height of the scanned document in device-independent units (1/96 inch).
         /// </summary>
-        public double DocumentHeight { get; }
+        public double DocumentHeight { get; private set; }
 
         #endregion // Properties
 
@@ -49,6 +49,16 @@ namespace De.Lantavo.Client.Common {
         #endregion // Events
 
         #region Methods
+
+        /// <inheritdoc />
+        public void UpdatePreview(byte[] imageData, uint imageHeight, LantavoPreviewInfoResponse currentPreviewInfo)
+        {
+            CreateImageSource(imageData, imageHeight, currentPreviewInfo);
+            DocumentWidth = currentPreviewInfo.SamplesPerRow * 96.0 / currentPreviewInfo.DpiX;
+            DocumentHeight = imageHeight * 96.0 / currentPreviewInfo.DpiY;
+            OnPropertyChanged(LantavoNewToolsPortable.GetMemberName(() => DocumentWidth));
+            OnPropertyChanged(LantavoNewToolsPortable.GetMemberName(() => DocumentHeight));
+        }
 
         /// <summary>
         /// Creates the image from the preview data and assigns it to <see cref="ImageSource"/>.
