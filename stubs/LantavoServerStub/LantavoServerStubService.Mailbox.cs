@@ -34,9 +34,6 @@ namespace De.Lantavo.ServerStub {
             new LantavoMailboxType { Id = 2, Name = "Archive", RequiredFields = LantavoMailboxSetupFields.None },
         };
 
-        /// <summary>Gets the authorization codes the clients handed on, by request id.</summary>
-        public ConcurrentDictionary<Guid, string> AuthorizationCodes { get; } = new ConcurrentDictionary<Guid, string>();
-
         /// <summary>Gets the folder of a mailbox.</summary>
         public string GetMailboxFolder(int mailboxId)
         {
@@ -124,18 +121,23 @@ namespace De.Lantavo.ServerStub {
         public void ServiceTransferMailbox(int mailboxId, Guid transferId)
         {
             var callback = GetCallingClient();
-            var zipFile = Path.Combine(this.DataFolder, "Transfers", transferId.ToString("N") + ".zip");
-            Directory.CreateDirectory(Path.GetDirectoryName(zipFile));
-            ZipFile.CreateFromDirectory(this.GetMailboxFolder(mailboxId), zipFile);
             var key = "mailbox-transfer-" + transferId.ToString("N");
-            this.Files[key] = new LantavoServerStubFile(zipFile, File.ReadAllBytes(zipFile));
-            File.Delete(zipFile);
-            this.Log("mailbox {0} packed for transfer {1}", mailboxId, transferId);
+            if (this.GetMailbox(mailboxId) != null)
+            {
+                var zipFile = Path.Combine(this.DataFolder, "Transfers", transferId.ToString("N") + ".zip");
+                Directory.CreateDirectory(Path.GetDirectoryName(zipFile));
+                ZipFile.CreateFromDirectory(this.GetMailboxFolder(mailboxId), zipFile);
+                this.Files[key] = new LantavoServerStubFile(zipFile, File.ReadAllBytes(zipFile));
+                File.Delete(zipFile);
+            }
 
-            // The zip file goes out through the file transfer after this call has returned.
+            this.Log("mailbox {0} packed for transfer {1}: {2}", mailboxId, transferId, this.Files.ContainsKey(key));
+
+            // The zip file goes out through the file transfer after this call has returned; without one the transfer
+            // is reported as canceled.
             Task.Run(() =>
             {
-                this.SendFile(callback, transferId, LantavoInteractionCategory.Thumbnail, key, false);
+                this.SendFile(callback, transferId, LantavoInteractionCategory.Thumbnail, key, true);
                 this.Files.TryRemove(key, out _);
             });
         }
@@ -208,7 +210,6 @@ namespace De.Lantavo.ServerStub {
 
         public void ServiceDispatchAuthorizationCode(Guid requestId, string authorizationCode)
         {
-            this.AuthorizationCodes[requestId] = authorizationCode;
             this.Log("authorization code for request {0}: {1}", requestId, authorizationCode);
         }
 

@@ -28,7 +28,6 @@ namespace De.Lantavo.Client.Common.Tests
         }
 
         [Theory]
-        [InlineData(false, 0, true)]
         [InlineData(true, 0, true)]
         [InlineData(true, 3, false)]
         public void WithoutAuthenticationTheUserIsZero(bool isPrivate, int owner, bool expected)

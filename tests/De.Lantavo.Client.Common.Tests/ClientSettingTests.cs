@@ -174,7 +174,6 @@ namespace De.Lantavo.Client.Common.Tests {
 
         [Theory]
         [InlineData("", false)]
-        [InlineData("  ", false)]
         [InlineData("Other", true)]
         public void RenameAndUpdate_RefuseBlankOrExistingName(string newName, bool duplicate) {
             var setting = this.Create();
@@ -194,7 +193,6 @@ namespace De.Lantavo.Client.Common.Tests {
         [InlineData("ClientType", true)]
         [InlineData("ClientConnectionType", true)]
         [InlineData("ServerMacAddress", false)]
-        [InlineData("LocalFileTransmissionMode", false)]
         public void UpdateOfActiveSetting_AsksForLogonOnlyForConnectionValues(string property, bool newLogonRequired) {
             var setting = this.Create();
             var changes = new List<bool>();

@@ -184,7 +184,7 @@ namespace De.Lantavo.Client.Common.Tests {
             Assert.True(WaitUntil(() => controller.SignIns.Count == 2));
             var requestId = controller.SignIns[1].Item1.RequestId;
             _controller.DispatchAuthorizationCode(requestId, "code-42");
-            Assert.Equal("code-42", _server.Service.AuthorizationCodes[requestId]);
+            Assert.Contains("authorization code for request " + requestId + ": code-42", _server.Output.ToString());
             _controller.DispatchAuthorizationCompleted(requestId);
             Assert.True(WaitUntil(() => helper.Children.Count == 1 && helper.Children[0].DisplayName == "file.pdf"));
         }

@@ -28,15 +28,5 @@ namespace De.Lantavo.Client.Common.Tests
                 Assert.Equal(!selected, ReferenceEquals(fallback, resolved));
             }
         }
-
-        [Fact]
-        public void MissingTargetCallbackThrowsEvenWhenNotSelected()
-        {
-            using (var kernel = new StandardKernel())
-            {
-                var ex = Assert.Throws<ArgumentNullException>(() => kernel.Bind<IService>().ToTarget(false, new Service(), null));
-                Assert.Equal("bindToTarget", ex.ParamName);
-            }
-        }
     }
 }

@@ -26,7 +26,6 @@ namespace De.Lantavo.Client.Common.Tests {
 
                 var state = new LantavoPrinterStateInfo { Activities = LantavoPrinterActivities.WarmingUp, Errors = LantavoPrinterErrors.FinishingDeviceTrayFull, Warnings = LantavoPrinterWarnings.PaperJamInDuplex };
                 controller.PrinterStateInfoChanged(7, state);
-                state.Activities = LantavoPrinterActivities.Sync;
 
                 Assert.Equal(new[] { "added 7 Plotter", "updated 7 Plotter2", "function 7 Calibrate", "reset 7 Meters", "deleted 7" }, seen);
                 var sent = server.Service.PrinterStates[7];

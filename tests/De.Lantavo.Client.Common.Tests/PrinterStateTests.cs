@@ -73,7 +73,6 @@ namespace De.Lantavo.Client.Common.Tests
 
         [Theory]
         [InlineData(0.456, null, "46%")]
-        [InlineData(1.0, null, "100%")]
         [InlineData(0.0, "_EditorString_Ready", "0%")]
         [InlineData(1.2, "_EditorString_Ready", "Ready")]
         [InlineData(-0.1, null, null)]

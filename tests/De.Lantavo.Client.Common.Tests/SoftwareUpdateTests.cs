@@ -15,8 +15,9 @@ namespace De.Lantavo.Client.Common.Tests {
 
     /// <summary>
     /// Verifying an update package, triggering the update and the shutdown through the stand-in server, the service
-    /// callback and <see cref="LantavoSoftwareUpdateController"/>. The Windows steps (service stop, process start
-    /// without UAC prompt, MSI, reboot) fail here where the controller catches them; the traces show how far it got.
+    /// callback and <see cref="LantavoSoftwareUpdateController"/>. The service stop, the process start without UAC prompt
+    /// and the MSI's Process.Start fail here where the controller catches and traces them; the reboot throws inside the
+    /// controller's task, where nothing catches it. The traces show how far it got.
     /// </summary>
     public class SoftwareUpdateTests {
         // The product name that LantavoSoftwareUpdateController.VerifyUpdate accepts.
@@ -46,7 +47,7 @@ namespace De.Lantavo.Client.Common.Tests {
 
         [Theory]
         [InlineData("hash", "does not match the expected hash")]
-        [InlineData("older", "cannot be used to update from")]
+        [InlineData("not newer", "cannot be used to update from")]
         [InlineData("no info", "Could not read information file PackageInfo.xml")]
         [InlineData("product", "Could not read controller node")]
         [InlineData("no msi", "Could not read the package Update.msi")]
@@ -56,7 +57,7 @@ namespace De.Lantavo.Client.Common.Tests {
                 var package = setup.BuildPackage(p => {
                     if (fault == "hash") {
                         p.File.MsiHash = Convert.ToBase64String(new byte[32]);
-                    } else if (fault == "older") {
+                    } else if (fault == "not newer") {
                         p.File.Version = setup.Client.ConnectionController.ProgramVersion.Version.ToString();
                     } else if (fault == "product") {
                         p.ProductName = "OtherSetup";

@@ -78,7 +78,8 @@ namespace De.Lantavo.Client.Common.Controllers {
             private set { Set(ref _authenticationCanceled, value, nameof(AuthenticationCanceled)); }
         }
 
-        /// <summary>Gets the address of the sign-in page; null when no sign-in is pending.</summary>
+        /// <summary>Gets the address of the sign-in page last asked for; null until a sign-in is needed and after
+        /// <see cref="FinishMailboxAuthenticationNeeded"/>. A completed sign-in leaves it set.</summary>
         public Uri AuthenticationUrl
         {
             get { return _authenticationUrl; }
