@@ -129,9 +129,8 @@ namespace De.Lantavo.ServerStub {
                 ZipFile.CreateFromDirectory(this.GetMailboxFolder(mailboxId), zipFile);
                 this.Files[key] = new LantavoServerStubFile(zipFile, File.ReadAllBytes(zipFile));
                 File.Delete(zipFile);
+                this.Log("mailbox {0} packed for transfer {1}", mailboxId, transferId);
             }
-
-            this.Log("mailbox {0} packed for transfer {1}: {2}", mailboxId, transferId, this.Files.ContainsKey(key));
 
             // The zip file goes out through the file transfer after this call has returned; without one the transfer
             // is reported as canceled.
