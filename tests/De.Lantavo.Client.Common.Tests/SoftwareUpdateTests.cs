@@ -211,7 +211,8 @@ namespace De.Lantavo.Client.Common.Tests {
 
             /// <summary>
             /// Builds the zip file Package.zip: PackageInfo.xml for the MSI (hash and a newer version) with comments and
-            /// localization keys, the MSI and prepare.cmd, to run with /quiet; missing.cmd is listed but not in the zip.
+            /// localization keys, the MSI, a folder entry and prepare.cmd, to run with /quiet; missing.cmd is listed but not in
+            /// the zip.
             /// </summary>
             public string BuildPackage(Action<LantavoPackage> change = null, bool withInfo = true, bool withMsi = true) {
                 var msi = Encoding.UTF8.GetBytes("MSI " + Guid.NewGuid());
@@ -243,6 +244,7 @@ namespace De.Lantavo.Client.Common.Tests {
                         }
                     }
 
+                    archive.CreateEntry("Docs/");
                     using (var writer = new StreamWriter(archive.CreateEntry("prepare.cmd").Open())) {
                         writer.Write("echo prepare");
                     }

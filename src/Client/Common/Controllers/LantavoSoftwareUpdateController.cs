@@ -339,9 +339,14 @@ namespace De.Lantavo.Client.Common.Controllers
                                             {
                                                 process.EnableRaisingEvents = true;
                                                 process.Exited += FileProcess_Exited;
-                                                _resetEvent.WaitOne(entry.MaxWaitTime);
+                                                bool exited = _resetEvent.WaitOne(entry.MaxWaitTime);
+                                                process.Exited -= FileProcess_Exited;
                                                 _resetEvent.Reset();
-                                                if (_processExitCode == 0)
+                                                if (!exited)
+                                                {
+                                                    LantavoTracer.TraceWarning("The execution of {0} did not finish within {1} milliseconds.", fileToExecute, entry.MaxWaitTime);
+                                                }
+                                                else if (_processExitCode == 0)
                                                 {
                                                     LantavoTracer.TraceInfo("Executed {0}. The process returned {1}.", fileToExecute, _processExitCode);
                                                 }
@@ -349,6 +354,8 @@ namespace De.Lantavo.Client.Common.Controllers
                                                 {
                                                     LantavoTracer.TraceWarning("Executed {0}. The process returned {1}.", fileToExecute, _processExitCode);
                                                 }
+
+                                                process.Dispose();
                                             }
                                             else
                                             {
@@ -380,6 +387,11 @@ namespace De.Lantavo.Client.Common.Controllers
                                         while (!sr.EndOfStream)
                                         {
                                             string pathToDelete = sr.ReadLine();
+                                            if (string.IsNullOrWhiteSpace(pathToDelete))
+                                            {
+                                                continue;
+                                            }
+
                                             try
                                             {
                                                 Directory.Delete(pathToDelete, true);
@@ -430,6 +442,10 @@ namespace De.Lantavo.Client.Common.Controllers
                             catch (Exception ex)
                             {
                                 LantavoTracer.TraceException(ex);
+                            }
+                            finally
+                            {
+                                installProcess?.Dispose();
                             }
                         }
                         else
@@ -603,7 +619,7 @@ namespace De.Lantavo.Client.Common.Controllers
                                                 string extractedFileName = string.Empty;
                                                 foreach (ZipArchiveEntry entry in archive.Entries)
                                                 {
-                                                    if (!controllerFileEntry.Name.Equals(entry.Name))
+                                                    if (!controllerFileEntry.Name.Equals(entry.Name) && !string.IsNullOrEmpty(entry.Name))
                                                     {
                                                         try
                                                         {
