@@ -112,6 +112,15 @@ namespace De.Lantavo.Client.Common.Tests {
             // A mode left at None takes the static default's mode after the load.
             Assert.Equal(LantavoLocalFileTransmissionMode.Copy, loaded.ActiveConnectionSetting.LocalFileTransmissionMode);
             Assert.Equal((true, 3, LantavoPsAlphaBits.Four, LantavoPsAlphaBits.Two), (LantavoPsSetting.SuppressDelayBind, LantavoPsSetting.MinimumLineWidthMode, LantavoPsSetting.GraphicsAlphaBits, LantavoPsSetting.TextAlphaBits));
+
+            // The active setting renamed, directly or through an update, is still active after the next load.
+            Assert.True(loaded.RenameConnectionSetting("Other", "Renamed"));
+            Assert.True(LantavoClientSetting.SaveToFile(loaded, this.BasicData().SettingFilePath));
+            loaded = LantavoClientSetting.LoadFromFile<LantavoClientSetting>(StaticData(), this.BasicData());
+            Assert.Equal("Renamed", loaded.ActiveConnectionSetting?.DisplayName);
+            Assert.True(loaded.UpdateConnectionSetting("Renamed", new LantavoClientConnectionSetting(loaded.ActiveConnectionSetting) { DisplayName = "Updated" }));
+            Assert.True(LantavoClientSetting.SaveToFile(loaded, this.BasicData().SettingFilePath));
+            Assert.Equal("Updated", LantavoClientSetting.LoadFromFile<LantavoClientSetting>(StaticData(), this.BasicData()).ActiveConnectionSetting?.DisplayName);
         }
 
         [Fact]

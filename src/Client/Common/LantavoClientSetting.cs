@@ -197,6 +197,7 @@ namespace De.Lantavo.Client.Common {
                 setting.DisplayName = newDisplayName;
 
                 if (this.ActiveConnectionSetting == setting) {
+                    this._activeConnectionSettingDisplayName = newDisplayName;
                     // A pure rename keeps the server and client identity, so the active connection
                     // needs no new logon.
                     this.OnActiveConnectionSettingChanged(false);
@@ -255,6 +256,7 @@ namespace De.Lantavo.Client.Common {
                 found.UpdateFrom(newValues);
 
                 if (this.ActiveConnectionSetting == found) {
+                    this._activeConnectionSettingDisplayName = found.DisplayName;
                     this.OnActiveConnectionSettingChanged(externallyReconnectionRequired);
                 }
 

@@ -150,7 +150,7 @@ namespace De.Lantavo.Client.Common
             _managementEventWatcherCreation = new ManagementEventWatcher(_queryCreation);
             _managementEventWatcherCreation.EventArrived += USBEventArrived_Creation;
             // EventArrived is raised on a thread of the management library, not on the thread
-            // calling Initialize, so RemovableStorageDevices is changed from that thread.
+            // calling Initialize, so the handlers pass the rescan to the application's dispatcher.
             _managementEventWatcherCreation.Start();
 
             _queryDeletion = new WqlEventQuery();
@@ -185,8 +185,9 @@ namespace De.Lantavo.Client.Common
         internal void USBEventArrived_Creation(object sender, EventArrivedEventArgs e)
         {
             // The event's target instance is not used. A full rescan works out which drives came
-            // or went.
-            UpdateRootDirectories();
+            // or went. It runs through the dispatcher, on the thread that reads the list, so two
+            // rescans never run at once.
+            LantavoDispatcherHelper.RunNormalPriorityAsync(UpdateRootDirectories);
         }
 
         /// <summary>
@@ -197,7 +198,7 @@ namespace De.Lantavo.Client.Common
         internal void USBEventArrived_Deletion(object sender, EventArrivedEventArgs e)
         {
             // A removal triggers the same full rescan as an insertion.
-            UpdateRootDirectories();
+            LantavoDispatcherHelper.RunNormalPriorityAsync(UpdateRootDirectories);
         }
 
         #endregion

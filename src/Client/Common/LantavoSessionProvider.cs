@@ -211,9 +211,13 @@ namespace De.Lantavo.Client.Common {
 
         [LantavoTraceEntryExit]
         private static bool AreSessionTokensEqual(byte[] sessionTokenOne, byte[] sessionTokenTwo) {
-            // A null calculated token makes SequenceEqual throw; the caller only reaches here
-            // after the salt was validated.
-            return sessionTokenOne.SequenceEqual(sessionTokenTwo);
+            // Every byte is compared, so the time taken doesn't show where the tokens differ.
+            // A null token throws; the caller only reaches here after the salt was validated.
+            int difference = sessionTokenOne.Length ^ sessionTokenTwo.Length;
+            for (int i = 0; i < sessionTokenOne.Length && i < sessionTokenTwo.Length; i++) {
+                difference |= sessionTokenOne[i] ^ sessionTokenTwo[i];
+            }
+            return difference == 0;
         }
 
         #endregion // Private Helper
