@@ -32,6 +32,33 @@ namespace De.Lantavo.Client.Common.Tests {
         }
 
         [Fact]
+        public void PowerSaveTimerReset_AfterAWakeRequestThatFailed_OrWasPendingAtLogOff_WakesAgain() {
+            using (var server = new LantavoServerStubFixture()) {
+                server.Service.PrinterPowerState = LantavoPrinterPowerState.PowerSave;
+                var client = server.CreateClient();
+                var controller = new LantavoPowerSaveController(client.CommunicationContext, client.ChangesManager, client.ConnectionController);
+                client.SetHandlers(powerManagementController: controller);
+                client.LogOn();
+
+                // The channel is gone while the client still counts as logged on: the wake request fails.
+                var channel = client.CommunicationContext.Service;
+                client.CommunicationContext.Service = null;
+                controller.PowerSaveTimerReset();
+                client.CommunicationContext.Service = channel;
+                controller.PowerSaveTimerReset();
+                Assert.Equal(new[] { LantavoPrinterPowerState.Ready }, server.Service.PowerStateRequests.ToArray());
+                Assert.True(LantavoServerStubFixture.WaitUntil(() => controller.PrinterPowerState == LantavoPrinterPowerState.Ready));
+
+                // Log off with the request pending; the printer falls asleep meanwhile; after the log on activity wakes it.
+                client.ConnectionController.LogOff();
+                server.Service.PrinterPowerState = LantavoPrinterPowerState.PowerSave;
+                client.LogOn();
+                controller.PowerSaveTimerReset();
+                Assert.Equal(new[] { LantavoPrinterPowerState.Ready, LantavoPrinterPowerState.Ready }, server.Service.PowerStateRequests.ToArray());
+            }
+        }
+
+        [Fact]
         public void PowerSaveTimerReset_WhileLoggedOff_IsDoneAfterTheLogOn() {
             using (var server = new LantavoServerStubFixture()) {
                 server.Service.PrinterPowerState = LantavoPrinterPowerState.PowerSave;

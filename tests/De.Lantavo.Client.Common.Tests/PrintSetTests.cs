@@ -76,6 +76,9 @@ namespace De.Lantavo.Client.Common.Tests {
                 var context = new TimingOutContext(client.CommunicationContext);
                 var controller = new LantavoPrintSetController(context);
                 client.LogOn();
+                // A status sent at once that times out is kept as well.
+                context.TimeOutNextCall = true;
+                controller.UpdateJobObjectStatus(3, LantavoProcessingStatuses.Done, null);
                 controller.StartCollectUpdateJobObjectStatus();
                 controller.UpdateJobObjectStatus(1, LantavoProcessingStatuses.Done, null);
 
@@ -85,7 +88,7 @@ namespace De.Lantavo.Client.Common.Tests {
                 controller.UpdateJobObjectStatus(2, LantavoProcessingStatuses.Done, null);
                 controller.FinishCollectUpdateJobObjectStatus();
 
-                Assert.Equal(new[] { 1L, 2L }, server.Service.JobObjectStatusUpdates.Single().Select(x => x.Item1));
+                Assert.Equal(new[] { 3L, 1L, 2L }, server.Service.JobObjectStatusUpdates.Single().Select(x => x.Item1));
             }
         }
 

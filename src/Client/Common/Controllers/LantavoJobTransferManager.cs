@@ -109,7 +109,8 @@ namespace De.Lantavo.Client.Common.Controllers
            
             // Set before the request goes out, so observers already see the pending state if
             // callbacks arrive during the request.
-            DownloadPending = fingerPrints.Any();
+            // Outstanding downloads of earlier jobs keep it set.
+            DownloadPending = fingerPrints.Any() || DownloadPending;
             foreach (var fingerPrint in fingerPrints)
             {
                 // Placeholder until GetDownloadPath supplies the real temp path.

@@ -456,10 +456,10 @@ namespace De.Lantavo.Client.Common.Controllers
 
         /// <summary>
         /// Maps request id to the caller's callback and the time of the request. Entries are added
-        /// but never removed in this class, and the plain Dictionary is written from the caller's
+        /// and removed when their response or error arrives; the dictionary is written from the caller's
         /// thread and read from service callbacks.
         /// </summary>
-        private Dictionary<Guid, Tuple<Action<IEnumerable<LantavoMailboxObject>, LantavoMailboxException>, DateTime>> _requestIdToCallbackDictionary = new Dictionary<Guid, Tuple<Action<IEnumerable<LantavoMailboxObject>, LantavoMailboxException>, DateTime>>();
+        private ConcurrentDictionary<Guid, Tuple<Action<IEnumerable<LantavoMailboxObject>, LantavoMailboxException>, DateTime>> _requestIdToCallbackDictionary = new ConcurrentDictionary<Guid, Tuple<Action<IEnumerable<LantavoMailboxObject>, LantavoMailboxException>, DateTime>>();
 
         public void GetRootObjectForMailboxRoot(int mailboxId, Action<IEnumerable<LantavoMailboxObject>, LantavoMailboxException> updateCallback)
         {
@@ -468,8 +468,8 @@ namespace De.Lantavo.Client.Common.Controllers
 
             var request = new LantavoMailboxRequest(LantavoMailboxRequestType.GetRoot, sourceMbo);
 
-            // Add throws on a duplicate key, so each request must carry a fresh RequestId.
-            _requestIdToCallbackDictionary.Add(request.RequestId, new Tuple<Action<IEnumerable<LantavoMailboxObject>, LantavoMailboxException>, DateTime>(updateCallback, DateTime.Now));
+            // Each request carries a fresh RequestId, so TryAdd always adds.
+            _requestIdToCallbackDictionary.TryAdd(request.RequestId, new Tuple<Action<IEnumerable<LantavoMailboxObject>, LantavoMailboxException>, DateTime>(updateCallback, DateTime.Now));
             Task.Factory.StartNew(() =>
             {
                 CommunicationContext.Execute(service => service.ServiceMailboxRequest(request), "service.ServiceMailboxRequest(request)");
@@ -492,7 +492,7 @@ namespace De.Lantavo.Client.Common.Controllers
                 }
             }
 
-            _requestIdToCallbackDictionary.Add(request.RequestId, new Tuple<Action<IEnumerable<LantavoMailboxObject>, LantavoMailboxException>, DateTime>(updateCallback, DateTime.Now));
+            _requestIdToCallbackDictionary.TryAdd(request.RequestId, new Tuple<Action<IEnumerable<LantavoMailboxObject>, LantavoMailboxException>, DateTime>(updateCallback, DateTime.Now));
             Task.Factory.StartNew(() =>
             {
                 CommunicationContext.Execute(service => service.ServiceMailboxRequest(request), "service.ServiceMailboxRequest(request)");
@@ -649,7 +649,7 @@ namespace De.Lantavo.Client.Common.Controllers
             // Requests started through GetRootObjectForMailboxRoot or GetChildrenForMailboxObject
             // carry their own callback; all other responses go through the per-helper path keyed
             // in _mailboxRequestCatalog.
-            if(_requestIdToCallbackDictionary.TryGetValue(requestId, out var tuple))
+            if(_requestIdToCallbackDictionary.TryRemove(requestId, out var tuple))
             {
                 var callback = tuple.Item1;
                 if (callback != null)
@@ -767,7 +767,7 @@ namespace De.Lantavo.Client.Common.Controllers
                 return;
             }
 
-            if(_requestIdToCallbackDictionary.TryGetValue(requestId, out var tuple))
+            if(_requestIdToCallbackDictionary.TryRemove(requestId, out var tuple))
             {
                 var callback = tuple.Item1;
                 if (callback != null)
@@ -789,13 +789,13 @@ namespace De.Lantavo.Client.Common.Controllers
 
                 if (request != null)
                 {
-                    if (request.SourceMailboxObject != null)
+                    if (request.SourceMailboxObject != null || request.TestPathObject != null)
                     {
-                        mailboxInfo = AllMailboxes.FirstOrDefault(x => x.Id == request.SourceMailboxObject.MailboxId);
+                        mailboxInfo = AllMailboxes.FirstOrDefault(x => x.Id == (request.SourceMailboxObject?.MailboxId ?? request.TestPathObject.MailboxId));
                         if (mailboxInfo != null)
                         {
-                            // Only requests with a source mailbox object mark the mailbox as
-                            // NotConnected; TestPath requests leave its state as it was.
+                            // The mailbox of a failed request is marked as NotConnected, for
+                            // TestPath requests as well, so none stays Checking.
                             LantavoDispatcherHelper.RunNormalPriorityAsync(() => mailboxInfo.LastValidState = LantavoMailboxConnectionStatus.NotConnected);
                         }
                     }

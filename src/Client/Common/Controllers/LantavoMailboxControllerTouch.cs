@@ -308,7 +308,9 @@ namespace De.Lantavo.Client.Common.Controllers
             }
             // The mailbox is looked up through the directory's MailboxId when a directory is
             // given, and otherwise the passed mailbox is used.
-            var mailboxInfo = directory != null ? AllMailboxes.FirstOrDefault(x => x.Id == directory.MailboxId) : mailbox;
+            // Every removable drive has the same Id, so a local one must also be the drive (its
+            // DisplayName) that the directory lies on.
+            var mailboxInfo = directory != null ? AllMailboxes.FirstOrDefault(x => x.Id == directory.MailboxId && (!x.IsLocal || directory.FullPath?.StartsWith(x.DisplayName, StringComparison.OrdinalIgnoreCase) == true)) : mailbox;
             if (mailboxInfo == null)
             {
                 LantavoTracer.TraceError("Trying to change directory for mailbox {0} not in AllMailboxes list", directory.MailboxId);
@@ -369,7 +371,8 @@ namespace De.Lantavo.Client.Common.Controllers
             {
                 throw new ArgumentNullException("testPathObject");
             }
-            var mailboxInfo = AllMailboxes.FirstOrDefault(x => x.Id == testPathObject.MailboxId);
+            // As for directories, a local mailbox must also be the drive the destination folder lies on.
+            var mailboxInfo = AllMailboxes.FirstOrDefault(x => x.Id == testPathObject.MailboxId && (!x.IsLocal || testPathObject.FileDestinationFolder?.StartsWith(x.DisplayName, StringComparison.OrdinalIgnoreCase) == true));
             if (mailboxInfo == null)
             {
                 LantavoTracer.TraceError("Trying to find mailbox with Id {0} wasn't successful", testPathObject.MailboxId);

@@ -157,6 +157,7 @@ namespace De.Lantavo.Client.Common.Controllers
 					// None means the state is unknown. The next timer reset then asks the server
 					// again before deciding anything.
 					this.PrinterPowerState = LantavoPrinterPowerState.None;
+					this._printerPowerStateRequested = LantavoPrinterPowerState.None;
 				}
 			}
 			catch (Exception exception)
@@ -181,6 +182,7 @@ namespace De.Lantavo.Client.Common.Controllers
 					// After log off the cached state can go stale, so it is reset to unknown for
 					// the same reason as on a failed log off.
 					this.PrinterPowerState = LantavoPrinterPowerState.None;
+					this._printerPowerStateRequested = LantavoPrinterPowerState.None;
 				}
 			}
 			catch (Exception exception)
@@ -205,10 +207,11 @@ namespace De.Lantavo.Client.Common.Controllers
 					// Refreshes the power state first, so that a deferred reset afterwards sees
 					// the real server state and not None.
 					this.PrinterPowerState = this.ServiceGetPrinterPowerState();
-					// The flag is set only when a reset came in while logged off. It is never
-					// cleared here, so every later log on repeats the deferred reset.
+					// The flag is set only when a reset came in while logged off. It is cleared
+					// here, so only the next log on repeats the deferred reset.
 					if (_recallPowerSaveTimerResetAfterLogOn)
 					{
+						_recallPowerSaveTimerResetAfterLogOn = false;
 						this.PowerSaveTimerResetInternal();
 					}
 				}
@@ -369,6 +372,8 @@ namespace De.Lantavo.Client.Common.Controllers
 			catch (System.InvalidOperationException e)
 			{
 				LantavoTracer.TraceException(e);
+				// A wake request that was not sent is not pending, so the next activity sends it again.
+				this._printerPowerStateRequested = LantavoPrinterPowerState.None;
 			}
 		}
 

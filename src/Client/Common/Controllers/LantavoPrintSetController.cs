@@ -171,6 +171,9 @@ namespace De.Lantavo.Client.Common.Controllers
 					catch (TimeoutException timeoutException)
 					{
 						LantavoTracer.TraceException(timeoutException);
+						// Kept as after a timed out finish: collection mode starts with this status,
+						// and the next finish sends it.
+						this._collectedUpdateJobObjectStatuses = new Dictionary<long, Tuple<LantavoProcessingStatuses, DateTime?>> { { printObjectId, new Tuple<LantavoProcessingStatuses, DateTime?>(status, finishedAt) } };
 					}
 				}
 			}
