@@ -70,13 +70,13 @@ namespace De.Lantavo.Client.Common.Tests {
         }
 
         [Fact]
-        public void FinishCollect_AfterATimeout_KeepsTheStatusesForTheNextFinish() {
+        public void StatusesThatTimedOut_AreSentWithTheNextFinishOrStatus() {
             using (var server = new LantavoServerStubFixture()) {
                 var client = server.CreateClient();
                 var context = new TimingOutContext(client.CommunicationContext);
                 var controller = new LantavoPrintSetController(context);
                 client.LogOn();
-                // A status sent at once that times out is kept as well.
+                // A status sent at once that times out goes into the next collection.
                 context.TimeOutNextCall = true;
                 controller.UpdateJobObjectStatus(3, LantavoProcessingStatuses.Done, null);
                 controller.StartCollectUpdateJobObjectStatus();
@@ -89,6 +89,12 @@ namespace De.Lantavo.Client.Common.Tests {
                 controller.FinishCollectUpdateJobObjectStatus();
 
                 Assert.Equal(new[] { 3L, 1L, 2L }, server.Service.JobObjectStatusUpdates.Single().Select(x => x.Item1));
+
+                // Outside collection mode it goes along with the next status.
+                context.TimeOutNextCall = true;
+                controller.UpdateJobObjectStatus(4, LantavoProcessingStatuses.Aborted, null);
+                controller.UpdateJobObjectStatus(5, LantavoProcessingStatuses.Done, null);
+                Assert.Equal(new[] { 4L, 5L }, server.Service.JobObjectStatusUpdates.Last().Select(x => x.Item1));
             }
         }
 

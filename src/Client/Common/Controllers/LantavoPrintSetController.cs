@@ -29,6 +29,11 @@ namespace De.Lantavo.Client.Common.Controllers
 		private Dictionary<long, Tuple<LantavoProcessingStatuses, DateTime?>> _collectedUpdateJobObjectStatuses;
 
 		/// <summary>
+		/// Job status updates sent at once whose transfer timed out. They go along with the next status sent or collected.
+		/// </summary>
+		private Dictionary<long, Tuple<LantavoProcessingStatuses, DateTime?>> _unsentUpdateJobObjectStatuses = new Dictionary<long, Tuple<LantavoProcessingStatuses, DateTime?>>();
+
+		/// <summary>
 		/// object for synchronizing job object status updates
 		/// </summary>
 		private object _collectedUpdateJobObjectStatusesLock = new object();
@@ -157,23 +162,22 @@ namespace De.Lantavo.Client.Common.Controllers
 				}
 				else
 				{
-					// Outside collection mode, each status is sent immediately as a single-element
-					// bulk list.
+					// Outside collection mode, each status is sent immediately as a bulk list, with
+					// the earlier ones whose transfer timed out.
 					try
 					{
 						// Avoid lost printobject status changes, because transfer of all status changes is crucial for server.
-						var changes = new List<Tuple<long, Tuple<LantavoProcessingStatuses, DateTime?>>>();
+						var changes = this._unsentUpdateJobObjectStatuses.Where(x => x.Key != printObjectId).Select(x => new Tuple<long, Tuple<LantavoProcessingStatuses, DateTime?>>(x.Key, x.Value)).ToList();
 						changes.Add(new Tuple<long, Tuple<LantavoProcessingStatuses, DateTime?>>(printObjectId, new Tuple<LantavoProcessingStatuses, DateTime?>(status, finishedAt)));
 
 						this.CommunicationContext.Execute(service => service.ServiceUpdateJobObjectStatus(changes),
 							"service.ServiceUpdateJobObjectStatus(printObjectId, status)", "UpdateJobObjectStatus");
+						this._unsentUpdateJobObjectStatuses.Clear();
 					}
 					catch (TimeoutException timeoutException)
 					{
 						LantavoTracer.TraceException(timeoutException);
-						// Kept as after a timed out finish: collection mode starts with this status,
-						// and the next finish sends it.
-						this._collectedUpdateJobObjectStatuses = new Dictionary<long, Tuple<LantavoProcessingStatuses, DateTime?>> { { printObjectId, new Tuple<LantavoProcessingStatuses, DateTime?>(status, finishedAt) } };
+						this._unsentUpdateJobObjectStatuses[printObjectId] = new Tuple<LantavoProcessingStatuses, DateTime?>(status, finishedAt);
 					}
 				}
 			}
@@ -188,7 +192,8 @@ namespace De.Lantavo.Client.Common.Controllers
 				// are not lost.
 				if (this._collectedUpdateJobObjectStatuses == null)
 				{
-					this._collectedUpdateJobObjectStatuses = new Dictionary<long, Tuple<LantavoProcessingStatuses, DateTime?>>();
+					this._collectedUpdateJobObjectStatuses = new Dictionary<long, Tuple<LantavoProcessingStatuses, DateTime?>>(this._unsentUpdateJobObjectStatuses);
+					this._unsentUpdateJobObjectStatuses.Clear();
 				}
 			}
 		}
