@@ -358,10 +358,18 @@ namespace De.Lantavo.Client.Common
                             {
                                 exception.GetType(); // to avoid Visual Studio hints
                             }
+                            catch (UnauthorizedAccessException exception)
+                            {
+                                exception.GetType(); // to avoid Visual Studio hints
+                            }
                         }
                     }
                 }
                 catch (SecurityException exception)
+                {
+                    exception.GetType(); // to avoid Visual Studio hints
+                }
+                catch (UnauthorizedAccessException exception)
                 {
                     exception.GetType(); // to avoid Visual Studio hints
                 }
@@ -427,9 +435,10 @@ namespace De.Lantavo.Client.Common
                 }
                 catch (Exception exception)
                 {
-                    // If the lock was never acquired, this release can throw. The exception is not
-                    // caught in this handler.
-                    _previewLockCatalog.ReleaseLock(requestCard.PreviewIdentifier);
+                    // The card is finished as not ready, as when the preview is not available. This
+                    // removes it from the catalog and releases the lock; a card that was never
+                    // added, or was finished meanwhile, releases nothing.
+                    Task.Factory.StartNew(() => FinishPreviewRequest(requestCard, false));
                     LantavoTracer.TraceException(exception);
                 }
             });
@@ -465,7 +474,7 @@ namespace De.Lantavo.Client.Common
                 }
                 catch (Exception exception)
                 {
-                    _previewLockCatalog.ReleaseLock(requestCard.PreviewIdentifier);
+                    Task.Factory.StartNew(() => FinishPreviewRequest(requestCard, false));
                     LantavoTracer.TraceException(exception);
                 }
             });
@@ -626,6 +635,11 @@ namespace De.Lantavo.Client.Common
                 {
                     LantavoTracer.TraceException(exception);
                 }
+                finally
+                {
+                    // Each resource access makes a new bitmap, so it is disposed once saved.
+                    image.Dispose();
+                }
             }
             // The check is repeated so that a failed save still counts as success if another
             // writer created the file meanwhile.
@@ -673,6 +687,11 @@ namespace De.Lantavo.Client.Common
                 {
                     LantavoTracer.TraceException(exception);
                 }
+                finally
+                {
+                    // Each resource access makes a new bitmap, so it is disposed once saved.
+                    image.Dispose();
+                }
             }
             if (File.Exists(errorPreviewPath))
             {
@@ -718,13 +737,18 @@ namespace De.Lantavo.Client.Common
 
         private bool RequestPreviewFromLocalGraphicsEngine(Guid customId, LantavoFileDetail fileDetail, int pageIndex, LantavoStandardPreviewSize standardPreviewSize)
         {
+            // The provider is read once. If the controller has set it to null since RequestPreview
+            // chose the local engine, the request falls back to the proxy.
+            ILantavoGraphicsEngineProvider graphicsEngineProvider = _graphicsEngineProvider;
+            if (graphicsEngineProvider == null)
+                return _previewProxy.RequestPreviewTransfer(fileDetail.HashCode, pageIndex, standardPreviewSize, customId);
             LantavoClientPreviewManagerRequestCard requestCard;
             if (TryGetRequestCard(customId, out requestCard))
             {
                 // The card must already be in the catalog, which the caller guarantees. If it is
                 // missing, nothing is started, yet true is returned, and the request is never
                 // finished.
-                _graphicsEngineProvider.CreatePreview(customId, fileDetail, pageIndex, requestCard.PreviewPath, standardPreviewSize,
+                graphicsEngineProvider.CreatePreview(customId, fileDetail, pageIndex, requestCard.PreviewPath, standardPreviewSize,
                                                       success => FinishPreviewRequest(requestCard, success));
             }
             return true;
@@ -739,6 +763,11 @@ namespace De.Lantavo.Client.Common
                 LantavoClientPreviewTileManagerRequestCard requestCard;
                 if (TryGetTileRequestCard(customId, out requestCard))
                 {
+                    // As for page previews, a provider set to null meanwhile sends the request to the proxy.
+                    ILantavoGraphicsEngineProvider graphicsEngineProvider = _graphicsEngineProvider;
+                    if (graphicsEngineProvider == null)
+                        return _previewProxy.RequestTilePreviewTransfer(fileDetail.HashCode, pageIndex, requestCard.TilesWithCallbacks.Select(x => x.GffPreviewTile),
+                                                                        previewSizeWithScaling, customId, filterContainer);
                     foreach (var tileWithCallback in requestCard.TilesWithCallbacks)
                     {
                         try
@@ -756,7 +785,7 @@ namespace De.Lantavo.Client.Common
                         }
                     }
 
-                    _graphicsEngineProvider.CreateTilePreview(customId, fileDetail, pageIndex,
+                    graphicsEngineProvider.CreateTilePreview(customId, fileDetail, pageIndex,
                                                               requestCard.TilesWithCallbacks.Select(x => x.GffPreviewTile), previewSizeWithScaling,
                                                               filterContainer, success => FinishPreviewRequest(requestCard, success));
                 }
@@ -771,16 +800,14 @@ namespace De.Lantavo.Client.Common
 
         private void CancelPreviewRequest(IEnumerable<Guid> requestIds)
         {
-            // Cancellation goes to the local engine whenever one exists, even for requests that
-            // were sent to the server.
-            if (_graphicsEngineProvider != null)
+            // Cancellation goes to the local engine whenever one exists, and always to the proxy,
+            // because pixel-sized previews and previews the engine cannot make were sent to the server.
+            ILantavoGraphicsEngineProvider graphicsEngineProvider = _graphicsEngineProvider;
+            if (graphicsEngineProvider != null)
             {
-                _graphicsEngineProvider.CancelPreviewCreation(requestIds);
+                graphicsEngineProvider.CancelPreviewCreation(requestIds);
             }
-            else
-            {
-                _previewProxy.CancelPreviewCreation(requestIds);
-            }
+            _previewProxy.CancelPreviewCreation(requestIds);
         }
 
         [LantavoTraceEntryExit]

@@ -395,6 +395,9 @@ namespace De.Lantavo.Client.Common {
                 Timer timer = sender as Timer;
                 if(timer != null) {
                     Guid timerCustomId = Guid.Empty;
+                    // The filter containers are locked before the queues, in the same order as
+                    // InitializeManagerFor, because a view can be added or removed meanwhile.
+                    lock(_idToFilterContainer)
                     lock(_queueLock) {
                         _queueTimers.TryGetKey(timer, out timerCustomId);
                         if(timerCustomId != Guid.Empty) {
@@ -552,7 +555,7 @@ namespace De.Lantavo.Client.Common {
                             LantavoTracer.TraceInfo("Source file for the file details {0} has been downloaded.", fileDetail.OriginalFileName);
                             IEnumerable<Guid> customIds = null;
                             lock(_idToFilterContainer) {
-                                customIds = _idToFilterContainer.Where(x => x.Value.JobFile.FileDetail == fileDetail).Select(x => x.Key);
+                                customIds = _idToFilterContainer.Where(x => x.Value.JobFile.FileDetail == fileDetail).Select(x => x.Key).ToList();
                                 lock(_queueLock) {
                                     Timer timer;
                                     foreach(Guid customId in customIds) {
@@ -636,6 +639,11 @@ namespace De.Lantavo.Client.Common {
 
                     lock(_pendingRequests) {
                         _pendingRequests.TryGetValue(customId, out requestList);
+                        // A view invalidated after the obsolete check above, or longer ago than
+                        // the obsolete time-out, has no pending list any more.
+                        if(requestList == null) {
+                            return;
+                        }
                         LantavoGffPreviewTileWithCallback removeItem = requestList.FirstOrDefault(x => String.Equals(x.GffPreviewTile.OutputFileName, outputFilePath));
                         if(!requestList.Remove(removeItem)) {
                             LantavoTracer.TraceWarning("Couldn't remove pending request list for {0}", tilePreviewIdentifier);
