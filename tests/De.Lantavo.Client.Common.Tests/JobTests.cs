@@ -73,6 +73,56 @@ namespace De.Lantavo.Client.Common.Tests {
         }
 
         [Fact]
+        public void SingleFileHandler_WithoutHostPrinter_SubmitsTheFileWithoutTargetAndMedium() {
+            using (var server = new LantavoServerStubFixture()) {
+                server.Service.Targets.RemoveAll(x => x.IsHostPrinter);
+                var (client, jobs) = LogOn(server);
+                var handler = new LantavoSingleFileJobHandlerForHostPrinter(new LantavoTargetController(client.CommunicationContext), jobs,
+                    new LantavoUserAccountingController(), new LantavoMediaInfoController(client.CommunicationContext)) {
+                    FileName = CreateImage(server, "poster.png", ImageFormat.Png, Color.Red), MediaId = 10, PrintModeTags = new List<int> { 1 }
+                };
+
+                Assert.True(RunToEnd(handler.StartFileUpload, h => handler.JobSubmitFinished += h, h => handler.JobNotAuthenticated += h));
+
+                var file = server.Service.SubmittedJobs.Single().JobItem.JobFiles.Single();
+                Assert.Equal((null, null, LantavoColorMode.Color), (file.UnitaryTarget, file.UnitaryMediaInfoSubset, file.UnitaryPrintQualitySetting.ColorMode));
+            }
+        }
+
+        [Theory]
+        [InlineData(false, "not logged on")]
+        [InlineData(true, "not logged on")]
+        [InlineData(false, "no print mode tags")]
+        [InlineData(true, "no print mode tags")]
+        [InlineData(true, "missing file")]
+        public void Handlers_AddingTheFileOrApplyingTheSettingsFails_CancelAndDeleteTheFile(bool multiFile, string failure) {
+            using (var server = new LantavoServerStubFixture()) {
+                var client = server.CreateClient();
+                var jobs = new LantavoJobItemsController(client.CommunicationContext, true);
+                client.SetHandlers(jobItemsController: jobs);
+                if (failure != "not logged on") {
+                    client.LogOn();
+                }
+
+                var path = failure == "missing file" ? Path.Combine(server.DataFolder, "missing.png") : CreateImage(server, "poster.png", ImageFormat.Png, Color.Red);
+                var targets = new LantavoTargetController(client.CommunicationContext);
+                var media = new LantavoMediaInfoController(client.CommunicationContext);
+                if (multiFile) {
+                    var handler = new LantavoMultiFileJobHandlerForHostPrinter(targets, jobs, new LantavoUserAccountingController(), media) { MediaId = 10, DeleteFileAfterUpload = true };
+                    handler.FileNames.Add(path);
+                    Assert.False(RunToEnd(handler.StartFileUpload, h => handler.JobSubmitFinished += h, h => handler.JobNotAuthenticated += h));
+                } else {
+                    var handler = new LantavoSingleFileJobHandlerForHostPrinter(targets, jobs, new LantavoUserAccountingController(), media) { FileName = path, MediaId = 10, DeleteFileAfterUpload = true };
+                    Assert.False(RunToEnd(handler.StartFileUpload, h => handler.JobSubmitFinished += h, h => handler.JobNotAuthenticated += h));
+                }
+
+                Assert.Empty(server.Service.SubmittedJobs);
+                Assert.Empty(jobs.JobItems);
+                Assert.True(LantavoServerStubFixture.WaitUntil(() => !File.Exists(path)));
+            }
+        }
+
+        [Fact]
         public void SingleFileHandler_MissingFile_ReturnsFalseWithoutJobItem() {
             var jobs = new LantavoJobItemsController(new LantavoStandardCommunicationContext(), true);
             var handler = new LantavoSingleFileJobHandlerForHostPrinter(new LantavoTargetController(null), jobs, new LantavoUserAccountingController(),
@@ -92,7 +142,7 @@ namespace De.Lantavo.Client.Common.Tests {
                 var accounting = new LantavoUserAccountingController { Authentication = new LantavoAuthenticationContainer { AuthenticationToken = token } };
                 var handler = new LantavoMultiFileJobHandlerForHostPrinter(new LantavoTargetController(client.CommunicationContext), jobs, accounting,
                     new LantavoMediaInfoController(client.CommunicationContext)) {
-                    JobName = "Set", JobType = jobType, MediaId = 10, PrintModeTags = new List<int> { 1 }
+                    JobName = "Set", JobType = jobType, MediaId = 10, PrintModeTags = new List<int> { 1 }, TemplateName = "Half size"
                 };
                 handler.FileNames.Add(CreateImage(server, "grey.jpg", ImageFormat.Jpeg, Color.Gray));
                 handler.FileNames.Add(CreateImage(server, "red.png", ImageFormat.Png, Color.Red, PixelFormat.Format8bppIndexed));
@@ -100,10 +150,11 @@ namespace De.Lantavo.Client.Common.Tests {
                 Assert.True(RunToEnd(handler.StartFileUpload, h => handler.JobSubmitFinished += h, h => handler.JobNotAuthenticated += h));
 
                 var job = server.Service.SubmittedJobs.Single();
-                Assert.Equal((LantavoSubmissionMode.SubmitImmediate, token, "Set"), (job.SubmissionMode, job.AuthenticationToken, job.JobItem.JobTitle));
+                Assert.Equal((LantavoSubmissionMode.SubmitImmediate, token, "Set", HalfSizeTemplateId), (job.SubmissionMode, job.AuthenticationToken, job.JobItem.JobTitle, job.JobItem.TemplateId));
                 Assert.Equal(new[] { "grey.jpg", "red.png" }, job.JobItem.JobFiles.OrderBy(x => x.FileIndex).Select(x => Path.GetFileName(x.OriginalFileName)));
-                Assert.Equal(new[] { LantavoColorManagementColorSpace.Monochrome, LantavoColorManagementColorSpace.Color },
-                    job.JobItem.JobFiles.OrderBy(x => x.FileIndex).Select(x => x.UnitaryPrintQualitySetting.ColorManagementColorSpace).ToArray());
+                Assert.Equal(new[] { (LantavoColorMode.Monochrome, LantavoColorManagementColorSpace.Monochrome), (LantavoColorMode.Color, LantavoColorManagementColorSpace.Color) },
+                    job.JobItem.JobFiles.OrderBy(x => x.FileIndex).Select(x => (x.UnitaryPrintQualitySetting.ColorMode, x.UnitaryPrintQualitySetting.ColorManagementColorSpace)).ToArray());
+                // The template was applied once, so the files' own scaling is kept.
                 Assert.All(job.JobItem.JobFiles, file => {
                     Assert.Equal((1L, 10L, 1), (file.UnitaryTarget.Id, file.UnitaryMediaInfoSubset.Identifier.MediaId, file.UnitaryPrintModeSubset.Identifier.TagId));
                     Assert.Equal((LantavoScaleBy.ScaleByPercent, 1.0, LantavoPlacementMode.Fid), (file.UnitaryScalingSetting.ScaleBy, file.UnitaryScalingSetting.Factor, file.UnitaryPlacementSetting.PlacementMode));

@@ -21,8 +21,14 @@ namespace De.Lantavo.Client.Common
 
         /// <summary>
         ///   The inner synchronization lock. Used in methods <see cref = "JobFile_PropertyChanged" />.
+        ///   Also used in <see cref = "JobItem_JobFileCollectionChanged" />.
         /// </summary>
         private readonly object _syncLock = new object();
+
+        /// <summary>
+        ///   Whether the template has been applied to the job. Used in <see cref = "JobFile_PropertyChanged" />.
+        /// </summary>
+        private bool _templateApplied;
 
         /// <summary>
         ///   Controller for the job objects.
@@ -214,10 +220,10 @@ namespace De.Lantavo.Client.Common
                                 if (jobFile.PreparationStatus == LantavoPreparationStatuses.Ready)
                                 {
                                     LantavoJobTemplateSubset template = null;
-                                    // TemplateId equal to JobKey, which both start as Guid.Empty,
-                                    // counts as "no template id", so the id lookup is skipped and
-                                    // only the name lookup below can pick a template.
-                                    if (TemplateId != JobKey)
+                                    // An empty TemplateId counts as "no template id", so the id
+                                    // lookup is skipped and only the name lookup below can pick a
+                                    // template.
+                                    if (TemplateId != Guid.Empty)
                                     {
                                         template =
                                             _jobItemsController.JobTemplateSubsets.FirstOrDefault(
@@ -251,13 +257,16 @@ namespace De.Lantavo.Client.Common
                                         }
                                     }
 
-                                    if (template != null)
+                                    if (template != null && !_templateApplied)
                                     {
                                         // The template is applied to the whole job before
                                         // ApplySettings runs for the file and the job item, so
                                         // values set in ApplySettings are applied after the
                                         // template's values.
+                                        // It is applied once, at the first Ready event, so a later
+                                        // file's Ready event does not overwrite them.
                                         _jobItemsController.ApplyTemplate(JobKey, template.Id, true, false);
+                                        _templateApplied = true;
                                     }
 
                                     this.ApplySettings(jobFile);
@@ -310,6 +319,13 @@ namespace De.Lantavo.Client.Common
                     catch (Exception ex)
                     {
                         LantavoTracer.TraceException(ex);
+
+                        // A job whose settings or submission failed is cancelled, so its end is
+                        // reported. A job already submitted or cancelled is no longer listed.
+                        if (_jobItemsController.JobItems.ContainsKey(this.JobKey))
+                        {
+                            this.CancelJob();
+                        }
                     }
                 }
             }
@@ -329,10 +345,13 @@ namespace De.Lantavo.Client.Common
         {
             if (e != null)
             {
+                // Takes the lock of JobFile_PropertyChanged, so a Ready event of another file cannot
+                // run its "all files ready" check and submit alongside this one.
+                lock (_syncLock)
                 try
                 {
                     LantavoTracer.TraceInfo("JobFileCollectionChanged: Action = {0}", e.Action);
-                    // Only Add is handled. Remove, Replace, Move and Reset are logged and ignored.
+                    // Only Add and Remove are handled. Replace, Move and Reset are logged and ignored.
                     switch (e.Action)
                     {
                         case NotifyCollectionChangedAction.Add:
@@ -346,9 +365,18 @@ namespace De.Lantavo.Client.Common
                                     }
                                 }
 
+                                // Subscribing before the checks below means a file that is still
+                                // preparing is watched from here on: if it becomes Ready meanwhile,
+                                // the check sees it, or its Ready event, which waits for the lock,
+                                // completes the job in JobFile_PropertyChanged.
+                                foreach (var newItem in newItems.Where(x => x.PreparationStatus != LantavoPreparationStatuses.Ready))
+                                {
+                                    newItem.PropertyChanged += JobFile_PropertyChanged;
+                                }
+
                                 // Files that are already Ready when added will never raise a
                                 // PreparationStatus change to Ready. Their settings are applied
-                                // here, while the others are subscribed below.
+                                // here, while the others were subscribed above.
                                 foreach (var jobFile in newItems.Where(x => x.PreparationStatus == LantavoPreparationStatuses.Ready))
                                 {
                                     ApplySettings(jobFile);
@@ -357,8 +385,8 @@ namespace De.Lantavo.Client.Common
                                 var jobFiles = _jobItemsController.JobItems[this.JobKey].JobFiles;
 
                                 // If every file was already Ready on arrival, the job is submitted
-                                // directly. No page check and no TryAuthenticateUser call happen
-                                // on this path, unlike in JobFile_PropertyChanged.
+                                // directly, or cancelled when TryAuthenticateUser fails. No page
+                                // check happens on this path, unlike in JobFile_PropertyChanged.
                                 if (jobFiles.All(x => x.PreparationStatus == LantavoPreparationStatuses.Ready))
                                 {
                                     foreach (var jobFile in jobFiles)
@@ -366,15 +394,35 @@ namespace De.Lantavo.Client.Common
                                         this.ApplySettings(jobFile);
                                     }
 
-                                    this.SubmitJob(this.SubmissionMode);
+                                    this.ApplySettings(_jobItemsController.JobItems[this.JobKey]);
+
+                                    if (TryAuthenticateUser())
+                                    {
+                                        this.SubmitJob(this.SubmissionMode);
+                                    }
+                                    else
+                                    {
+                                        LantavoTracer.TraceWarning("Submitting job not possible: UserAuthentication unsuccessful!");
+                                        this.CancelJob();
+                                    }
                                 }
 
-                                // Subscribing after the submit check means a file that is still
-                                // preparing is watched from here on. Its later Ready event then
-                                // completes the job in JobFile_PropertyChanged.
-                                foreach (var newItem in newItems.Where(x => x.PreparationStatus != LantavoPreparationStatuses.Ready))
+                                break;
+                            }
+
+                        case NotifyCollectionChangedAction.Remove:
+                            {
+                                // A file left out of the job (Excluded) raises no Ready event. Once
+                                // no file is left the job is cancelled; when the remaining files
+                                // are all Ready, the job is completed as on a Ready event.
+                                var jobFiles = _jobItemsController.JobItems[this.JobKey].JobFiles;
+                                if (!jobFiles.Any())
                                 {
-                                    newItem.PropertyChanged += JobFile_PropertyChanged;
+                                    this.CancelJob();
+                                }
+                                else if (jobFiles.All(x => x.PreparationStatus == LantavoPreparationStatuses.Ready))
+                                {
+                                    JobFile_PropertyChanged(jobFiles.First(), new PropertyChangedEventArgs("PreparationStatus"));
                                 }
 
                                 break;
@@ -384,6 +432,13 @@ namespace De.Lantavo.Client.Common
                 catch (Exception ex)
                 {
                     LantavoTracer.TraceException(ex);
+
+                    // A job whose settings or submission failed is cancelled, so its end is
+                    // reported. A job already submitted or cancelled is no longer listed.
+                    if (_jobItemsController.JobItems.ContainsKey(this.JobKey))
+                    {
+                        this.CancelJob();
+                    }
                 }
             }
         }
@@ -435,6 +490,9 @@ namespace De.Lantavo.Client.Common
                 catch (Exception ex)
                 {
                     LantavoTracer.TraceException(ex);
+
+                    // Files that could not be added never become Ready, so the job is cancelled.
+                    this.CancelJob();
                 }
             }
         }

@@ -130,9 +130,9 @@ namespace De.Lantavo.Client.Common {
             LantavoPageDetail pageDetail = jobFile.FileDetail?.PageDetails?.FirstOrDefault();
 
             if (pageDetail != null) {
-                // Only Mixed is copied into the quality setting; any other mode is traced and
-                // leaves the existing color mode unchanged.
-                if (pageDetail.ColorMode == LantavoColorMode.Mixed) {
+                // The detected color mode is copied into the quality setting; a page without one
+                // is traced and leaves the existing color mode unchanged.
+                if (pageDetail.ColorMode != LantavoColorMode.NotSpecified) {
                     jobFile.UnitaryPrintQualitySetting.ColorMode = pageDetail.ColorMode;
                 } else {
                     LantavoTracer.TraceWarning("Unexpected color mode found: {0}.", pageDetail.ColorMode);

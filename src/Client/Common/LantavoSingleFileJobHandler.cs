@@ -56,6 +56,12 @@ namespace De.Lantavo.Client.Common
 		private ILantavoAuthenticationProvider? _authenticationProvider;
 		private LantavoJobItem? _jobItem;
 
+		/// <summary>
+		/// The synchronization lock of <see cref="JobFile_PropertyChanged"/> and <see cref="JobItem_JobFileCollectionChanged"/>,
+		/// so only one of them makes the "all files prepared" check and submits or cancels the job.
+		/// </summary>
+		private readonly object _syncLock = new object();
+
 		#region Public Properties
 
 		#region JobType PBR>
@@ -281,6 +287,7 @@ namespace De.Lantavo.Client.Common
 		[LantavoTraceEntryExit]
 		private void JobFile_PropertyChanged(object Sender, PropertyChangedEventArgs e)
 			{
+			lock (_syncLock)
 			try
 				{
 				// Only PreparationStatus changes matter here; every other property change on the
@@ -293,10 +300,9 @@ namespace De.Lantavo.Client.Common
 						if (jobFile.PreparationStatus == LantavoPreparationStatuses.Prepared)
 							{
 							LantavoJobTemplateSubset? jobTemplateSubset = null;
-							// TemplateId is looked up only when it differs from JobKey, so a
-							// TemplateId equal to JobKey counts as "no id" and falls through to
-							// the name lookup.
-							if (TemplateId != JobKey)
+							// TemplateId is looked up only when it is set, so an empty TemplateId
+							// counts as "no id" and falls through to the name lookup.
+							if (TemplateId != Guid.Empty)
 								{
 								jobTemplateSubset = _jobItemsController!.JobTemplateSubsets.FirstOrDefault(x => x.Id == TemplateId && (x.JobType.HasAny(LantavoJobTypes.TemplateOfSingleJobPartBase)));
 								if (jobTemplateSubset != null)
@@ -388,9 +394,14 @@ namespace De.Lantavo.Client.Common
 				}
 			catch (Exception ex)
 				{
-				// Exceptions are only traced, so a failure here leaves the job neither submitted
-				// nor cancelled and raises no event.
 				LantavoTracer.TraceException(ex);
+
+				// A job whose settings or submission failed is cancelled, so its end is reported.
+				// A job already submitted or cancelled is no longer listed.
+				if (_jobItemsController!.JobItems.ContainsKey(JobKey))
+					{
+					CancelJob();
+					}
 				}
 			}
 		#endregion JobFile_PropertyChanged EH
@@ -405,6 +416,9 @@ namespace De.Lantavo.Client.Common
 		[LantavoTraceEntryExit]
 		private void JobItem_JobFileCollectionChanged(object Sender, NotifyCollectionChangedEventArgs e)
 			{
+			// Takes the lock of JobFile_PropertyChanged, so the file's PreparationStatus change cannot
+			// make the "all files prepared" check and submit alongside this one.
+			lock (_syncLock)
 			try
 				{
 				LantavoTracer.TraceInfo("JobFileCollectionChanged: Action = {0}", e.Action);
@@ -422,6 +436,16 @@ namespace De.Lantavo.Client.Common
 								}
 							}
 
+						// Only files still preparing are watched; their handler continues the
+						// workflow once they reach Prepared.
+						// They are watched before the check below, so one that is prepared
+						// meanwhile is seen by the check or by its handler, which waits for the lock.
+						var notPreparedJobFile = newJobFiles.Where(x => x.PreparationStatus != LantavoPreparationStatuses.Prepared);
+						foreach (LantavoJobFile jobFile in notPreparedJobFile)
+							{
+							((INotifyPropertyChanged)jobFile).PropertyChanged += JobFile_PropertyChanged;
+							}
+
 						// Files already prepared when added get their settings now, because no
 						// later PreparationStatus change will reach them.
 						var preparedJobFile = newJobFiles.Where(x => x.PreparationStatus == LantavoPreparationStatuses.Prepared);
@@ -431,22 +455,22 @@ namespace De.Lantavo.Client.Common
 							}
 
 						// When everything is already prepared on arrival, the job is submitted
-						// straight away; this path skips template, user and page checks done in
-						// JobFile_PropertyChanged.
+						// straight away, or cancelled when TryAuthenticateUser fails; this path
+						// skips template, user and page checks done in JobFile_PropertyChanged.
 						if (_jobItemsController!.JobItems[JobKey].JobFiles.All(x => x.PreparationStatus == LantavoPreparationStatuses.Prepared))
 							{
 							ApplySettings(_jobItemsController.JobItems[JobKey]);
 
-							// Kick an job Submit or let the user interact
-							SubmitJob(SubmissionMode);
-							}
-
-						// Only files still preparing are watched; their handler continues the
-						// workflow once they reach Prepared.
-						var notPreparedJobFile = newJobFiles.Where(x => x.PreparationStatus != LantavoPreparationStatuses.Prepared);
-						foreach (LantavoJobFile jobFile in notPreparedJobFile)
-							{
-							((INotifyPropertyChanged)jobFile).PropertyChanged += JobFile_PropertyChanged;
+							if (TryAuthenticateUser())
+								{
+								// Kick an job Submit or let the user interact
+								SubmitJob(SubmissionMode);
+								}
+							else
+								{
+								LantavoTracer.TraceWarning("Submitting job not possible: UserAuthentication unsuccessful!");
+								CancelJob();
+								}
 							}
 						}
 
@@ -466,6 +490,13 @@ namespace De.Lantavo.Client.Common
 			catch (Exception ex)
 				{
 				LantavoTracer.TraceException(ex);
+
+				// A job whose settings or submission failed is cancelled, so its end is reported.
+				// A job already submitted or cancelled is no longer listed.
+				if (_jobItemsController!.JobItems.ContainsKey(JobKey))
+					{
+					CancelJob();
+					}
 				}
 			}
 		#endregion JobItem_JobFileCollectionChanged EH
@@ -504,6 +535,9 @@ namespace De.Lantavo.Client.Common
 			catch (Exception ex)
 				{
 				LantavoTracer.TraceException(ex);
+
+				// A file that could not be added never becomes prepared, so the job is cancelled.
+				CancelJob();
 				}
 			}
 		#endregion JobItemsController_JobItemChanged EH

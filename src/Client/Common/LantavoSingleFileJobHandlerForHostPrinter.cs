@@ -92,6 +92,7 @@ namespace De.Lantavo.Client.Common
 				}
 
 			// A missing host printer is only traced; processing continues with a null target.
+			// The media lookup below is then skipped.
 			ILantavoTarget? target = _targetController.HostPrinter;
 
 			if (target == null)
@@ -113,7 +114,7 @@ namespace De.Lantavo.Client.Common
 			if (pageDetail != null)
 				{
 				// set ColorMode
-				if (pageDetail.ColorMode == LantavoColorMode.Color)
+				if (pageDetail.ColorMode != LantavoColorMode.NotSpecified)
 					{
 					jobFile.UnitaryPrintQualitySetting.ColorMode = pageDetail.ColorMode;
 					}
@@ -154,7 +155,7 @@ namespace De.Lantavo.Client.Common
 				}
 
 			// define media attributes
-			LantavoMediaInfoSubset? mediaInfoSubset = _mediaInfoSubsetProvider?.GetMediaInfoSubsetsForTarget(target.Id)?.FirstOrDefault(x => x.Identifier.MediaId == this.MediaId || (x.MediaType.MediaTypeParameter == MediaTypeParameter && x.MediaType.MediaSubTypeParameter == MediaSubTypeParameter));
+			LantavoMediaInfoSubset? mediaInfoSubset = (target != null ? _mediaInfoSubsetProvider?.GetMediaInfoSubsetsForTarget(target.Id) : null)?.FirstOrDefault(x => x.Identifier.MediaId == this.MediaId || (x.MediaType.MediaTypeParameter == MediaTypeParameter && x.MediaType.MediaSubTypeParameter == MediaSubTypeParameter));
 			if (mediaInfoSubset != null)
 				{
 				jobFile.UnitaryMediaInfoSubset = mediaInfoSubset;
