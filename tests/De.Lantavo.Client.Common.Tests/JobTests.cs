@@ -97,12 +97,7 @@ namespace De.Lantavo.Client.Common.Tests {
         [InlineData(true, "missing file")]
         public void Handlers_AddingTheFileOrApplyingTheSettingsFails_CancelAndDeleteTheFile(bool multiFile, string failure) {
             using (var server = new LantavoServerStubFixture()) {
-                var client = server.CreateClient();
-                var jobs = new LantavoJobItemsController(client.CommunicationContext, true);
-                client.SetHandlers(jobItemsController: jobs);
-                if (failure != "not logged on") {
-                    client.LogOn();
-                }
+                var (client, jobs) = LogOn(server, failure != "not logged on");
 
                 var path = failure == "missing file" ? Path.Combine(server.DataFolder, "missing.png") : CreateImage(server, "poster.png", ImageFormat.Png, Color.Red);
                 var targets = new LantavoTargetController(client.CommunicationContext);
@@ -224,11 +219,14 @@ namespace De.Lantavo.Client.Common.Tests {
             }
         }
 
-        private static (LantavoStubClient Client, LantavoJobItemsController Jobs) LogOn(LantavoServerStubFixture server) {
+        private static (LantavoStubClient Client, LantavoJobItemsController Jobs) LogOn(LantavoServerStubFixture server, bool logOn = true) {
             var client = server.CreateClient();
             var jobs = new LantavoJobItemsController(client.CommunicationContext, true);
             client.SetHandlers(jobItemsController: jobs);
-            client.LogOn();
+            if (logOn) {
+                client.LogOn();
+            }
+
             return (client, jobs);
         }
 

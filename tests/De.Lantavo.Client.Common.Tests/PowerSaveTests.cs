@@ -11,9 +11,7 @@ namespace De.Lantavo.Client.Common.Tests {
         public void PowerSaveTimerReset_WakesAPowerSavingPrinterOnce_AndTheServerCallbackSetsTheState() {
             using (var server = new LantavoServerStubFixture()) {
                 server.Service.PrinterPowerState = LantavoPrinterPowerState.PowerSave;
-                var client = server.CreateClient();
-                var controller = new LantavoPowerSaveController(client.CommunicationContext, client.ChangesManager, client.ConnectionController);
-                client.SetHandlers(powerManagementController: controller);
+                var (client, controller) = Connect(server);
                 client.LogOn();
                 Assert.Equal(LantavoPrinterPowerState.PowerSave, controller.PrinterPowerState);
 
@@ -35,9 +33,7 @@ namespace De.Lantavo.Client.Common.Tests {
         public void PowerSaveTimerReset_AfterAWakeRequestThatFailed_OrWasPendingAtLogOff_WakesAgain() {
             using (var server = new LantavoServerStubFixture()) {
                 server.Service.PrinterPowerState = LantavoPrinterPowerState.PowerSave;
-                var client = server.CreateClient();
-                var controller = new LantavoPowerSaveController(client.CommunicationContext, client.ChangesManager, client.ConnectionController);
-                client.SetHandlers(powerManagementController: controller);
+                var (client, controller) = Connect(server);
                 client.LogOn();
 
                 // The channel is gone while the client still counts as logged on: the wake request fails.
@@ -62,9 +58,7 @@ namespace De.Lantavo.Client.Common.Tests {
         public void PowerSaveTimerReset_WhileLoggedOff_IsDoneAfterTheLogOn() {
             using (var server = new LantavoServerStubFixture()) {
                 server.Service.PrinterPowerState = LantavoPrinterPowerState.PowerSave;
-                var client = server.CreateClient();
-                var controller = new LantavoPowerSaveController(client.CommunicationContext, client.ChangesManager, client.ConnectionController);
-                client.SetHandlers(powerManagementController: controller);
+                var (client, controller) = Connect(server);
 
                 controller.PowerSaveTimerReset();
                 Assert.Empty(server.Service.PowerStateRequests.ToArray());
@@ -77,9 +71,7 @@ namespace De.Lantavo.Client.Common.Tests {
         [Fact]
         public void RequestLastActivity_AnswersMinValueBeforeAnyReset_ThenTheLastResetInUtc() {
             using (var server = new LantavoServerStubFixture()) {
-                var client = server.CreateClient();
-                var controller = new LantavoPowerSaveController(client.CommunicationContext, client.ChangesManager, client.ConnectionController);
-                client.SetHandlers(powerManagementController: controller);
+                var (client, controller) = Connect(server);
                 client.LogOn();
 
                 Assert.EndsWith(": " + DateTime.MinValue.ToString("o"), server.Service.ExecuteCommand("last-activity"));
@@ -91,6 +83,14 @@ namespace De.Lantavo.Client.Common.Tests {
                 Assert.Equal(DateTimeKind.Utc, lastActivity.Kind);
                 Assert.InRange(lastActivity, before.AddSeconds(-1), DateTime.UtcNow.AddSeconds(1));
             }
+        }
+
+        /// <summary> A client of the stand-in with the power save controller as its handler, not yet logged on. </summary>
+        private static (LantavoStubClient Client, LantavoPowerSaveController Controller) Connect(LantavoServerStubFixture server) {
+            var client = server.CreateClient();
+            var controller = new LantavoPowerSaveController(client.CommunicationContext, client.ChangesManager, client.ConnectionController);
+            client.SetHandlers(powerManagementController: controller);
+            return (client, controller);
         }
     }
 }

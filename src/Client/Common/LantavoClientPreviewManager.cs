@@ -741,7 +741,10 @@ namespace De.Lantavo.Client.Common
             // chose the local engine, the request falls back to the proxy.
             ILantavoGraphicsEngineProvider graphicsEngineProvider = _graphicsEngineProvider;
             if (graphicsEngineProvider == null)
+            {
                 return _previewProxy.RequestPreviewTransfer(fileDetail.HashCode, pageIndex, standardPreviewSize, customId);
+            }
+
             LantavoClientPreviewManagerRequestCard requestCard;
             if (TryGetRequestCard(customId, out requestCard))
             {
@@ -766,8 +769,11 @@ namespace De.Lantavo.Client.Common
                     // As for page previews, a provider set to null meanwhile sends the request to the proxy.
                     ILantavoGraphicsEngineProvider graphicsEngineProvider = _graphicsEngineProvider;
                     if (graphicsEngineProvider == null)
+                    {
                         return _previewProxy.RequestTilePreviewTransfer(fileDetail.HashCode, pageIndex, requestCard.TilesWithCallbacks.Select(x => x.GffPreviewTile),
                                                                         previewSizeWithScaling, customId, filterContainer);
+                    }
+
                     foreach (var tileWithCallback in requestCard.TilesWithCallbacks)
                     {
                         try
