@@ -9,7 +9,7 @@ namespace De.Lantavo.Client.Common.Tests {
     using Xunit;
 
     /// <summary>
-    /// Job 4 of the mailboxes: a local folder as a mailbox, through LantavoFileSystemManager and
+    /// A local folder as a mailbox, through LantavoFileSystemManager and
     /// LantavoFileSystemModule on a folder tree made here.
     /// </summary>
     public sealed class LocalMailboxTests : IDisposable

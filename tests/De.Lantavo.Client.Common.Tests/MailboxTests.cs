@@ -11,7 +11,7 @@ namespace De.Lantavo.Client.Common.Tests {
     using Xunit;
 
     /// <summary>
-    /// Jobs 1 to 3 of the mailboxes: LantavoMailboxController against the stand-in server.
+    /// Mailboxes: LantavoMailboxController against the stand-in server.
     /// </summary>
     public sealed class MailboxTests : IDisposable
     {
