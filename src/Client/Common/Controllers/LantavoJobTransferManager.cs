@@ -370,22 +370,22 @@ namespace De.Lantavo.Client.Common.Controllers
             _fileTransferController.RequestFileUpload(uploadId, LantavoInteractionCategory.DownloadAndInstall, new List<string> { jobFile.FileDetail.HashCode }, true, true);
         }
 
-        private string GetFingerprint(Guid uploadId)
+        private string GetFingerprint(Guid interactionId)
         {
-            string fingeprint;
-            if (_activeDownloads.TryGetValue(uploadId, out fingeprint))
+            string fingerprint;
+            if (_activeDownloads.TryGetValue(interactionId, out fingerprint))
             {
-                return fingeprint;
+                return fingerprint;
             }
 
             throw new InvalidOperationException("Upload Id not found in active downloads.");
         }
 
         [LantavoTraceEntryExit]
-        private void RemoveFromActiveDownloads(Guid uploadId)
+        private void RemoveFromActiveDownloads(Guid interactionId)
         {
             string ignored;
-            _activeDownloads.TryRemove(uploadId, out ignored);
+            _activeDownloads.TryRemove(interactionId, out ignored);
         }
 
         #endregion

@@ -147,7 +147,7 @@ namespace De.Lantavo.Client.Common.Controllers
                         }
                         break;
                     case System.Collections.Specialized.NotifyCollectionChangedAction.Move:
-                        var moveResult = false;
+                        var reorderAvailableMailboxes = false;
                         // A Move only changes positions, so AvailableMailboxes is fully reordered
                         // only when the in-place update fails for some item.
                         foreach (var item in e.NewItems)
@@ -157,12 +157,12 @@ namespace De.Lantavo.Client.Common.Controllers
                             {
                                 if (!this.AvailableMailboxes.UpdateMailboxPosition(mbi))
                                 {
-                                    moveResult = true;
+                                    reorderAvailableMailboxes = true;
                                 }
                             }
                         }
 
-                        if (moveResult)
+                        if (reorderAvailableMailboxes)
                         {
                             AvailableMailboxes.ReorderCollection(LantavoMailboxInfo.CreateSortKey);
                         }
@@ -176,7 +176,7 @@ namespace De.Lantavo.Client.Common.Controllers
         }
 
         /// <summary>Handles the PropertyChanged event of the mailbox control. Check the "IsVisible" and "IsActive" attributes,
-        /// so that the AvailableMailboxes roll up corretly</summary>
+        /// so that the AvailableMailboxes roll up correctly</summary>
         /// <param name="sender"><see cref="object"/></param>
         /// <param name="e"><see cref="PropertyChangedEventArgs"/></param>
         private async void Mailbox_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -501,7 +501,7 @@ namespace De.Lantavo.Client.Common.Controllers
 
         /// <summary>Completes the mailbox authentication. Use this, when you have finished waiting for authentication.</summary>
         /// <param name="requestIdForFinishAuthentication">The request id for finish authentication.</param>
-        /// <param name="canceled">if set to <c>true</c> the user noticably canceled the authentication.</param>
+        /// <param name="canceled">if set to <c>true</c> the user noticeably canceled the authentication.</param>
         public void FinishMailboxAuthenticationNeeded(Guid requestIdForFinishAuthentication, Boolean canceled)
         {
             // Looks for the request across all helpers by RequestId; when it is no longer in the
@@ -520,10 +520,10 @@ namespace De.Lantavo.Client.Common.Controllers
 
         public void DispatchAuthorizationCompleted(Guid requestID)
         {
-            var setDefinition = _mailboxRequestCatalog.FirstOrDefault(x => x.Value.RequestId == requestID);
-            if (setDefinition.Value != null)
+            var requestKeyValuePair = _mailboxRequestCatalog.FirstOrDefault(x => x.Value.RequestId == requestID);
+            if (requestKeyValuePair.Value != null)
             {
-                CommunicationContext.Execute(service => service.ServiceMailboxAuthentication(setDefinition.Value, false), "service.ServiceMailboxAuthentication(request, canceled)");
+                CommunicationContext.Execute(service => service.ServiceMailboxAuthentication(requestKeyValuePair.Value, false), "service.ServiceMailboxAuthentication(request, canceled)");
             }
             else
             {
@@ -675,13 +675,13 @@ namespace De.Lantavo.Client.Common.Controllers
         {
             if (mailboxResponse == null) { return; }
             LantavoMailboxRequest request;
-            Tuple<Guid, LantavoMailboxRequestType> getKey;
+            Tuple<Guid, LantavoMailboxRequestType> requestKey;
             // Responses are matched by RequestId. The catalog keeps only the newest request per
             // helper key and request type, so a response to a request that was since replaced is
             // not found and falls to the else branch as obsolete.
-            if (_mailboxRequestCatalog.TryGetKey(x => x.RequestId == requestId, out getKey) && _mailboxRequestCatalog.TryGetValue(getKey, out request))
+            if (_mailboxRequestCatalog.TryGetKey(x => x.RequestId == requestId, out requestKey) && _mailboxRequestCatalog.TryGetValue(requestKey, out request))
             {
-                var mailboxHelper = GetMailboxHelper(getKey.Item1);
+                var mailboxHelper = GetMailboxHelper(requestKey.Item1);
 
                 LantavoMailboxInfo mailboxInfo = null;
 
@@ -781,10 +781,10 @@ namespace De.Lantavo.Client.Common.Controllers
         private void ServiceCallbackHandleMailboxResponseErrorOldCall(Guid requestId, LantavoMailboxException mailboxError)
         {
             LantavoMailboxRequest request;
-            Tuple<Guid, LantavoMailboxRequestType> getKey;
-            if (_mailboxRequestCatalog.TryGetKey(x => x.RequestId == requestId, out getKey) && _mailboxRequestCatalog.TryGetValue(getKey, out request))
+            Tuple<Guid, LantavoMailboxRequestType> requestKey;
+            if (_mailboxRequestCatalog.TryGetKey(x => x.RequestId == requestId, out requestKey) && _mailboxRequestCatalog.TryGetValue(requestKey, out request))
             {
-                var mailboxHelper = GetMailboxHelper(getKey.Item1);
+                var mailboxHelper = GetMailboxHelper(requestKey.Item1);
                 LantavoMailboxInfo mailboxInfo = null;
 
                 if (request != null)
@@ -961,15 +961,15 @@ namespace De.Lantavo.Client.Common.Controllers
                 case LantavoInteractionCategory.Thumbnail:
                     if (customId.HasValue)
                     {
-                        ILantavoFileInfo property;
+                        ILantavoFileInfo targetFile;
                         // Relies on TransferMailbox having stored this transfer id; an unknown id
-                        // leaves property null and the next line throws.
-                        _transferIdToTargetFileCatalog.TryGetValue(customId.Value, out property);
+                        // leaves targetFile null and the next line throws.
+                        _transferIdToTargetFileCatalog.TryGetValue(customId.Value, out targetFile);
                         // The download goes to the target path plus ".partial" and is moved onto
                         // the real name only in InformDownloadFinished, so a half-written file
                         // never carries the final name. The Boolean true is handed back to the
                         // caller of the download path.
-                        return new Tuple<string, bool>(property.FullPath + ".partial", true);
+                        return new Tuple<string, bool>(targetFile.FullPath + ".partial", true);
                     }
                     break;
 
@@ -994,26 +994,26 @@ namespace De.Lantavo.Client.Common.Controllers
                             // this transfer id is assumed.
                             finalFilePath = GetDownloadPath(interactionId, customId, interactionCategory, null).Item1;
                         }
-                        ILantavoFileInfo property;
+                        ILantavoFileInfo targetFile;
                         // The entry is removed before the move, so each transfer id is resolved
                         // once, whether or not the move succeeds.
-                        _transferIdToTargetFileCatalog.TryRemove(customId.Value, out property);
-                        if (finalFilePath != null && property.FullPath != null)
+                        _transferIdToTargetFileCatalog.TryRemove(customId.Value, out targetFile);
+                        if (finalFilePath != null && targetFile.FullPath != null)
                         {
                             // The file is already at its target name, so there is nothing to move.
-                            if (finalFilePath == property.FullPath)
+                            if (finalFilePath == targetFile.FullPath)
                             {
                                 result = true;
                             }
                             else
                             {
                                 Boolean originalExists = false;
-                                if (System.IO.File.Exists(property.FullPath))
+                                if (System.IO.File.Exists(targetFile.FullPath))
                                 {
                                     try
                                     {
                                         originalExists = true;
-                                        System.IO.File.Delete(property.FullPath);
+                                        System.IO.File.Delete(targetFile.FullPath);
                                         originalExists = false;
                                     }
                                     catch (ArgumentNullException) { }
@@ -1024,17 +1024,17 @@ namespace De.Lantavo.Client.Common.Controllers
                                     catch (System.IO.IOException) { }
                                     catch (NotSupportedException) { }
                                 }
-                                string targetFileName = property.FullPath;
+                                string targetFileName = targetFile.FullPath;
                                 if (originalExists)
                                 {
                                     // Numbered names are tried from 1 upward until one is free:
                                     // for "scan.pdf" with "scan.pdf" and "scan(1).pdf" taken, the
                                     // file lands in "scan(2).pdf".
                                     Int32 count = 1;
-                                    string newName = System.IO.Path.GetFileNameWithoutExtension(property.FullPath);
+                                    string newName = System.IO.Path.GetFileNameWithoutExtension(targetFile.FullPath);
                                     do
                                     {
-                                        targetFileName = System.IO.Path.Combine(property.DirectoryName, newName + "(" + count.ToString(CultureInfo.InvariantCulture) + ")" + property.Extension);
+                                        targetFileName = System.IO.Path.Combine(targetFile.DirectoryName, newName + "(" + count.ToString(CultureInfo.InvariantCulture) + ")" + targetFile.Extension);
                                         count++;
                                     }
                                     while (System.IO.File.Exists(targetFileName));

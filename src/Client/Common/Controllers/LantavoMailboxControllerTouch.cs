@@ -275,18 +275,18 @@ namespace De.Lantavo.Client.Common.Controllers
         #region protected methods
 
         /// <summary>
-        /// Handles the mailbox request needes authentication.
+        /// Handles the mailbox request needs authentication.
         /// </summary>
         /// <param name="request">The request.</param>
         /// <param name="url">The URL.</param>
         protected override void HandleMailboxAuthenticationNeeded(LantavoMailboxRequest request, Uri url)
         {
-            Tuple<Guid, LantavoMailboxRequestType> mailbox;
+            Tuple<Guid, LantavoMailboxRequestType> requestKey;
             // The catalog is searched by request id to get back the mailbox key, and the helper
             // for that key is flagged. If the request is not in the catalog, nothing happens.
-            if (_mailboxRequestCatalog.TryGetKey(x => x.RequestId == request.RequestId, out mailbox))
+            if (_mailboxRequestCatalog.TryGetKey(x => x.RequestId == request.RequestId, out requestKey))
             {
-                GetMailboxHelper(mailbox.Item1).SetAuthenticationNeeded(url, request.RequestId);
+                GetMailboxHelper(requestKey.Item1).SetAuthenticationNeeded(url, request.RequestId);
             }
         }
 

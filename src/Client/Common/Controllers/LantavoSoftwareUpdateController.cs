@@ -398,9 +398,9 @@ namespace De.Lantavo.Client.Common.Controllers
                                                 LantavoTracer.TraceInfo("{0} successfully deleted.", pathToDelete);
 
                                             }
-                                            catch (IOException ioErrror)
+                                            catch (IOException ioError)
                                             {
-                                                LantavoTracer.TraceError("Cannot delete {0}, Error: {1}", pathToDelete, ioErrror.Message);
+                                                LantavoTracer.TraceError("Cannot delete {0}, Error: {1}", pathToDelete, ioError.Message);
                                             }
                                         }
                                     }
