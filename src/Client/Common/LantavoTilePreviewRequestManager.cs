@@ -94,11 +94,11 @@ namespace De.Lantavo.Client.Common {
         /// </summary>
         public Boolean? IsBusy(Guid customId) {
             lock(_isBusyStatuses) {
-                Boolean isbusy = false;
-                if(_isBusyStatuses.TryGetValue(customId, out isbusy)) {
+                Boolean isBusy = false;
+                if(_isBusyStatuses.TryGetValue(customId, out isBusy)) {
                     // null means the customId was never initialized or has already been
                     // invalidated.
-                    return isbusy;
+                    return isBusy;
                 }
                 return null;
             }
@@ -123,30 +123,30 @@ namespace De.Lantavo.Client.Common {
                     return false;
                 }
 
-                Boolean downloadSourceFile = false;
+                Boolean isSourceLocallyAccessible = false;
                 if(!String.IsNullOrWhiteSpace(fileDetail.DownloadFilePath)) {
                     try {
-                        // In this method, downloadSourceFile being true means a local copy already
+                        // In this method, isSourceLocallyAccessible being true means a local copy already
                         // exists, so no download is needed.
-                        downloadSourceFile = new LantavoFileInfo(fileDetail.DownloadFilePath).Exists;
+                        isSourceLocallyAccessible = new LantavoFileInfo(fileDetail.DownloadFilePath).Exists;
                     }
                     catch(ArgumentNullException) {} catch(LantavoAccessException) {} catch(LantavoPathException) {}
                 }
-                if(!downloadSourceFile) {
+                if(!isSourceLocallyAccessible) {
                     try {
-                        downloadSourceFile = new LantavoFileInfo(filterContainer.JobFile.OriginalFileName).Exists;
+                        isSourceLocallyAccessible = new LantavoFileInfo(filterContainer.JobFile.OriginalFileName).Exists;
                     }
                     catch(ArgumentNullException) {
-                        downloadSourceFile = false;
+                        isSourceLocallyAccessible = false;
                     }
                     catch(LantavoAccessException) {
-                        downloadSourceFile = false;
+                        isSourceLocallyAccessible = false;
                     }
                     catch(LantavoPathException) {
-                        downloadSourceFile = false;
+                        isSourceLocallyAccessible = false;
                     }
 
-                    if(!downloadSourceFile) {
+                    if(!isSourceLocallyAccessible) {
                         // The handler is attached before any download is requested, so the end of
                         // the download is not missed.
                         fileDetail.PropertyChanged += FileDetail_PropertyChanged;
@@ -176,7 +176,7 @@ namespace De.Lantavo.Client.Common {
                     if(!_isSourceLocallyAccessible.ContainsKey(fileDetail)) {
                         // Only the first view for a file detail sets the entry. Later views reuse
                         // it, even if their own check differs.
-                        _isSourceLocallyAccessible.Add(fileDetail, downloadSourceFile);
+                        _isSourceLocallyAccessible.Add(fileDetail, isSourceLocallyAccessible);
                     }
                 }
 
@@ -368,11 +368,11 @@ namespace De.Lantavo.Client.Common {
             try {
                 lock(_obsoleteCustomIds) {
                     Tuple<Guid, DateTime> timeCustomIdPair = _obsoleteCustomIds.FirstOrDefault();
-                    DateTime treshold = DateTime.Now - TimeSpan.FromMinutes(OBSOLETE_TIME_OUT);
+                    DateTime threshold = DateTime.Now - TimeSpan.FromMinutes(OBSOLETE_TIME_OUT);
                     // Entries are enqueued in time order, so the loop can stop at the first entry
                     // younger than the threshold. An id stays obsolete for 5 minutes plus up to
                     // one cleanup interval, so roughly 5 to 6 minutes.
-                    while(timeCustomIdPair != null && timeCustomIdPair.Item2 < treshold) {
+                    while(timeCustomIdPair != null && timeCustomIdPair.Item2 < threshold) {
                         _obsoleteCustomIds.Dequeue();
                         timeCustomIdPair = _obsoleteCustomIds.FirstOrDefault();
                     }
@@ -745,7 +745,7 @@ namespace De.Lantavo.Client.Common {
             if(_providers?.PreviewProvider != null) {
                 if(previewRequests.Any()) {
                     LantavoTilePreviewRequestHelper firstRequest = previewRequests.FirstOrDefault();
-                    Dictionary<LantavoPixelSizeWithScaling, List<LantavoGffPreviewTileWithCallback>> dictionary = new Dictionary<LantavoPixelSizeWithScaling, List<LantavoGffPreviewTileWithCallback>>(_pixelSizeComparer);
+                    Dictionary<LantavoPixelSizeWithScaling, List<LantavoGffPreviewTileWithCallback>> requestsBySize = new Dictionary<LantavoPixelSizeWithScaling, List<LantavoGffPreviewTileWithCallback>>(_pixelSizeComparer);
                     foreach(LantavoTilePreviewRequestHelper request in previewRequests) {
                         String tilePreviewIdentifier = CreateTilePreviewIdentifier(request.CustomId, request.TileWithCallback);
                         String previewPath = null;
@@ -761,10 +761,10 @@ namespace De.Lantavo.Client.Common {
                         }
                         else {
                             List<LantavoGffPreviewTileWithCallback> requestsWithSize;
-                            dictionary.TryGetValue(request.PreviewSizeWithScaling, out requestsWithSize);
+                            requestsBySize.TryGetValue(request.PreviewSizeWithScaling, out requestsWithSize);
                             if(requestsWithSize == null) {
                                 requestsWithSize = new List<LantavoGffPreviewTileWithCallback>();
-                                dictionary.Add(request.PreviewSizeWithScaling, requestsWithSize);
+                                requestsBySize.Add(request.PreviewSizeWithScaling, requestsWithSize);
                             }
                             LantavoGffPreviewTileWithCallback tilePreviewRequest = AddTilePreviewRequest(request.CustomId, request.TileWithCallback);
                             // A null return means an identical tile is already pending, and that
@@ -776,12 +776,12 @@ namespace De.Lantavo.Client.Common {
                     }
                     // Size groups are sent largest target area first. For example, a 512x512 group
                     // (area 262144) goes before a 256x256 group (area 65536).
-                    foreach(LantavoPixelSizeWithScaling size in dictionary.Keys.OrderByDescending(x => x.TargetSize.Area)) {
-                        if(dictionary[size].Count > 0) {
+                    foreach(LantavoPixelSizeWithScaling size in requestsBySize.Keys.OrderByDescending(x => x.TargetSize.Area)) {
+                        if(requestsBySize[size].Count > 0) {
                             // Every size group is sent with the file detail and page index of the
                             // first request in the batch. This relies on one queue belonging to
                             // one customId and so to one filter container.
-                            _providers.PreviewProvider.RequestTilePreview(firstRequest.FileDetail, firstRequest.PageIndex, dictionary[size], size, filterContainer);
+                            _providers.PreviewProvider.RequestTilePreview(firstRequest.FileDetail, firstRequest.PageIndex, requestsBySize[size], size, filterContainer);
                         }
                     }
                 }
