@@ -193,14 +193,14 @@ namespace De.Lantavo.Client.Common
         /// <summary>
         /// The job file_ property changed.
         /// </summary>
-        /// <param name="Sender">
-        /// The Sender.
+        /// <param name="sender">
+        /// The sender.
         /// </param>
         /// <param name="e">
         /// The e.
         /// </param>
         [LantavoTraceEntryExit]
-        private void JobFile_PropertyChanged(object Sender, PropertyChangedEventArgs e)
+        private void JobFile_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e != null)
             {
@@ -212,7 +212,7 @@ namespace De.Lantavo.Client.Common
                     {
                         if (e.PropertyName == "PreparationStatus")
                         {
-                            LantavoJobFile jobFile = Sender as LantavoJobFile;
+                            LantavoJobFile jobFile = sender as LantavoJobFile;
                             if (jobFile != null)
                             {
                                 LantavoTracer.TraceInfo("JobFile.PreparationStatus = {0}", jobFile.PreparationStatus);
@@ -334,14 +334,14 @@ namespace De.Lantavo.Client.Common
         /// <summary>
         /// The job item_ job file collection changed.
         /// </summary>
-        /// <param name="Sender">
+        /// <param name="sender">
         /// The sender.
         /// </param>
         /// <param name="e">
         /// The e.
         /// </param>
         [LantavoTraceEntryExit]
-        private void JobItem_JobFileCollectionChanged(object Sender, NotifyCollectionChangedEventArgs e)
+        private void JobItem_JobFileCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             if (e != null)
             {
@@ -446,14 +446,14 @@ namespace De.Lantavo.Client.Common
         /// <summary>
         /// The job items controller_ job item changed.
         /// </summary>
-        /// <param name="Sender">
+        /// <param name="sender">
         /// The sender.
         /// </param>
         /// <param name="e">
         /// The e.
         /// </param>
         [LantavoTraceEntryExit]
-        private void JobItemsController_JobItemChanged(object Sender, LantavoJobItemChangedEventArgs e)
+        private void JobItemsController_JobItemChanged(object sender, LantavoJobItemChangedEventArgs e)
         {
             if (e != null)
             {

@@ -5,7 +5,6 @@ using De.Lantavo.Common.Model;
 using De.Lantavo.Exceptions;
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.IO;
@@ -282,10 +281,10 @@ namespace De.Lantavo.Client.Common
 		/// <summary>
 		/// Handles the PropertyChanged event of the JobFile control.
 		/// </summary>
-		/// <param name="Sender">The source of the event.</param>
+		/// <param name="sender">The source of the event.</param>
 		/// <param name="e">The <see cref="PropertyChangedEventArgs"/> instance containing the event data.</param>
 		[LantavoTraceEntryExit]
-		private void JobFile_PropertyChanged(object Sender, PropertyChangedEventArgs e)
+		private void JobFile_PropertyChanged(object sender, PropertyChangedEventArgs e)
 			{
 			lock (_syncLock)
 			try
@@ -294,7 +293,7 @@ namespace De.Lantavo.Client.Common
 				// file is ignored.
 				if (e.PropertyName == nameof(LantavoJobFile.PreparationStatus))
 					{
-					if (Sender is LantavoJobFile jobFile)
+					if (sender is LantavoJobFile jobFile)
 						{
 						LantavoTracer.TraceInfo("JobFile.PreparationStatus = {0}", jobFile.PreparationStatus);
 						if (jobFile.PreparationStatus == LantavoPreparationStatuses.Prepared)
@@ -385,8 +384,8 @@ namespace De.Lantavo.Client.Common
 									// their next status change.
 									CancelJob();
 									}
-								//Everything done, uregister property changed handler
-								((INotifyPropertyChanged)jobFile).PropertyChanged -= JobFile_PropertyChanged;
+								//Everything done, unregister property changed handler
+								jobFile.PropertyChanged -= JobFile_PropertyChanged;
 								}
 							}
 						}
@@ -411,10 +410,10 @@ namespace De.Lantavo.Client.Common
 		/// <summary>
 		/// Handles the JobFileCollectionChanged event of the JobItem control.
 		/// </summary>
-		/// <param name="Sender">The source of the event.</param>
+		/// <param name="sender">The source of the event.</param>
 		/// <param name="e">The <see cref="NotifyCollectionChangedEventArgs"/> instance containing the event data.</param>
 		[LantavoTraceEntryExit]
-		private void JobItem_JobFileCollectionChanged(object Sender, NotifyCollectionChangedEventArgs e)
+		private void JobItem_JobFileCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
 			{
 			// Takes the lock of JobFile_PropertyChanged, so the file's PreparationStatus change cannot
 			// make the "all files prepared" check and submit alongside this one.
@@ -440,16 +439,16 @@ namespace De.Lantavo.Client.Common
 						// workflow once they reach Prepared.
 						// They are watched before the check below, so one that is prepared
 						// meanwhile is seen by the check or by its handler, which waits for the lock.
-						var notPreparedJobFile = newJobFiles.Where(x => x.PreparationStatus != LantavoPreparationStatuses.Prepared);
-						foreach (LantavoJobFile jobFile in notPreparedJobFile)
+						var notPreparedJobFiles = newJobFiles.Where(x => x.PreparationStatus != LantavoPreparationStatuses.Prepared);
+						foreach (LantavoJobFile jobFile in notPreparedJobFiles)
 							{
-							((INotifyPropertyChanged)jobFile).PropertyChanged += JobFile_PropertyChanged;
+							jobFile.PropertyChanged += JobFile_PropertyChanged;
 							}
 
 						// Files already prepared when added get their settings now, because no
 						// later PreparationStatus change will reach them.
-						var preparedJobFile = newJobFiles.Where(x => x.PreparationStatus == LantavoPreparationStatuses.Prepared);
-						foreach (LantavoJobFile jobFile in preparedJobFile)
+						var preparedJobFiles = newJobFiles.Where(x => x.PreparationStatus == LantavoPreparationStatuses.Prepared);
+						foreach (LantavoJobFile jobFile in preparedJobFiles)
 							{
 							ApplySettings(jobFile);
 							}
@@ -686,7 +685,7 @@ namespace De.Lantavo.Client.Common
 			// null just detaches.
 			if (_jobItem != null)
 				{
-				((ObservableCollection<LantavoJobFile>)_jobItem.JobFiles).CollectionChanged -= JobItem_JobFileCollectionChanged;
+				_jobItem.JobFiles.CollectionChanged -= JobItem_JobFileCollectionChanged;
 				_jobItem.PropertyChanged -= JobItem_PropertyChanged;
 				}
 
@@ -694,7 +693,7 @@ namespace De.Lantavo.Client.Common
 
 			if (_jobItem != null)
 				{
-				((ObservableCollection<LantavoJobFile>)_jobItem.JobFiles).CollectionChanged += JobItem_JobFileCollectionChanged;
+				_jobItem.JobFiles.CollectionChanged += JobItem_JobFileCollectionChanged;
 				_jobItem.PropertyChanged += JobItem_PropertyChanged;
 				}
 			}
