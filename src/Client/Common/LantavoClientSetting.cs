@@ -48,7 +48,7 @@ namespace De.Lantavo.Client.Common {
         /// <summary> Should the settings file be loaded or ignored (and a new one be created) </summary>
         private bool _settingLoadFile;
 
-        /// <summary> Was the option provided at startup to overide the server host name. </summary>
+        /// <summary> Was the option provided at startup to override the server host name. </summary>
         private bool _overrideServerHost;
 
         /// <summary> The file name of the event setting for the event layout persistor. </summary>
@@ -284,8 +284,7 @@ namespace De.Lantavo.Client.Common {
         public void SetActiveConnectionSetting(string settingDisplayName) {
             // An unknown or null name yields null, which clears the active setting instead of
             // keeping the previous one.
-            var setting = this.DoGetConnectionSetting(settingDisplayName);
-            this.ActiveConnectionSetting = setting;
+            this.ActiveConnectionSetting = this.DoGetConnectionSetting(settingDisplayName);
         }
 
         /// <summary> Create new client connection setting. </summary>
@@ -530,21 +529,20 @@ namespace De.Lantavo.Client.Common {
 
             // The host override is applied to the first setting only.
             if (this._overrideServerHost) {
-                var setting = connectionSettings.FirstOrDefault();
-                DoAdjustServerHost(reader, new[] { setting });
+                DoAdjustServerHost(reader, new[] { connectionSettings.FirstOrDefault() });
             }
 
             // do not try to connect at first if working standalone.
-            var sc = connectionSettings.FirstOrDefault(s => s.DisplayName == "<Standalone: scan-only>");
+            var standaloneSetting = connectionSettings.FirstOrDefault(s => s.DisplayName == "<Standalone: scan-only>");
 
             // Standalone entries are forced offline on every start, whatever was saved.
-            if (sc != null) {
-                sc.WorkingOffline = true;
+            if (standaloneSetting != null) {
+                standaloneSetting.WorkingOffline = true;
             }
 
             // A standalone entry takes precedence over the saved active name.
-            if (sc != null) {
-                this.ActiveConnectionSetting = sc;
+            if (standaloneSetting != null) {
+                this.ActiveConnectionSetting = standaloneSetting;
             }
             else {
                 // Restores the saved active entry by name; a name that no longer exists clears the
@@ -592,7 +590,7 @@ namespace De.Lantavo.Client.Common {
 
         #region Static Methods
 
-        /// <summary> Do adjust server host of all connection settings form AppSettings. </summary>
+        /// <summary> Do adjust server host of all connection settings from AppSettings. </summary>
         /// <param name="reader"> The application settings reader. </param>
         /// <param name="connectionSettings"> The connection settings where the server host will be updated. </param>
         private static void DoAdjustServerHost(AppSettingsReader reader, ICollection<LantavoClientConnectionSetting> connectionSettings) {

@@ -337,12 +337,12 @@ namespace De.Lantavo.Client.Common
 
             // Only file naming schema will be validated because '.' (dot) 
             // is an illegal character for mailbox naming schema.
-            var result = LantavoMailboxInfo.CheckOrCreateValidNamingSchema(testPathObject.NamingSchema);
+            var validNamingSchema = LantavoMailboxInfo.CheckOrCreateValidNamingSchema(testPathObject.NamingSchema);
             // A replaced schema starts its numbering at 1, because the stored counter belongs to
             // the old schema.
-            if (!string.Equals(result, namingSchema))
+            if (!string.Equals(validNamingSchema, namingSchema))
             {
-                namingSchema = result;
+                namingSchema = validNamingSchema;
                 namingSchemaCounter = 1;
             }
 
@@ -353,7 +353,7 @@ namespace De.Lantavo.Client.Common
             {
                 // Names are compared case-insensitively, so a name differing from an existing file
                 // only in case counts as taken.
-                child = children.FirstOrDefault(x => string.Equals(((LantavoFileInfoBasic)x).DisplayName, displayName, StringComparison.InvariantCultureIgnoreCase));
+                child = children.FirstOrDefault(x => string.Equals(x.DisplayName, displayName, StringComparison.InvariantCultureIgnoreCase));
                 if (child != null)
                 {
                     fileExists = true;
@@ -450,7 +450,7 @@ namespace De.Lantavo.Client.Common
             {
                 var directory = _fileSystemFactory.CreateDirectoryInfo(folderPath);
                 // Each file becomes an entry that carries its full path, size and timestamp.
-                result.AddRange(directory.GetFiles().Select(x => new LantavoMailboxObject(MailboxInfo.Id, ((ILantavoFileInfoBasic)x).FullPath, ((ILantavoFileInfoBasic)x).Size, ((ILantavoFileInfoBasic)x).FullPath, true, false, ((ILantavoFileInfoBasic)x).TimeStamp, x.Name)));
+                result.AddRange(directory.GetFiles().Select(x => new LantavoMailboxObject(MailboxInfo.Id, x.FullPath, x.Size, x.FullPath, true, false, x.TimeStamp, x.Name)));
             }
             catch (ArgumentNullException)
             {
@@ -562,7 +562,7 @@ namespace De.Lantavo.Client.Common
 
         #endregion
 
-        #region | INotiftPropertyChanged |
+        #region | INotifyPropertyChanged |
 
         /// <summary>Event invoked, if any property changed it's value.</summary>
         /// <remarks><see cref="INotifyPropertyChanged"/>.</remarks>
