@@ -1,7 +1,6 @@
 namespace De.Lantavo.Installer {
     using System.Xml.Serialization;
     using System.ServiceProcess;
-    using System.Xml.Serialization;
     using System.Xml;
     using System;
     
