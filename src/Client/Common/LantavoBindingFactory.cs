@@ -22,7 +22,7 @@ namespace De.Lantavo.Client.Common {
         #region LantavoBindingFactory Members
 
         /// <summary>
-        /// Intializes a new instance of this class with a specific instance of an <see cref="ILantavoBindingConfiguratorLocator"/>.
+        /// Initializes a new instance of this class with a specific instance of an <see cref="ILantavoBindingConfiguratorLocator"/>.
         /// </summary>
         /// <param name="bindingConfiguratorLocator">The binding configurator locator.</param>
         public LantavoBindingFactory(ILantavoBindingConfiguratorLocator bindingConfiguratorLocator) {
@@ -30,7 +30,7 @@ namespace De.Lantavo.Client.Common {
         }
 
         /// <summary>
-        /// Intializes a new instance of this class with a default <see cref="ILantavoBindingConfiguratorLocator"/>.
+        /// Initializes a new instance of this class with a default <see cref="ILantavoBindingConfiguratorLocator"/>.
         /// </summary>
         public LantavoBindingFactory() {
             // Only TCP and named-pipe bindings are registered, so CreateBindingFor can produce

@@ -89,7 +89,7 @@ namespace De.Lantavo.Client.Common
 
         #region | Construction and Destruction |
 
-        /// <summary>Initializs a new instance of the <see cref="LantavoFileSystemManager"/> type.</summary>
+        /// <summary>Initializes a new instance of the <see cref="LantavoFileSystemManager"/> type.</summary>
         public LantavoFileSystemManager()
         {
             Initialized = false;
@@ -274,7 +274,7 @@ namespace De.Lantavo.Client.Common
         #region | Events |
 
         /// <summary>
-        /// Inovkes the <see cref="DevicesChanged"/> event.
+        /// Invokes the <see cref="DevicesChanged"/> event.
         /// </summary>
         private void OnDevicesChanged()
         {
