@@ -39,7 +39,7 @@ namespace De.Lantavo.Client.Common.Controllers {
             : base(communicationContext)
         {
             RegisterDownloadAcceptor(LantavoInteractionCategory.PrintJob, printSetController);
-            RegisterDownloadAcceptor(LantavoInteractionCategory.Thumbnail, mailboxController as ILantavoDownloadAcceptor);
+            RegisterDownloadAcceptor(LantavoInteractionCategory.Thumbnail, mailboxController);
             RegisterDownloadAcceptor(LantavoInteractionCategory.RequestFileDownload, jobTransferManager as ILantavoDownloadAcceptor);
             RegisterDownloadAcceptor(LantavoInteractionCategory.DownloadAndInstall, jobTransferManager as ILantavoDownloadAcceptor);
             jobTransferManager?.RegisterFileTransferController(this);
