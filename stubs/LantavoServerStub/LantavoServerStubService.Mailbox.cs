@@ -150,8 +150,7 @@ namespace De.Lantavo.ServerStub {
                 var folder = this.GetMailboxFolder(mailboxId);
                 if (this.GetMailbox(mailboxId) != null)
                 {
-                    var files = Directory.Exists(path) ? Directory.GetFiles(path) : new[] { path };
-                    foreach (var file in files)
+                    foreach (var file in Directory.Exists(path) ? Directory.GetFiles(path) : new[] { path })
                     {
                         File.Copy(file, Path.Combine(folder, Path.GetFileName(file)), true);
                     }

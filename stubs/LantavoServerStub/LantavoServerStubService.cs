@@ -94,8 +94,7 @@ namespace De.Lantavo.ServerStub {
                 return string.Empty;
             }
 
-            var commands = GetCommands();
-            if (!commands.TryGetValue(words[0], out var command))
+            if (!GetCommands().TryGetValue(words[0], out var command))
             {
                 return "unknown command " + words[0] + "; type help";
             }
