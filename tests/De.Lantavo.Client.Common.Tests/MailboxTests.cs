@@ -85,10 +85,10 @@ namespace De.Lantavo.Client.Common.Tests {
             Assert.Equal(new[] { "Scans", "New mailbox" }, _server.Service.ServiceGetMailboxes().Select(x => x.DisplayName));
 
             // A mailbox added and one renamed on the server reach the lists, in order and as the same instances.
-            var server = _server.Service.ServiceGetMailboxes().ToList();
-            server[0].DisplayName = "Archive";
+            var serverMailboxes = _server.Service.ServiceGetMailboxes().ToList();
+            serverMailboxes[0].DisplayName = "Archive";
             var added = new LantavoMailboxInfo(1, "Letters", false, LantavoMailboxGroup.DeviceAccount, "letter###") { IsActive = true };
-            _server.Service.ServiceAddUpdateMailboxes(new[] { server[0], added });
+            _server.Service.ServiceAddUpdateMailboxes(new[] { serverMailboxes[0], added });
             Assert.True(WaitUntil(() => _controller.AllMailboxes.Count == 3 && mailbox.DisplayName == "Archive"));
             Assert.Equal(new[] { "Archive", "Letters", "New mailbox" }, _controller.AllMailboxes.Select(x => x.DisplayName));
             Assert.Equal(new[] { "Archive", "Letters" }, _controller.AvailableMailboxes.Select(x => x.DisplayName));

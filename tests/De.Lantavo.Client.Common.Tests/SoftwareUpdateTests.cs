@@ -119,7 +119,7 @@ namespace De.Lantavo.Client.Common.Tests {
                 File.WriteAllText(Path.Combine(storage, "_del.txt"), listed + Environment.NewLine);
                 setup.Controller.LocalFileStorageDirectory = storage;
                 var restartRequired = new List<bool>();
-                ((System.ComponentModel.INotifyPropertyChanged)setup.Controller).PropertyChanged += (sender, e) => {
+                setup.Controller.PropertyChanged += (sender, e) => {
                     if (e.PropertyName == LantavoSoftwareUpdateController.RestartRequiredPropertyName) {
                         lock (restartRequired) {
                             restartRequired.Add(setup.Controller.RestartRequired);
