@@ -126,8 +126,7 @@ namespace De.Lantavo.Client.Common {
                 Boolean isSourceLocallyAccessible = false;
                 if(!String.IsNullOrWhiteSpace(fileDetail.DownloadFilePath)) {
                     try {
-                        // In this method, isSourceLocallyAccessible being true means a local copy already
-                        // exists, so no download is needed.
+                        // True means a local copy already exists, so no download is needed.
                         isSourceLocallyAccessible = new LantavoFileInfo(fileDetail.DownloadFilePath).Exists;
                     }
                     catch(ArgumentNullException) {} catch(LantavoAccessException) {} catch(LantavoPathException) {}
